@@ -1,0 +1,7 @@
+namespace GenericBase.DataBase
+{
+	/// <summary>
+	/// Passes the whole CWGenericDataType instead of a single changed property.
+	/// </summary>
+	public delegate void ObjectChanged(CWGenericDataType Changed);
+}

@@ -1,0 +1,38 @@
+using System.Runtime.InteropServices;
+
+namespace GuiControls.Controls
+{
+    /// <summary>
+    /// Each instance takes a fresh id from the static counter that BaseTextBox observers also draw
+    /// from, so their ids do not collide.
+    /// </summary>
+    [ComVisible(false)]
+    /// <summary>
+    /// Class for single control subscription setup declaration data.
+    /// </summary>
+    public class SDKComponentObserverDesc
+    {
+        public BaseControl.OnLabelUpdateDelegate LabelObserverDlgt { get; }
+
+        public int Id{ get; }
+
+        public string VariableName { get; }
+
+        public SDKComponentObserverDesc(string variablename, BaseControl.OnLabelUpdateDelegate labelobserverdlgt)
+        {
+            VariableName = variablename;
+            Id = GetNextId();
+            LabelObserverDlgt = labelobserverdlgt;
+        }
+
+        private static int IdCount;
+
+        /// <summary>
+        /// Returns the current count and then increments it, so the first call returns 0.
+        /// </summary>
+        public static int GetNextId()
+        {
+            return IdCount++;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FdtBase.Cmds
+{
+   /// <summary>
+   /// delegate for a read response
+   /// </summary>
+   public delegate void DelegateOnCmdReadResponse (Object source, Boolean success);
+}
