@@ -131,7 +131,19 @@ namespace CommDTM
         ButtonCancel = 54,
         ButtonRefresh = 55,
         ButtonClean = 56,
-        lbllblBannerMessage = 57
+        lbllblBannerMessage = 57,
+        DT_Tag = 58,
+        DT_Long_Tag = 59,
+        ProjectTagModemAddress = 60,
+        VarError = 61,
+        VarComplError = 62,
+        VarCommandResponseCode = 63,
+        VarCommandResponseStatus = 64,
+        VarDeviceStatus = 65,
+        VarCommandErrorMessage = 66,
+        VarProcessVariables = 67,
+        DeviceAddressAssignmentAddressScanWarningResult = 68,
+        VarLock = 69
     }
     #endregion
 

@@ -6,7 +6,6 @@ namespace CommDTM
     using CommDTM.Variables.BaseClasses;
     using FdtBase.BusinessObject;
     using FdtBase.DeviceDescription;
-    using FdtBase.Locale;
     using FdtBase.Printing;
     using GenericBase.BaseClasses;
     using GenericBase.BaseClasses.Xml;
@@ -83,10 +82,10 @@ namespace CommDTM
                 base.OnInitializeDataset(devdesc);
 
                 //Private Dialog enable 
-                this.AddObjectInt((int)OBJID.PrivateDialogEnabled, 0);
+                this.AddObjectInt((int)OBJID.VarPrivateDialogsEnabled, 0);
 
                 //Communication Enabled 
-                this.AddObjectInt((int)OBJID.CommunicationEnabled, 0);
+                this.AddObjectInt((int)OBJID.VarConnected, 0);
 
                 //Communication Interface 
                 this.AddDataItem(new DataItem<int>(OBJID.VarCommunicationInterface, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
@@ -147,24 +146,24 @@ namespace CommDTM
                 this.AddDataItem(new DataItem<string>(OBJID.LabelHartProtocoll, string.Empty, false, false));
 
                 //DeviceName
-                this.AddObjectInt((int)OBJID.DT_Name, devdesc.DeviceName);
+                this.AddObjectInt((int)OBJID.VarDtmName, devdesc.DeviceName);
 
                 //DevicePicture
-                this.AddObjectInt((int)OBJID.DT_Picture, devdesc.DevicePicture);
+                this.AddObjectInt((int)OBJID.VarDevicePicture, devdesc.DevicePicture);
 
                 this.AddObjectInt((int)OBJID.DT_Tag, string.Empty);
 
                 this.AddObjectInt((int)OBJID.DT_Long_Tag, string.Empty);
 
-                this.AddObjectInt((int)OBJID.DTMProductionVersion, this.dtmInfo.CDEVDTM_VERSION);
+                this.AddObjectInt((int)OBJID.VarDtmVersion, this.dtmInfo.CDEVDTM_VERSION);
 
-                this.AddObjectInt((int)OBJID.DTMReleaseDate, this.dtmInfo.CDEV_DATE.ToShortDateString());
+                this.AddObjectInt((int)OBJID.VarDtmBuildDate, this.dtmInfo.CDEV_DATE.ToShortDateString());
 
                 // This is the directory of the assembly that defines the runtime type of this
                 // object.
-                this.AddObjectInt((int)OBJID.DTMDevicePath, Path.GetDirectoryName(Assembly.GetAssembly(this.GetType()).Location));
+                this.AddObjectInt((int)OBJID.VarDtmInstallPath, Path.GetDirectoryName(Assembly.GetAssembly(this.GetType()).Location));
 
-                this.AddObjectInt((int)OBJID.DTMCompany, this.dtmInfo.CDEV_COMPANY);
+                this.AddObjectInt((int)OBJID.VarDtmManufacturer, this.dtmInfo.CDEV_COMPANY);
 
                 this.AddObjectInt((int)OBJID.ProjectTagModemAddress, string.Empty);
 
@@ -182,19 +181,10 @@ namespace CommDTM
 
                 this.AddObjectInt((int)OBJID.VarProcessVariables, string.Empty, enumReadOnlyHandling.NO_WRITE_ONLINE);
 
-                this.AddObjectInt((int)OBJID.VarChildrenList, string.Empty, enumReadOnlyHandling.NO_WRITE_ONLINE);
-
-                // The collection is initialised only after its backing object has been added just
-                // above. The same order holds for the addresses collection below.
+                // Each collection adds its own object.
                 this.varChildrenList.InitializeDataset();
 
-                this.AddObjectInt((int)OBJID.VarChildrenAddresses, string.Empty, enumReadOnlyHandling.NO_WRITE_ONLINE);
-
                 this.varChildrenAddresses.InitializeDataset();
-
-                this.AddObjectInt((int)OBJID.VarError, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
-
-                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentList, string.Empty);
 
                 this.AddObjectInt((int)OBJID.DeviceAddressAssignmentAddressScanWarningResult, 0);
 
@@ -205,7 +195,13 @@ namespace CommDTM
 
                 CommDTM.Variables.VarDeviceAddressAssignmentState.Init(this);
 
-                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentState, string.Empty);
+                // Written by the device address list (refresh request, new address) and by each
+                // transaction (communication log record).
+                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentListRefresh, string.Empty);
+
+                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentNewAddress, string.Empty);
+
+                this.AddObjectInt((int)OBJID.VarCommunicationLogList, string.Empty);
 
                 // Print
                 PrintRootMenu root = new PrintRootMenu(this.Tracer, OBJID.MenuConfigurationExtModem.ToString());
@@ -276,11 +272,11 @@ namespace CommDTM
             {
                 switch (ObjectId)
                 {
-                    case (int)OBJID.VarDeviceAddressAssignmentList:
+                    case (int)OBJID.VarDeviceAddressAssignmentListRefresh:
                         this.RefresheDeviceAddressAssignementList();
                         break;
 
-                    case (int)OBJID.VarChildrenList:
+                    case (int)OBJID.VarChildrenAddresses:
                         // The value is expected to be the serialized children string. Every entry
                         // is pushed to its child DTM, not only the changed ones.
                         foreach (var item in DtmChildCollection.Deserialize((string)Value))
@@ -295,7 +291,7 @@ namespace CommDTM
                         this.GetObject(DATASET.DEVDESC, (int)OBJID.VarSerialInterfaceDes).Value = string.Format("COM{0}", Value);
                         break;
 
-                    case (int)OBJID.VarDeviceAddressAssignmentListJson:
+                    case (int)OBJID.VarDeviceAddressAssignmentNewAddress:
                         this.SetDeviceAddress(Value);
                         break;
                 }
@@ -331,7 +327,7 @@ namespace CommDTM
                     // in the callback.
                     scanDevice.ExecuteSetPollingAddress(Guid.NewGuid().ToString(), deviceAddress, deviceNewAddress, delegate(GenericBase.BaseClasses.COMMUNICATION_ERROR error, byte responseCode)
                     {
-                        if (error != COMMUNICATION_ERROR.NoError)
+                        if (error != COMMUNICATION_ERROR.NONE)
                         {
                             this.onErrorMessageAction("Cannot set device address");
 
@@ -432,9 +428,9 @@ namespace CommDTM
         /// <param name="nInstances">number of instances</param>
         private void OnActiveXChange(bool bOpened, int functionId, string instanceId, int nInstances)
         {
-            // Only the Ctrl911 function matters here. The child list is refreshed when it opens,
+            // Only the address assignment list function matters here. The child list is refreshed when it opens,
             // while functions are recalculated on both open and close.
-            if (functionId == (int)FUNCTION.Ctrl911)
+            if (functionId == DtmGuid.CFUNCID_ADDRESSASSIGNMENT_LIST)
             {
                 if (bOpened)
                 {
@@ -453,7 +449,7 @@ namespace CommDTM
             base.OnCommunicationSet();
 
             // This flag mirrors the communication state: 1 after set, 0 after release.
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.CommunicationEnabled).Value = 1;
+            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarConnected).Value = 1;
         }
 
         /// <summary>
@@ -463,7 +459,7 @@ namespace CommDTM
         {
             base.OnCommunicationReleased();
 
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.CommunicationEnabled).Value = 0;
+            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarConnected).Value = 0;
         }
 
         /// <summary>
@@ -546,7 +542,7 @@ namespace CommDTM
         /// </summary>
         internal void SetPrivateDialogEnabled(bool enabled)
         {
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.PrivateDialogEnabled).Value = enabled ? 1 : 0;
+            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarPrivateDialogsEnabled).Value = enabled ? 1 : 0;
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace CommDTM
             var tdata = (HARTTransactionInfo)data;
             var baseConnect = (HartConnectInfo) tdata.ContextInfo;
 
-            if (tdata.CommError != GenericBase.BaseClasses.COMMUNICATION_ERROR.NO_ERROR)
+            if (tdata.CommError != GenericBase.BaseClasses.COMMUNICATION_ERROR.NONE)
             {
                 baseConnect.SetCommunicationError(tdata.CommError);
                 base.Handle_OnConnectResponse(false, baseConnect);
@@ -119,7 +119,7 @@ namespace CommDTM
             }
             else
             {
-                baseConnect.SetCommunicationError(GenericBase.BaseClasses.COMMUNICATION_ERROR.PROTOCOL_ERROR);
+                baseConnect.SetCommunicationError(GenericBase.BaseClasses.COMMUNICATION_ERROR.DTM_SPECIFIC);
                 base.Handle_OnConnectResponse(false, baseConnect);
             }
         }

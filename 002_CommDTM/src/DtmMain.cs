@@ -10,7 +10,6 @@ using CustomSDKManagement.Management;
 using FdtBase.BusinessObject;
 using FdtBase.Dtm;
 using FdtBase.General;
-using FdtBase.StateMachine;
 using Jigfdt.Fdt100;
 using GenericBase.BaseClasses;
 using GenericBase.Channel;
@@ -161,7 +160,7 @@ namespace CommDTM
 				// Set before AddChannel, because the channel is constructed with this name.
 				ChannelName = "Channel";
 
-				DeviceDescription.IDeviceDescriptor deviceDescriptor = ((DtmBo)BOModule).DeviceDescriptorList.GetDescriptionByName(DtmDeviceName);
+				FdtBase.DeviceDescription.DeviceDescriptor deviceDescriptor = ((DtmBo)BOModule).DeviceDescriptorList.GetDescriptionByName(DtmDeviceName);
 				// The channel accepts the HART bus category GUIDs in their string form.
 				AddChannel(new DtmChannel(ChannelName, this, CommModule, BOModule, BusCategories.Hart.Select(item => item.Id.ToString()).ToArray()));
 

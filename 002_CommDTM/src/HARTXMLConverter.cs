@@ -2,7 +2,6 @@ using FdtBase.Dtm;
 using GenericBase.Channel;
 using GenericBase.Communication;
 using GenericBase.BaseClasses;
-using GenericBase.Connection;
 using GenericBase.FdtStateMachine;
 using CommDTM.Helpers;
 using System;
@@ -32,7 +31,7 @@ namespace CommDTM
             else
             {
                 HartConnectInfo hartConnectInfo = new HartConnectInfo(CInfo);
-                hartConnectInfo.SetCommunicationError(COMMUNICATION_ERROR.ConnectionFailed, "No connection could be established.", null);
+                hartConnectInfo.SetCommunicationError(COMMUNICATION_ERROR.NO_CONNECTION, "No connection could be established.", null);
                 connectResponseFrame = hartConnectInfo.BuildConnectResponseFrame();
             }
 
@@ -66,10 +65,10 @@ namespace CommDTM
 
         public override bool ConvertTransactionResponse(BaseTransactionInfo TInfo)
         {
-            // The NoError branch requires TInfo to be a HARTTransactionInfo.
+            // The NONE branch requires TInfo to be a HARTTransactionInfo.
             HARTTransactionInfo hartTrans = TInfo as HARTTransactionInfo;
 
-            if (TInfo.CommError == COMMUNICATION_ERROR.NoError)
+            if (TInfo.CommError == COMMUNICATION_ERROR.NONE)
             {
                 string cmd = hartTrans.Command.ToString(CultureInfo.InvariantCulture);
                 string commRef = hartTrans.CommRef;

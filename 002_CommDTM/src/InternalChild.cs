@@ -1,6 +1,5 @@
 using GenericBase.Communication;
 using GenericBase.BaseClasses;
-using CommDTM.TransactionManager.ViewModels;
 using CommDTM.TransactionManager.HART;
 using Jigfdt.Fdt100;
 using System;
@@ -162,7 +161,7 @@ namespace CommDTM
             {
                 // Any other CommError sets Aborted. That ends the whole scan loop, and the
                 // finalize step then discards all results collected so far.
-                if (this.currentTransaction.CommError == -1) // the hart infrastructure will report the error codes
+                if (this.currentTransaction.CommError == COMMUNICATION_ERROR.NONE) // the hart infrastructure will report the error codes
                 {
                     HARTCommand cmd = (HARTCommand)this.currentTransaction.Command;
                     switch (cmd)
@@ -270,7 +269,7 @@ namespace CommDTM
             this.currentActionStep = 0;
 
             // Set to 1 here; the finalize job always writes it back to 0.
-            this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarScanRequestActive, 1);
+            this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarDeviceScanActive, 1);
 
             UpdateScanProgress();
         }
@@ -286,7 +285,7 @@ namespace CommDTM
             // listScanResponse.
             this.Channel.DTMModule.JobManager.QueueJob(new AsyncJob(4, JobType.Scan.ToString(), (Job, synchronous) =>
             {
-                this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarScanRequestActive, 0); //this should happen regardless of the BO
+                this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarDeviceScanActive, 0); //this should happen regardless of the BO
 
                 // An aborted scan reports an empty result list.
                 if (this.Aborted)
@@ -302,7 +301,7 @@ namespace CommDTM
                 }
                 else if (this.FdtVersion == FdtVersions.Fdt121)
                 {
-                    string response = DtmChannelScan121Document.GetScanResponse(this.listScanResponse, this.ScanRequest.BusCategory, add_others_enum: true);
+                    string response = DtmChannelScan121Document.GetScanResponse(this.listScanResponse, this.ScanRequest.BusCategory, isFinal: true);
                     this.Channel.IFdtChannelScanOnScanResponse(response);
                 }
                 else //Fdt 1.2
@@ -340,7 +339,7 @@ namespace CommDTM
             this.currentActionStep++;
             this.UpdateScanProgress();
 
-            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)HARTCommand.Cmd0, this.Channel.XMLConverter.BuildHARTTransactionFrame((long)HARTCommand.Cmd0, null, CommunicationReference));
+            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)HARTCommand.Cmd0, ((HartXMLConverter)this.Channel.XMLConverter).BuildHARTTransactionFrame((long)HARTCommand.Cmd0, null, CommunicationReference));
             Channel.TransactionRequest(this.currentTransaction.InvokeID, this.currentTransaction.FieldbusFrameRequest);
 
             waitIndex = WaitHandle.WaitAny(new WaitHandle[] { StepFinished, AbortRequested });
@@ -354,7 +353,7 @@ namespace CommDTM
             this.currentActionStep++;
             this.UpdateScanProgress();
 
-            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)HARTCommand.Cmd13, this.Channel.XMLConverter.BuildHARTTransactionFrame((long)HARTCommand.Cmd13, null, CommunicationReference));
+            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)HARTCommand.Cmd13, ((HartXMLConverter)this.Channel.XMLConverter).BuildHARTTransactionFrame((long)HARTCommand.Cmd13, null, CommunicationReference));
             Channel.TransactionRequest(this.currentTransaction.InvokeID, this.currentTransaction.FieldbusFrameRequest);
 
             waitIndex = WaitHandle.WaitAny(new WaitHandle[] { StepFinished, AbortRequested });
@@ -369,7 +368,7 @@ namespace CommDTM
             // Revision above 5 uses Cmd20, otherwise Cmd12. For example, revision 7 gives Cmd20
             // and revision 5 gives Cmd12.
             int cmd = this.cmd0.HartProtocolMajorRevisionNumber > 5 ? (int)HARTCommand.Cmd20 : (int)HARTCommand.Cmd12;
-            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)cmd, this.Channel.XMLConverter.BuildHARTTransactionFrame((long)cmd, null, CommunicationReference));
+            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)cmd, ((HartXMLConverter)this.Channel.XMLConverter).BuildHARTTransactionFrame((long)cmd, null, CommunicationReference));
             Channel.TransactionRequest(this.currentTransaction.InvokeID, this.currentTransaction.FieldbusFrameRequest);
             
             waitIndex = WaitHandle.WaitAny(new WaitHandle[] { StepFinished, AbortRequested });
@@ -478,10 +477,10 @@ namespace CommDTM
 
             var waitIndex = WaitHandle.WaitAny(new WaitHandle[] { StepFinished, AbortRequested });
 
-            // An abort or failed connect reports COMM_ERR_DISCONNECTED.
-            if (waitIndex == (int)WaitResults.AbortRequested) return COMMUNICATION_ERROR.COMM_ERR_DISCONNECTED;
+            // An abort or failed connect reports NO_CONNECTION.
+            if (waitIndex == (int)WaitResults.AbortRequested) return COMMUNICATION_ERROR.NO_CONNECTION;
 
-            if (string.IsNullOrEmpty(CommunicationReference)) return COMMUNICATION_ERROR.COMM_ERR_DISCONNECTED;
+            if (string.IsNullOrEmpty(CommunicationReference)) return COMMUNICATION_ERROR.NO_CONNECTION;
 
             this.currentActionStep++;
             this.UpdateScanProgress();
@@ -490,17 +489,17 @@ namespace CommDTM
             // this existing instance.
             cmd6 = new HartCmd6(newPollingAddress);
 
-            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)cmd6.Cmd, this.Channel.XMLConverter.BuildHARTTransactionFrame((long)cmd6.Cmd, cmd6.RequestData, CommunicationReference));
+            currentTransaction = new HARTTransactionInfo(this.Channel, Guid.NewGuid().ToString(), (long)cmd6.Cmd, ((HartXMLConverter)this.Channel.XMLConverter).BuildHARTTransactionFrame((long)cmd6.Cmd, cmd6.RequestData, CommunicationReference));
             Channel.TransactionRequest(this.currentTransaction.InvokeID, this.currentTransaction.FieldbusFrameRequest);
 
             waitIndex = WaitHandle.WaitAny(new WaitHandle[] { StepFinished, AbortRequested });
 
-            // An abort during Cmd6 reports COMM_ERR_INVALID_RESPONSE.
-            if (waitIndex == (int)WaitResults.AbortRequested) return COMMUNICATION_ERROR.COMM_ERR_INVALID_RESPONSE;
+            // An abort during Cmd6 reports DTM_SPECIFIC.
+            if (waitIndex == (int)WaitResults.AbortRequested) return COMMUNICATION_ERROR.DTM_SPECIFIC;
 
-            // An invalid Cmd6 reply still returns COMM_ERR_NONE. The device's response code
+            // An invalid Cmd6 reply still returns NONE. The device's response code
             // reaches the caller separately through cmd6.ResponseCode.
-            if (!this.cmd6.ValidResponse) return COMMUNICATION_ERROR.COMM_ERR_NONE;
+            if (!this.cmd6.ValidResponse) return COMMUNICATION_ERROR.NONE;
 
             this.currentActionStep++;
             this.UpdateScanProgress();
@@ -513,7 +512,7 @@ namespace CommDTM
             this.currentActionStep++;
             this.UpdateScanProgress();
 
-            return COMMUNICATION_ERROR.COMM_ERR_NONE;
+            return COMMUNICATION_ERROR.NONE;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using GuiControls.Interfaces;
-using GuiControls.Properties;
 
 using SDKTYPELIBLib;
 

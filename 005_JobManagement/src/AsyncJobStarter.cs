@@ -45,11 +45,20 @@ namespace JobManagement
 		private const string cThreadName = "AsyncJobStarterThread";
 		private const int cNoCyclicTrigger = -1;
 		/// <summary>
+		/// Mono has no user32: there the ids are taken from the range RegisterWindowMessage uses, and
+		/// PostMessage goes through BeginInvoke to the window's thread.
+		/// </summary>
+		private static readonly bool cbNoUser32 = Environment.OSVersion.Platform == PlatformID.Unix;
+		/// <summary>
 		/// RegisterWindowMessage returns the same id for the same string, so every instance shares
 		/// these two message ids.
 		/// </summary>
-		private static readonly int cuiTrigger = RegisterWindowMessage("TriggerMessage");
-		private static readonly int cuiAwakeTrigger = RegisterWindowMessage("TriggerAwakeMessage");
+		private static readonly int cuiTrigger = RegisterMessage("TriggerMessage");
+		private static readonly int cuiAwakeTrigger = RegisterMessage("TriggerAwakeMessage");
+		private static int RegisterMessage(string lpString)
+		{
+			return cbNoUser32 ? 0xC000 + (lpString.GetHashCode() & 0x3FFF) : RegisterWindowMessage(lpString);
+		}
 
 		#endregion
 
@@ -176,6 +185,11 @@ namespace JobManagement
 		private void PostMessage(int msg, int wParam, int lParam)
 		{
 			var msgInfo = new HandleRef(this, Handle);
+			if (cbNoUser32)
+			{
+				BeginInvoke((MethodInvoker)delegate { var m = Message.Create(Handle, msg, (IntPtr)wParam, (IntPtr)lParam); WndProc(ref m); });
+				return;
+			}
 			var lastError = PostMessage(msgInfo, msg, wParam, lParam);
 			if (lastError == 0)
 			{

@@ -1,4 +1,5 @@
 using System.Collections;
+using GenericSDK.ControlBase;
 using SDKTYPELIBLib;
 
 namespace GenericSDK.ModuleBase

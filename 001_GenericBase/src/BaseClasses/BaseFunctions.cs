@@ -7,6 +7,7 @@ using System.Xml.XPath;
 
 namespace GenericBase.BaseClasses
 {
+    using BaseConstants = GenericBase.BaseClasses;
     /// <summary>
     /// Stateless helpers shared by the device plug-ins: category ids, hex and word conversion,
     /// packed ASCII and XML namespace setup.

@@ -3,8 +3,7 @@ using System.Collections;
 
 namespace GenericBase.BaseClasses
 {
-    using STATUS = BaseConstants.STATUS;
-    using APPLIDS = BaseConstants.APPLIDS;
+    using BaseConstants = GenericBase.BaseClasses;
 
     /// <summary>
     /// One node of a channel function menu tree. The public constructor makes the root, and groups

@@ -5,6 +5,7 @@ using System.IO;
 
 namespace GenericBase.BaseClasses
 {
+    using BaseConstants = GenericBase.BaseClasses;
     /// <summary>
     /// Device type data of one DTM, written as an fdt:DtmDeviceType element by GetDeviceTypeInfo.
     /// </summary>

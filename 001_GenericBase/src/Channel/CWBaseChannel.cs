@@ -3,7 +3,6 @@ using System.Collections;
 using System.Resources;
 using System.Windows.Forms;
 
-using CWBaseInterfaces;
 using Jigfdt.Fdt100;
 
 using GenericBase.BaseClasses;
@@ -272,9 +271,9 @@ namespace GenericBase.Channel
                 DTMModule.CurrentState == FDT_STATE.ONLINE ||
                 DTMModule.CurrentState == FDT_STATE.GOINGOFFLINE)
             {
-                // Any user level except UserLevelNone may write. A rejected write returns false
+                // Any user level except Observer may write. A rejected write returns false
                 // and is only traced, with no error message event.
-                if (DTMModule.UserInfo.UserLevel != UserLevel.UserLevelNone) 
+                if (DTMModule.UserInfo.UserLevel != USERLEVEL.USER_LEVEL_OBSERVER) 
                 {
                     try
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 
-using GenericBase.Job;
 using GenericBase.BaseClasses;
 
 namespace GenericBase.DataBase

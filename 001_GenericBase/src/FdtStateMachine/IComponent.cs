@@ -19,7 +19,7 @@ namespace GenericBase.FdtStateMachine
     /// <param name="CommModule">Communication module instance</param>
     /// <param name="BOModule">Business Object module instance</param>
     /// <param name="Tracer">Tracer instance</param>
-    void InitializeComponent(VelvaTixDTM DTMModule, VelvaTixComm CommModule, VelvaTixBusinessObject BOModule, CWTracer Tracer);
+    void InitializeComponent(CWBaseDTM DTMModule, CWBaseComm CommModule, CWBaseBusinessObject BOModule, CWTracer Tracer);
     /// <summary>
     /// releases the references.
     /// </summary>

@@ -31,6 +31,7 @@ namespace CommDTM.Extensions
 
                 Role = MapMasterRole(dataset.GetUIntValue(OBJID.VarMasterType)),
                 Retries = MapRetries(dataset.GetUIntValue(OBJID.VarRetries)),
+                PreambleCount = (byte)dataset.GetUIntValue(OBJID.VarPreambleCount),
 
                 TimeoutMilliseconds = MapTimeout(dataset.GetUShortValue(OBJID.VarCommunicationTimeout))
             };

@@ -1,5 +1,4 @@
 using System;
-using GenericBase.Helpers;
 
 namespace CommDTM.Helpers
 {

@@ -58,7 +58,7 @@ namespace CommDTM.Variables
 		/// otherwise, and OnItemChanged then fails when it sets the name.
 		/// </summary>
 		public DataItemSerialInterface(Enum variable, Enum serialintefacelistvarialble, Enum serialinterfacename, DtmBo bo)
-			: base(variable, 1, persistent: true, transaction: false)
+			: base(variable, 1, ispersistent: true, isExportVariable: false)
 		{
 			m_Bo = bo;
 			m_Comm = bo.DTMModule.CommModule;
@@ -155,12 +155,12 @@ namespace CommDTM.Variables
 				}
 				if (!found)
 				{
-					portitemlist.Add(new PortItem(PortItem.GetPortNameFromIndex(Value), m_Bo.DTMModule.Resource.GetLabel(OBJID.LabelPortNotAvailable.ToString(), "PORT NOT AVAILABLE", false)));
+					portitemlist.Add(new PortItem(PortItem.GetPortNameFromIndex(Value), ToolFunctions.GetLabel(m_Bo.DTMModule.Resource, OBJID.LabelPortNotAvailable.ToString(), "PORT NOT AVAILABLE", false)));
 				}
 			}
 			else
 			{
-				portitemlist.Add(new PortItem(PortItem.GetPortNameFromIndex(Value), m_Bo.DTMModule.Resource.GetLabel(OBJID.LabelNoPortsAvailable.ToString(), "NO PORTS AVAILABLE", false)));
+				portitemlist.Add(new PortItem(PortItem.GetPortNameFromIndex(Value), ToolFunctions.GetLabel(m_Bo.DTMModule.Resource, OBJID.LabelNoPortsAvailable.ToString(), "NO PORTS AVAILABLE", false)));
 			}
 			List<string> portInfoList = new List<string>();
 			foreach (PortItem portitem in portitemlist)

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using GenericSDK.ControlBase;
 using GuiControls.Classes;
 using GuiControls.Interfaces;
-using GuiControls.Properties;
 
 using SDKTYPELIBLib;
 
@@ -132,7 +131,7 @@ namespace GuiControls.Controls
 					AddObserver(id, new CWSingleObserver(m_UsedSDKAccessType, VariableName, m_ObserverCallbackHelper, id, observerStdAttributes));
 				}
 				int id2 = SDKComponentObserverDesc.GetNextId();
-				enumLabelModuleObserverType[] LabelObserverStdAttributes = { enumLabelModuleObserverType.eCOUnknown };
+				enumLabelModuleObserverType[] LabelObserverStdAttributes = { enumLabelModuleObserverType.Label };
 				AddObserver(id2, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, id2, LabelObserverStdAttributes));
 			}
 		}
@@ -210,7 +209,7 @@ namespace GuiControls.Controls
 					}
 					break;
 				case enumSDKStdAttributeObserver.eCOLabelChanged:
-					((IXPLabelModuleObserverCallback)this).OnUpdate(iVariable, enumLabelModuleObserverType.eCOUnknown, newValue);
+					((IXPLabelModuleObserverCallback)this).OnUpdate(iVariable, enumLabelModuleObserverType.Label, newValue);
 					break;
 			}
 		}

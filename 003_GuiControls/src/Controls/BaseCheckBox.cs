@@ -63,7 +63,7 @@ namespace GuiControls.Controls
         protected override void Dispose (bool disposing)
         {
             if (disposing) {
-                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.UseGUIValuesOnSave) {
+                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.AutoWrite) {
                     WriteValue();
                 }
 
@@ -142,7 +142,7 @@ namespace GuiControls.Controls
                 }
 
                 iObserverId = SDKComponentObserverDesc.GetNextId();
-                AddObserver(iObserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, iObserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.DataDesc }));
+                AddObserver(iObserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, iObserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.Label }));
             }
         }
 
@@ -302,7 +302,7 @@ namespace GuiControls.Controls
         {
             bool retVal = false;
 
-            if (ControlWriteValueMode != enumWriteValueMode.UseGUIValuesOnSave) {
+            if (ControlWriteValueMode != enumWriteValueMode.AutoWrite) {
                 if (m_Changed) {
                     m_ChangeBlocked = true;
                     Checked = m_Value;
@@ -338,7 +338,7 @@ namespace GuiControls.Controls
             if ((m_ChangeBlocked == false) && (m_VariableWriter != null)) {
                 Font = new Font(Font, FontStyle.Bold);
                 m_Changed = true;
-                if (ControlWriteValueMode == enumWriteValueMode.UseGUIValuesOnSave) {
+                if (ControlWriteValueMode == enumWriteValueMode.AutoWrite) {
                     WriteValue();
                 }
             }
@@ -372,7 +372,7 @@ namespace GuiControls.Controls
             get {
                 var writeValueMode = WriteValueMode;
                 if (WriteValueMode == enumWriteValueMode.UseContainerSetting) {
-                    writeValueMode = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.UseGUIValuesOnSave;
+                    writeValueMode = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.AutoWrite;
                 }
                 return writeValueMode;
             }

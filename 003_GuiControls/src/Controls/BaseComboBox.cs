@@ -88,7 +88,7 @@ namespace GuiControls.Controls
             get {
                 var writeValueMode = WriteValueMode;
                 if (WriteValueMode == enumWriteValueMode.UseContainerSetting) {
-                    writeValueMode = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.UseGUIValuesOnSave;
+                    writeValueMode = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.AutoWrite;
                 }
                 return writeValueMode;
             }
@@ -315,7 +315,7 @@ namespace GuiControls.Controls
         protected override void Dispose (bool disposing)
         {
             if (disposing) {
-                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.UseGUIValuesOnSave) {
+                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.AutoWrite) {
                     WriteValue();
                 }
 
@@ -370,12 +370,12 @@ namespace GuiControls.Controls
                         case enumSDKShowEnumItems.ValidItems:
                             id = SDKComponentObserverDesc.GetNextId();
                             m_SDKItemVariableId = id;
-                            AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, id, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.PickList }));
+                            AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, id, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.ValidEnumItemList }));
                             break;
                         case enumSDKShowEnumItems.AllItems:
                             id = SDKComponentObserverDesc.GetNextId();
                             m_SDKItemVariableId = id;
-                            AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, id, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.PickListAll }));
+                            AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName, m_ObserverCallbackHelper, id, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.EnumItemList }));
                             break;
                         case enumSDKShowEnumItems.UseItemVariable:
                             id = SDKComponentObserverDesc.GetNextId();
@@ -457,7 +457,7 @@ namespace GuiControls.Controls
         {
             bool retVal = false;
 
-            if (ControlWriteValueMode != enumWriteValueMode.UseGUIValuesOnSave) {
+            if (ControlWriteValueMode != enumWriteValueMode.AutoWrite) {
                 if (m_Changed) {
                     SetItem(m_Value, false);
                     Font = new Font(Font, FontStyle.Regular);
@@ -523,7 +523,7 @@ namespace GuiControls.Controls
 
                     m_SelectedIndex = SelectedIndex;
                     m_SelectedValue = GetItemData(m_SelectedIndex);
-                    if (ControlWriteValueMode == enumWriteValueMode.UseGUIValuesOnSave) {
+                    if (ControlWriteValueMode == enumWriteValueMode.AutoWrite) {
                         WriteValue();
                     }
                     else if (m_Value == GetItemData(m_SelectedIndex)) {

@@ -280,7 +280,7 @@ namespace GuiControls.Controls
             {
                 // A pending value is written before the observers are removed and the managers are
                 // cleared. WriteValue still needs m_VariableWriter and m_DisplayManager here.
-                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.Automatically)
+                if (m_VariableWriter != null && ControlWriteValueMode == enumWriteValueMode.AutoWrite)
                 {
                     WriteValue();
                 }
@@ -373,7 +373,7 @@ namespace GuiControls.Controls
                                             m_ObserverCallbackHelper,
                                             iId,
                                             new enumLabelModuleObserverType[] {
-                                            enumLabelModuleObserverType.enValidEnumItems
+                                            enumLabelModuleObserverType.ValidEnumItemList
                                             }));
                             break;
                         case enumSDKShowEnumItems.AllItems:
@@ -387,7 +387,7 @@ namespace GuiControls.Controls
                                             m_ObserverCallbackHelper,
                                             iId,
                                             new enumLabelModuleObserverType[] {
-                                            enumLabelModuleObserverType.enAllEnumItems
+                                            enumLabelModuleObserverType.EnumItemList
                                             }));
                             break;
                         case enumSDKShowEnumItems.UseItemVariable:
@@ -551,7 +551,7 @@ namespace GuiControls.Controls
 
             // In automatic mode changes are already written, so there is nothing to discard.
             // Returns true only when a pending selection was reverted.
-            if (ControlWriteValueMode != enumWriteValueMode.Automatically && m_Changed)
+            if (ControlWriteValueMode != enumWriteValueMode.AutoWrite && m_Changed)
             {
                 SetItem(m_Value, false);
                 Font = new System.Drawing.Font(Font, System.Drawing.FontStyle.Regular);
@@ -626,7 +626,7 @@ namespace GuiControls.Controls
                     if (ci != null)
                         m_SelectedValue = ci.ItemValue;
 
-                    if (ControlWriteValueMode == enumWriteValueMode.Automatically)
+                    if (ControlWriteValueMode == enumWriteValueMode.AutoWrite)
                     {
                         WriteValue();
                     }
@@ -704,7 +704,7 @@ namespace GuiControls.Controls
                     // falls back to automatic writing.
                     mode = m_DisplayManager != null
                         ? (enumWriteValueMode)m_DisplayManager.DefaultWriteValueMode
-                        : enumWriteValueMode.Automatically;
+                        : enumWriteValueMode.AutoWrite;
                 }
 
                 return mode;

@@ -275,7 +275,7 @@ namespace GuiControls.Controls
                                                                         obsdesc.VariableName,
                                                                         m_ObserverCallbackHelper,
                                                                         obsdesc.Id,
-                                                                        new enumLabelModuleObserverType[] {enumLabelModuleObserverType.LabtypVAL})
+                                                                        new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label})
                                              );
             }
         }
@@ -687,7 +687,7 @@ namespace GuiControls.Controls
                                                 desc.VariableName,
                                                 m_ObserverCallbackHelper,
                                                 desc.Id,
-                                                new enumLabelModuleObserverType[] {enumLabelModuleObserverType.LabtypVAL})
+                                                new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label})
                     );
             }
 

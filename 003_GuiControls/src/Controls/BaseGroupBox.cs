@@ -310,7 +310,7 @@ namespace GuiControls.Controls
             switch (enObserver)
             {
                 // new value of the variable is received
-                case (enumLabelModuleObserverType.LabtypVAL):
+                case (enumLabelModuleObserverType.Label):
                     // Label values take the same path as observed values, so ValueEnum mapping
                     // also applies to them.
                     DoOnUpdate(iVariable,
@@ -318,7 +318,7 @@ namespace GuiControls.Controls
                                newValue);
                     break;
 
-                case (enumLabelModuleObserverType.LabtypDAT):
+                case (enumLabelModuleObserverType.EnumItemList):
                     string str = (string)newValue;
 
                     // count items
@@ -484,7 +484,7 @@ namespace GuiControls.Controls
                                                                         VariableName,
                                                                         m_ObserverCallbackHelper,
                                                                         id,
-                                                                        new enumLabelModuleObserverType[] {enumLabelModuleObserverType.LabtypVAL, enumLabelModuleObserverType.LabtypDAT}));
+                                                                        new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label, enumLabelModuleObserverType.EnumItemList}));
                         }
                     }
                     else
@@ -494,7 +494,7 @@ namespace GuiControls.Controls
                                                                     VariableName,
                                                                     m_ObserverCallbackHelper,
                                                                     id,
-                                                                    new enumLabelModuleObserverType[] {enumLabelModuleObserverType.LabtypVAL}));
+                                                                    new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label}));
                     }
                 }
             }

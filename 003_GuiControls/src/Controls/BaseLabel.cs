@@ -180,7 +180,7 @@ namespace GuiControls.Controls
 						id = SDKComponentObserverDesc.GetNextId();
 						AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName,
 						                                          m_ObserverCallbackHelper, id,
-						                                          new enumLabelModuleObserverType[] { enumLabelModuleObserverType.SDKLABELOBSERVER_VALIDITY }
+						                                          new enumLabelModuleObserverType[] { enumLabelModuleObserverType.Label }
 						                                         ));
 						if(!OnlyLabelObserver)
 						{
@@ -200,7 +200,7 @@ namespace GuiControls.Controls
 					id = SDKComponentObserverDesc.GetNextId();
 					AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType, Scope, VariableName,
 					                                          m_ObserverCallbackHelper, id,
-					                                          new enumLabelModuleObserverType[] { enumLabelModuleObserverType.SDKLABELOBSERVER_INITIALVALUES }
+					                                          new enumLabelModuleObserverType[] { enumLabelModuleObserverType.EnumItemList }
 					                                         ));
 				}
 			}
@@ -377,11 +377,11 @@ namespace GuiControls.Controls
 		{
 			switch(enObserver)
 			{
-				case enumLabelModuleObserverType.SDKLABELOBSERVER_VALIDITY:
+				case enumLabelModuleObserverType.Label:
 					DoOnUpdate(iVariable, enumSDKStdAttributeObserver.SDKSTDOBSERVER_DisplayValue, newValue);
 					break;
 
-				case enumLabelModuleObserverType.SDKLABELOBSERVER_INITIALVALUES:
+				case enumLabelModuleObserverType.EnumItemList:
 				{
 					int i=0;
 					// newValue must be a string, or the cast throws. Pass one only counts the '|'

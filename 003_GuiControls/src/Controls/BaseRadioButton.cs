@@ -81,7 +81,7 @@ namespace GuiControls.Controls
                 // is dropped below. Moving the null assignments above this would lose it.
                 if (m_VariableWriter != null)
                 {
-                    if (this.ControlWriteValueMode == enumWriteValueMode.WriteDirectly)
+                    if (this.ControlWriteValueMode == enumWriteValueMode.AutoWrite)
                     {
                         this.WriteValue();
                     }
@@ -181,11 +181,11 @@ namespace GuiControls.Controls
                     int valueobserverId = SDKComponentObserverDesc.GetNextId();
                     if (LabelType == EnumBaseLabelType.ValueEnum)
                     {
-                        this.AddObserver(valueobserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, m_Scope, this.VariableName, m_ObserverCallbackHelper, valueobserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.enLabelModuleObserver_CLEANVALUE, enumLabelModuleObserverType.enLabelModuleObserver_LITERAL }));
+                        this.AddObserver(valueobserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, m_Scope, this.VariableName, m_ObserverCallbackHelper, valueobserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.CurrentEnumItem, enumLabelModuleObserverType.EnumItemList }));
                     }
                     else
                     {
-                        this.AddObserver(valueobserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, m_Scope, this.VariableName, m_ObserverCallbackHelper, valueobserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.enLabelModuleObserver_CLEANVALUE }));
+                        this.AddObserver(valueobserverId, new CWLabelModuleObserver(m_UsedSDKAccessType, m_Scope, this.VariableName, m_ObserverCallbackHelper, valueobserverId, new enumLabelModuleObserverType[] { enumLabelModuleObserverType.CurrentEnumItem }));
                     }
                 }
             }
@@ -284,11 +284,11 @@ namespace GuiControls.Controls
         {
             switch (enObserver)
             {
-                case enumLabelModuleObserverType.enLabelModuleObserver_CLEANVALUE:
+                case enumLabelModuleObserverType.CurrentEnumItem:
                     DoOnUpdate(iVariable, enumSDKStdAttributeObserver.enObserver_INVALID, newValue);
                     break;
 
-                case enumLabelModuleObserverType.enLabelModuleObserver_LITERAL:
+                case enumLabelModuleObserverType.EnumItemList:
                     // The literal string holds entries separated by "|", each "value=text". For
                     // example, "0=Off|1=On" gives cleanvalues {0,1} and literals {"Off","On"}.
                     // With CheckValue 1 the text becomes "On".
@@ -414,7 +414,7 @@ namespace GuiControls.Controls
             bool bRetCode = false;
             // In WriteDirectly mode nothing is pending to discard, so this returns false without
             // touching state.
-            if (this.ControlWriteValueMode != enumWriteValueMode.WriteDirectly)
+            if (this.ControlWriteValueMode != enumWriteValueMode.AutoWrite)
             {
                 if (m_Value)
                 {
@@ -469,7 +469,7 @@ namespace GuiControls.Controls
                         //set font to Bold
                         this.Font = new Font(this.Font, FontStyle.Bold);
                         //write value directly
-                        if (this.ControlWriteValueMode == enumWriteValueMode.WriteDirectly)
+                        if (this.ControlWriteValueMode == enumWriteValueMode.AutoWrite)
                         {
                             this.WriteValue();
                         }
@@ -553,7 +553,7 @@ namespace GuiControls.Controls
                 {
                    // Before InitializeControl supplies a display manager, container setting falls
                    // back to WriteDirectly.
-                   enReturnValue = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.WriteDirectly;
+                   enReturnValue = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.AutoWrite;
                 }
                 return enReturnValue;
             }

@@ -1,3 +1,4 @@
+using GenericSDK.ControlBase;
 using GuiControls.Classes;
 using GuiControls.Interfaces;
 using SDKTYPELIBLib;

@@ -8,6 +8,7 @@ namespace GuiControls.Controls
         Label,
         Value,
         Unit,
-        ValueEnum
+        ValueEnum,
+        ValueText
     }
 }

@@ -25,10 +25,11 @@ namespace GuiControls.Controls
             LabelObserverDlgt = labelobserverdlgt;
         }
 
-        private static int IdCount;
+        private static int IdCount = 1;
 
         /// <summary>
-        /// Returns the current count and then increments it, so the first call returns 0.
+        /// Returns the current count and then increments it, starting at 1: the controls and
+        /// containers take an id of 0 as "no observer".
         /// </summary>
         public static int GetNextId()
         {

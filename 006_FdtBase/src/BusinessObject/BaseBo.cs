@@ -152,7 +152,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {                               
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e); 
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e); 
             }
         }
 
@@ -163,24 +163,24 @@ namespace FdtBase.BusinessObject
                 Tracer.TraceIn();
                 switch (newState)
                 {
-                    case FDT_STATE.FS_NOT_CONNECTED:
+                    case FDT_STATE.CONFIGURED:
                         // The flag and the connect and release handlers change only on a direct
                         // switch between FS_NOT_CONNECTED and FS_CONNECTED. Other transitions
                         // leave them untouched.
-                        if (oldState == FDT_STATE.FS_CONNECTED)
+                        if (oldState == FDT_STATE.COMMUNICATIONSET)
                         {
                             IsCommunicationSet = false;
                             OnCommunicationReleased();
                         }
                         break;
-                    case FDT_STATE.FS_CONNECTED:
-                        if (oldState == FDT_STATE.FS_NOT_CONNECTED)
+                    case FDT_STATE.COMMUNICATIONSET:
+                        if (oldState == FDT_STATE.CONFIGURED)
                         {
                             IsCommunicationSet = true;                            
                             OnCommunicationSet();
                         }
                         break;
-                    case FDT_STATE.FS_RUNNING:
+                    case FDT_STATE.RUNNING:
                         // The ActiveX callback is registered only when observing, because
                         // m_UiOpenFuncIdList exists only then.
                         if (m_ObserveUIFunctions)
@@ -192,7 +192,7 @@ namespace FdtBase.BusinessObject
                         // callbacks fire only on later changes.
                         if (m_ExtensionVarHash.ContainsKey(enumExtensionVariable.SlaveAddress))
                         {
-                            var varname = GetObject(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.SlaveAddress]);
+                            var varname = GetObject(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.SlaveAddress]);
                             if (varname != null)
                             {
                                 CommModule.BusAddress = varname.Byte;
@@ -203,7 +203,7 @@ namespace FdtBase.BusinessObject
                         // applied last and decides CommModule.BusAddress.
                         if (m_ExtensionVarHash.ContainsKey(enumExtensionVariable.MasterSlaveAddress))
                         {
-                            var varname = GetObject(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.MasterSlaveAddress]);
+                            var varname = GetObject(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.MasterSlaveAddress]);
                             if (varname != null)
                             {
                                 CommModule.BusAddress = varname.Value;                                
@@ -212,7 +212,7 @@ namespace FdtBase.BusinessObject
                         }
                         if (m_ExtensionVarHash.ContainsKey(enumExtensionVariable.FdtTagName))
                         {
-                            var varname = GetObject(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.FdtTagName]);
+                            var varname = GetObject(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.FdtTagName]);
                             if (varname != null)
                             {
                                 DTMModule.Parameter.Tag = varname.String;
@@ -224,7 +224,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -333,7 +333,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);
             }
 
         }
@@ -349,18 +349,18 @@ namespace FdtBase.BusinessObject
                 var vardesc = (VariableDataItem)m_ResetReleaseCommunicationList[i];
                 if (vardesc.ReadonlyHandling == enumReadOnlyHandling.ReadOnlyOnline)
                 {
-                    GetObject(DATASET.DS_TEMP, vardesc.VariableId).Handling = HANDLING.HNDL_READ;
+                    GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READONLY;
                 }
                 else if (vardesc.ReadonlyHandling == enumReadOnlyHandling.ReadOnlyOffline)
                 {
-                    GetObject(DATASET.DS_TEMP, vardesc.VariableId).Handling = HANDLING.HNDL_WRITE;
+                    GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
                 }
                 // On connect the device-side copy becomes writable unless it was registered with
                 // an initial online handling of HNDL_READ. The default VR_HND_UNKNOWN is not
                 // HNDL_READ, so such variables start read-only and become writable here.
-                if (SupportOnlineVariables && (int)vardesc.ReadonlyHandling != 0 && vardesc.InitialOnlineHandling != HANDLING.HNDL_READ)
+                if (SupportOnlineVariables && (int)vardesc.ReadonlyHandling != 0 && vardesc.InitialOnlineHandling != HANDLING.READONLY)
                 {
-                    GetObject(DATASET.DS_DEVICE, vardesc.VariableId).Handling = HANDLING.HNDL_WRITE;
+                    GetObject(DATASET.ONLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
                 }
             }
         }
@@ -376,17 +376,17 @@ namespace FdtBase.BusinessObject
                     vardesc = (VariableDataItem)m_ResetReleaseCommunicationList[i];
                     if (vardesc.ReleaseCommunicationValue != null)
                     {
-                        var tempDataObject = GetObject(DATASET.DS_TEMP, vardesc.VariableId);
+                        var tempDataObject = GetObject(DATASET.OFFLINE, vardesc.VariableId);
                         // Persistent values keep what the user entered when communication is
                         // released. Only non-persistent ones fall back to the release value. The
                         // device-side copy always takes the release value.
-                        if (tempDataObject.MakePersistent == PERSISTENT.PERSISTENT_FALSE)
+                        if (tempDataObject.MakePersistent == PERSISTENT.NOTHING)
                         {
                             tempDataObject.Value = vardesc.ReleaseCommunicationValue;
                         }
                         if (SupportOnlineVariables)
                         {
-                            GetObject(DATASET.DS_DEVICE, vardesc.VariableId).Value =
+                            GetObject(DATASET.ONLINE, vardesc.VariableId).Value =
                                 vardesc.ReleaseCommunicationValue;
                         }
                     }
@@ -394,11 +394,11 @@ namespace FdtBase.BusinessObject
                     // read-only again and ReadOnlyOnline variables become writable.
                     if (vardesc.ReadonlyHandling == enumReadOnlyHandling.ReadOnlyOffline)
                     {
-                        GetObject(DATASET.DS_TEMP, vardesc.VariableId).Handling = HANDLING.HNDL_READ;
+                        GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READONLY;
                     }
                     else if (vardesc.ReadonlyHandling == enumReadOnlyHandling.ReadOnlyOnline)
                     {
-                        GetObject(DATASET.DS_TEMP, vardesc.VariableId).Handling = HANDLING.HNDL_WRITE;
+                        GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
                     }
                     // Without online variables the device dataset is null (see the constructor),
                     // so every DS_DEVICE access here and elsewhere is behind
@@ -412,14 +412,14 @@ namespace FdtBase.BusinessObject
                     if ((int)vardesc.ReadonlyHandling != 0 || vardesc.ReadonlyHandling !=
                         enumReadOnlyHandling.ReadOnlyOffline)
                     {
-                        GetObject(DATASET.DS_DEVICE, vardesc.VariableId).Handling = HANDLING.HNDL_READ;
+                        GetObject(DATASET.ONLINE, vardesc.VariableId).Handling = HANDLING.READONLY;
                     }
                 }                
                 Tracer.TraceOut();
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -482,7 +482,7 @@ namespace FdtBase.BusinessObject
             // Returns null when no variable was registered for that extension kind.
             if (m_ExtensionVarHash.ContainsKey(extensionvar))
             {
-                result = GetObject(DATASET.DS_TEMP, (int)m_ExtensionVarHash[extensionvar]);                
+                result = GetObject(DATASET.OFFLINE, (int)m_ExtensionVarHash[extensionvar]);                
             }
             return result;            
         }
@@ -504,8 +504,8 @@ namespace FdtBase.BusinessObject
             // changed one.
             for (var i = 0; i < ParameterList.Count; i++)
             {
-                var obj = GetObject(DATASET.DS_TEMP, GetIdByName(DATASET.DS_TEMP, (string)ParameterList[i]));
-                if (obj.Status == OBJECT_STATUS.VRS_CHANGED)
+                var obj = GetObject(DATASET.OFFLINE, GetIdByName(DATASET.OFFLINE, (string)ParameterList[i]));
+                if (obj.Status == OBJECT_STATUS.TO_BE_WRITTEN)
                 {
                     result = true;
                     break;
@@ -537,7 +537,7 @@ namespace FdtBase.BusinessObject
             if (msgid != "")
             {
                 var messageBoxText = GetLangStringMsg(msgid, "");
-                proceed = DTMModule.Dialog.FdtMessageBox(messageBoxText, MSGBOXTYPE.MB_INFO, MSGBOXBTNGROUP.MBG_YESNO, MSGBOXBTN.MB_NO) == MSGBOXBTN.MB_YES;
+                proceed = DTMModule.Dialog.FdtMessageBox(messageBoxText, MSGBOXTYPE.INFORMATION, MSGBOXBTNGROUP.YES_NO, MSGBOXBTN.NO) == MSGBOXBTN.YES;
             }
             else
             {
@@ -547,13 +547,13 @@ namespace FdtBase.BusinessObject
             {
                 for (var i = 0; i < ParameterList.Count; i++)
                 {
-                    var varobj = GetObject(DATASET.DS_TEMP, GetIdByName(DATASET.DS_TEMP, (string)ParameterList[i]));
+                    var varobj = GetObject(DATASET.OFFLINE, GetIdByName(DATASET.OFFLINE, (string)ParameterList[i]));
                     varobj.Value = m_DefValueList[(string)ParameterList[i]];
                     // Only device variables are flagged changed after a reset, so only they are
                     // treated as pending for the device.
                     if (m_DeviceVariableList.ContainsKey(varobj.ID))
                     {
-                        varobj.Status = OBJECT_STATUS.VRS_CHANGED;
+                        varobj.Status = OBJECT_STATUS.TO_BE_WRITTEN;
                     }
                 }
                 OnResetAllVariablesToDefault();
@@ -568,7 +568,7 @@ namespace FdtBase.BusinessObject
             obj.Value = m_DefValueList[obj.Name];
             if (m_DeviceVariableList.ContainsKey(obj.ID))
             {
-                obj.Status = OBJECT_STATUS.VRS_CHANGED;
+                obj.Status = OBJECT_STATUS.TO_BE_WRITTEN;
             }
         }
 
@@ -588,37 +588,37 @@ namespace FdtBase.BusinessObject
             {
                 gobj.Value = datavalue;
             }
-            gobj.Status = OBJECT_STATUS.VRS_UPDATED;
+            gobj.Status = OBJECT_STATUS.DEFAULT;
         }
         public void FillBoValue(int variable, bool initialdataflag, object datavalue)
         {
-            var gobj = GetObject(DATASET.DS_TEMP, variable);
+            var gobj = GetObject(DATASET.OFFLINE, variable);
             FillBoValue(gobj, initialdataflag, datavalue);
         }
         public void ResetBoValueToBeWrittenState(int variable)
         {
-            var gobj = GetObject(DATASET.DS_TEMP, variable);
+            var gobj = GetObject(DATASET.OFFLINE, variable);
             ResetBoValueToBeWrittenState(gobj);
         }
         public void ResetBoValueToBeWrittenState(CWGenericDataType obj)
         {
-            obj.Status = OBJECT_STATUS.VRS_UPDATED;
+            obj.Status = OBJECT_STATUS.DEFAULT;
         }
 
         public CWGenericDataType AddObjectInt(int var, object defvalue, string unit, PERSISTENT persistent, bool validity, ObjectChanged changedcallback, bool savedefvalue)
         {
             // Uses handling ReadWrite, and the variable is a device variable exactly when it is
             // persistent.
-            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, enumReadOnlyHandling.ReadWrite, savedefvalue, persistent != PERSISTENT.PERSISTENT_FALSE, null);
+            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, enumReadOnlyHandling.ReadWrite, savedefvalue, persistent != PERSISTENT.NOTHING, null);
         }
 
         public CWGenericDataType AddObjectInt(int var, object defvalue, string unit, PERSISTENT persistent, bool validity, ObjectChanged changedcallback, enumReadOnlyHandling readonlyhandling, bool savedefvalue)
         {
-            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, persistent != PERSISTENT.PERSISTENT_FALSE, null);
+            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, persistent != PERSISTENT.NOTHING, null);
         }
         public CWGenericDataType AddObjectInt(int var, object defvalue, string unit, PERSISTENT persistent, bool validity, ObjectChanged changedcallback, enumReadOnlyHandling readonlyhandling, bool savedefvalue, bool devicevariableflag, object releasecommunicationvalue)
         {
-            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, devicevariableflag, releasecommunicationvalue, HANDLING.VR_HND_UNKNOWN);
+            return AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, devicevariableflag, releasecommunicationvalue, HANDLING.NOTHING);
         }
         public CWGenericDataType AddObjectInt(int var, object defvalue, string unit, PERSISTENT persistent, bool validity, ObjectChanged changedcallback, enumReadOnlyHandling readonlyhandling, bool savedefvalue, bool devicevariableflag, object releasecommunicationvalue, HANDLING initialonlinehandlng)
         {
@@ -629,7 +629,7 @@ namespace FdtBase.BusinessObject
             // OnCommunicationSet and OnCommunicationReleased switch them afterwards.
             if ((int)readonlyhandling == 0 || readonlyhandling == enumReadOnlyHandling.ReadOnlyOffline)
             {
-                tempDataObject.Handling = HANDLING.HNDL_READ;
+                tempDataObject.Handling = HANDLING.READONLY;
             }
             AddObject(var, tempDataObject, changedcallback);
             if (savedefvalue)
@@ -643,11 +643,11 @@ namespace FdtBase.BusinessObject
             if (SupportOnlineVariables)
             {
                 var handling = initialonlinehandlng;                
-                if (handling == HANDLING.VR_HND_UNKNOWN)
+                if (handling == HANDLING.NOTHING)
                 {
-                    handling = HANDLING.HNDL_READ;
+                    handling = HANDLING.READONLY;
                 }
-                var devicedataitem = GetObject(DATASET.DS_DEVICE, var);
+                var devicedataitem = GetObject(DATASET.ONLINE, var);
                 devicedataitem.Handling = handling;
                 if (releasecommunicationvalue != null)
                 {
@@ -657,7 +657,7 @@ namespace FdtBase.BusinessObject
             }
             // Only persistent variables can be device variables. The shorter overloads pass
             // devicevariableflag as persistent != PERSISTENT_FALSE.
-            if ((persistent != PERSISTENT.PERSISTENT_FALSE) & devicevariableflag)
+            if ((persistent != PERSISTENT.NOTHING) & devicevariableflag)
             {
                 m_DeviceVariableList.Add(var, varname);
             }
@@ -671,7 +671,7 @@ namespace FdtBase.BusinessObject
         }
         public CWGenericDataType AddObjectInt(int var, object defvalue, string unit, PERSISTENT persistent, bool validity, ObjectChanged changedcallback, enumReadOnlyHandling readonlyhandling, bool savedefvalue, bool devicevariableflag, object releasecommunicationvalue, enumExtensionVariable extensionvar)
         {
-            CWGenericDataType tempDataObject = AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, devicevariableflag, releasecommunicationvalue, HANDLING.VR_HND_UNKNOWN);
+            CWGenericDataType tempDataObject = AddObjectInt(var, defvalue, unit, persistent, validity, changedcallback, readonlyhandling, savedefvalue, devicevariableflag, releasecommunicationvalue, HANDLING.NOTHING);
             // Only the first variable registered for an extension kind is mapped and gets the
             // change callback. Later ones are added as plain variables.
             if (!m_ExtensionVarHash.ContainsKey(extensionvar))
@@ -853,7 +853,7 @@ namespace FdtBase.BusinessObject
 
                         for (int cnt = 0; cnt < ParameterList.Count; cnt++)
                         {
-                            obj = GetObject(DATASET.DS_TEMP, GetIdByName(DATASET.DS_TEMP, (string)ParameterList[cnt]));
+                            obj = GetObject(DATASET.OFFLINE, GetIdByName(DATASET.OFFLINE, (string)ParameterList[cnt]));
                             // Only names already in ParameterList are taken from the defaults
                             // file, and others are ignored. Such a name replaces both the stored
                             // default and the object's InitValue.
@@ -882,7 +882,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -931,7 +931,7 @@ namespace FdtBase.BusinessObject
                 // "name:+" (passed) or "name:-" (failed).
                 if (ObjectId == ValidationVariable)
                 {
-                    var failobj = GetObject(DATASET.DS_TEMP, LastValidationFailVariable);
+                    var failobj = GetObject(DATASET.OFFLINE, LastValidationFailVariable);
                     if (failobj != null)
                     {
                         var failedname = "";
@@ -960,10 +960,10 @@ namespace FdtBase.BusinessObject
                                 // ReSharper disable once StringLiteralTypo
                                 processhash.Add(paraname, ToolFunctions.NextString(ref vstr, "|"));
                             }
-                            varid = GetIdByName(DATASET.DS_TEMP, failedname);
+                            varid = GetIdByName(DATASET.OFFLINE, failedname);
                             if (varid > 0)
                             {
-                                var bo = GetObject(DATASET.DS_TEMP, GetIdByName(DATASET.DS_TEMP, failedname));
+                                var bo = GetObject(DATASET.OFFLINE, GetIdByName(DATASET.OFFLINE, failedname));
                                 tempnewvalue = paravlist;
                                 if (!m_Validator.ValidateValue(varid, ref tempnewvalue, ref bchange, true, processhash))
                                 {
@@ -973,12 +973,12 @@ namespace FdtBase.BusinessObject
                                     // so a proposed 12.0 is sent as 12.
                                     if (bchange)
                                     {
-                                        if (bo.DataType == DATATYPES.VT_INT)
+                                        if (bo.DataType == DATATYPES.TYPE_INT)
                                         {
                                             tempnewvalue = Convert.ToInt32(tempnewvalue);
                                         }
                                         // ReSharper disable once StringLiteralTypo
-                                        GetObject(DATASET.DS_TEMP, ObjectId).Value = "UPDATE:" + failedname + "=" + tempnewvalue.ToString();                                        
+                                        GetObject(DATASET.OFFLINE, ObjectId).Value = "UPDATE:" + failedname + "=" + tempnewvalue.ToString();                                        
                                     }
                                     // ReSharper disable once StringLiteralTypo
                                     failobj.Value = failedname + ":-";                                    
@@ -989,10 +989,10 @@ namespace FdtBase.BusinessObject
                                     failobj.Value = failedname + ":+";
                                     // An empty value that passes validation for an integer
                                     // variable is reported back as "UPDATE:name=0".
-                                    if (bo.DataType == DATATYPES.VT_INT && paravlist == "")
+                                    if (bo.DataType == DATATYPES.TYPE_INT && paravlist == "")
                                     {
                                         // ReSharper disable once StringLiteralTypo
-                                        GetObject(DATASET.DS_TEMP, ObjectId).Value = "UPDATE:" + failedname + "=0";
+                                        GetObject(DATASET.OFFLINE, ObjectId).Value = "UPDATE:" + failedname + "=0";
                                     }
                                 }
                             }
@@ -1013,14 +1013,14 @@ namespace FdtBase.BusinessObject
                 // the GUI counts as pending for the device.
                 if (m_DeviceVariableList.ContainsKey(ObjectId))
                 {
-                    GetObject(enDataSet, ObjectId).Status = OBJECT_STATUS.VRS_CHANGED;
+                    GetObject(enDataSet, ObjectId).Status = OBJECT_STATUS.TO_BE_WRITTEN;
                 }
                 bValue = base.WriteGUIValue(enDataSet, ObjectId, Value);                
                 Tracer.TraceOut();
             }
             catch (Exception e)
             {                               
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);
                 bValue = false;
             }
             return bValue;
@@ -1036,7 +1036,7 @@ namespace FdtBase.BusinessObject
                 tempValue = xmlSeeker.SelectSingleNode("//x:FDT/x:DtmDevice/@fdt:tag");
                 if (tempValue != null)
                 {
-                    WriteValue(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.FdtTagName], tempValue.InnerText);
+                    WriteValue(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.FdtTagName], tempValue.InnerText);
                 }
             }
             if (m_ExtensionVarHash.ContainsKey(enumExtensionVariable.MasterSlaveAddress))
@@ -1046,7 +1046,7 @@ namespace FdtBase.BusinessObject
                 if (tempValue != null)
                 {
                     // A non-numeric bus address throws FormatException from Convert.ToInt32.
-                    GetObject(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.MasterSlaveAddress]).Value = Convert.ToInt32(tempValue.InnerXml.Trim(), 10);                    
+                    GetObject(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.MasterSlaveAddress]).Value = Convert.ToInt32(tempValue.InnerXml.Trim(), 10);                    
                 }
             }
             if (m_ExtensionVarHash.ContainsKey(enumExtensionVariable.SlaveAddress))
@@ -1058,7 +1058,7 @@ namespace FdtBase.BusinessObject
                     // The slave address is parsed as a 16-bit integer and cast to byte. In an
                     // unchecked context only the low 8 bits survive, so 300 becomes 44.
                     var newaddr = (byte)Convert.ToInt16(tempValue.InnerXml.Trim(), 10);
-                    WriteValue(DATASET.DS_TEMP, (int)m_ExtensionVarHash[enumExtensionVariable.SlaveAddress], newaddr);
+                    WriteValue(DATASET.OFFLINE, (int)m_ExtensionVarHash[enumExtensionVariable.SlaveAddress], newaddr);
                 }
             }            
             return base.ImportVariables(xmlSeeker, exportMode);
@@ -1069,22 +1069,22 @@ namespace FdtBase.BusinessObject
             // Only read transactions drive the cyclic readers. A block that ended in any way calls
             // Download(false), a stalled block calls Download(true), and started or initialized
             // blocks are ignored.
-            if (TBlock.Type == TRANSACTION_TYPE.TT_READ)
+            if (TBlock.Type == TRANSACTION_TYPE.UPLOAD)
             {
                 switch (blockState)
                 {
-                    case TBLOCK_STATE.TBS_BLOCKFAILED:
-                    case TBLOCK_STATE.TBS_BLOCKSUCCEED:
-                    case TBLOCK_STATE.TBS_BLOCKTIMEOUT:
+                    case TBLOCK_STATE.ABORTED:
+                    case TBLOCK_STATE.FINISHED:
+                    case TBLOCK_STATE.CANCELLED:
                         foreach (CyclicCmdReader item in m_CyclicDataReaderList)
                         {
                             item.Download(false);
                         }
                         break;
-                    case TBLOCK_STATE.TBS_BLOCKSTARTED:
-                    case TBLOCK_STATE.TBS_BLOCKINITIALIZED:
+                    case TBLOCK_STATE.RUNNING:
+                    case TBLOCK_STATE.WAITING:
                         break;
-                    case TBLOCK_STATE.TBS_BLOCKSTALLED:
+                    case TBLOCK_STATE.ZOMBIE:
                         foreach (CyclicCmdReader item in m_CyclicDataReaderList)
                         {
                             item.Download(true);
@@ -1113,7 +1113,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {              
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);                
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);                
             }
             
         }
@@ -1132,7 +1132,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {                
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);                
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);                
             }
             
         }
@@ -1148,7 +1148,7 @@ namespace FdtBase.BusinessObject
             }
             catch (Exception e)
             {                
-                Tracer.Exception(Tracer.TRACE_MODULE.TM_BUSINESSOBJECT, e);                
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.DTM1, e);                
             }           
         }
     }

@@ -150,7 +150,7 @@ namespace FdtBase.BusinessObject
                   plist = m_Bo.ParameterList;
                   for (n=0; n<plist.Count; n++)
                   {
-                     genDT    = m_Bo.GetObject (DATASET.BASE, m_Bo.GetIdByName(DATASET.BASE, (String)plist[n]));
+                     genDT    = m_Bo.GetObject (DATASET.OFFLINE, m_Bo.GetIdByName(DATASET.OFFLINE, (String)plist[n]));
                      sw.WriteLine((String)plist[n] + "=" + genDT.String);
                   }
 
@@ -171,7 +171,7 @@ namespace FdtBase.BusinessObject
          catch (Exception e )
          {
             // Exceptions are traced and not rethrown, so the caller sees only the return value.
-            Tracer.Exception (TRACE_MODULE.MOD_COMMUNICATION, e);
+            Tracer.Exception (TRACE_MODULE.COMMUNICATION, e);
          }
 
          return blnRet;
@@ -224,7 +224,7 @@ namespace FdtBase.BusinessObject
                            strName = (String)plist[n];
                            if (strName == strParam)
                            {
-                              genDT    = m_Bo.GetObject (DATASET.BASE, m_Bo.GetIdByName(DATASET.BASE, strName));
+                              genDT    = m_Bo.GetObject (DATASET.OFFLINE, m_Bo.GetIdByName(DATASET.OFFLINE, strName));
                               m_Bo.FillBoValue (genDT, true, (Object)strValue);
                               break;
                            }
@@ -239,7 +239,7 @@ namespace FdtBase.BusinessObject
          }
          catch (Exception e )
          {
-            Tracer.Exception (TRACE_MODULE.MOD_COMMUNICATION, e);
+            Tracer.Exception (TRACE_MODULE.COMMUNICATION, e);
          }
 
          return blnRet;
@@ -307,7 +307,7 @@ namespace FdtBase.BusinessObject
          }
          catch (Exception e )
          {
-            Tracer.Exception (TRACE_MODULE.MOD_COMMUNICATION, e);
+            Tracer.Exception (TRACE_MODULE.COMMUNICATION, e);
          }
 
          return blnRet;

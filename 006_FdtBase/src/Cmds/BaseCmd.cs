@@ -39,7 +39,7 @@ namespace FdtBase.Cmds
         /// <summary>
         /// Data set type DD or DEVICE
         /// </summary>
-        protected DATASET Dataset { get; set; } = DATASET.DD;
+        protected DATASET Dataset { get; set; } = DATASET.OFFLINE;
 
         /// <summary>
         /// Constructor
@@ -252,7 +252,7 @@ namespace FdtBase.Cmds
 
                 // only set updateflag for DataStorage, in case the value has been read
                 // from the Device.
-                if (dataset == DATASET.DD && ret)
+                if (dataset == DATASET.OFFLINE && ret)
                 {
                     for (int i = 0; i < VarList.Count; i++)
                     {

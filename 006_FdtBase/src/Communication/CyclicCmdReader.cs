@@ -53,7 +53,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -92,7 +92,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             return retValue;
         }
@@ -216,7 +216,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         /// <summary>
@@ -243,9 +243,9 @@ namespace FdtBase.Communication
                                 // The handler is added only when entering RUNNING from one of
                                 // these initialization states. Other transitions into RUNNING do
                                 // not add it a second time.
-                                case FDT_STATE.NOT_INITIALIZED:
-                                case FDT_STATE.INITIALIZING:
-                                case FDT_STATE.INIT_COMPLETE:
+                                case FDT_STATE.NEWCREATED:
+                                case FDT_STATE.NEWENABLED:
+                                case FDT_STATE.EXISTINGCREATED:
                                     {
                                         this.m_Dtm.ActiveX.AddDelegate(new DelegateActiveXChange(OnActiveXChange));
                                         break;
@@ -253,7 +253,7 @@ namespace FdtBase.Communication
                             }
                             break;
                         }
-                    case FDT_STATE.CONNECTED:
+                    case FDT_STATE.ONLINE:
                         {
                             lock (this)
                             {
@@ -264,8 +264,8 @@ namespace FdtBase.Communication
                         }
                     // Clearing m_CmdActive keeps a response that was lost to the disconnect from
                     // blocking polling after a reconnect.
-                    case FDT_STATE.DISCONNECTED_OFFLINE:
-                    case FDT_STATE.DISCONNECTED_FAILED:
+                    case FDT_STATE.GOINGOFFLINE:
+                    case FDT_STATE.COMMUNICATIONSET:
                         {
                             lock (this)
                             {
@@ -280,7 +280,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -315,7 +315,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
 

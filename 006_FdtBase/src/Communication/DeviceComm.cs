@@ -49,7 +49,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         /// <summary>
@@ -82,7 +82,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             return retValue;
         }
@@ -110,7 +110,7 @@ namespace FdtBase.Communication
             for (int i = 0; i < UploadCmdList.Count; i++)
             {
                 BaseTransactionInfo readtransaction = ((BaseCmd)UploadCmdList[i]).GetReadTransaction(devicecommreference);
-                readtransaction.Type = TRANSACTION_TYPE.READ_ONLINE;
+                readtransaction.Type = TRANSACTION_TYPE.UPLOAD;
                 retValue.Enqueue(readtransaction);
             }
             for (int i = 0; i < ConnectCmdList.Count; i++)
@@ -141,7 +141,7 @@ namespace FdtBase.Communication
                 if (cmd.DownloadSupported)
                 {
                     BaseTransactionInfo writetransaction = cmd.GetWriteTransaction(devicecommreference);
-                    writetransaction.Type = TRANSACTION_TYPE.WRITE_ONLINE;
+                    writetransaction.Type = TRANSACTION_TYPE.DOWNLOAD;
                     TDownload.Enqueue(writetransaction);
                 }
             }
@@ -165,7 +165,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -196,7 +196,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         protected override bool HandleIDtmOnlineParameter_UploadRequest(string invokeId, string parameterPath)
@@ -219,7 +219,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             return success;
         }
@@ -236,7 +236,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         protected override bool HandleIDtmOnlineParameter_DownloadRequest(string invokeId, string parameterPath)
@@ -258,7 +258,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             return success;
         }
@@ -274,7 +274,7 @@ namespace FdtBase.Communication
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         protected virtual void OnConnectValidateFinished(bool success)

@@ -149,7 +149,7 @@ namespace FdtBase.DeviceDescription
                 catch (Exception e)
                 {
                     xmldoc = null;
-                    this.Tracer.Exception(TRACE_MODULE._DTM, e);
+                    this.Tracer.Exception(TRACE_MODULE.DTM1, e);
                 }
                 if (xmldoc != null)
                 {

@@ -38,7 +38,7 @@ namespace FdtBase.Printing {
         }
         public DATASET Dataset {
             get;
-        } = DATASET.UNIT;
+        } = DATASET.OFFLINE;
 
         /// <summary>
         /// Returns a fragment, not a full document. It is concatenated into the parent's output.

@@ -43,8 +43,8 @@ namespace FdtBase.Printing
                     string enumitem = null;
                     // Integer and enumerated values are shown through their localized enum text
                     // when one exists.
-                    if ((data.DataType == DATATYPES.DATATYPES_INTEGER) ||
-                        (data.DataType == DATATYPES.DATATYPES_ENUMERATED))
+                    if ((data.DataType == DATATYPES.TYPE_INT) ||
+                        (data.DataType == DATATYPES.TYPE_BYTE))
                     {
                         enumitem = dtm.Resource.GetResourceEnumItem(VariableId, data.Int);
                     }

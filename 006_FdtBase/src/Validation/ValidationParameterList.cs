@@ -72,7 +72,7 @@ using GenericBase.FdtStateMachine;
 						doc.Load(rangefile);
 					} catch (Exception e) {
 						doc=null;
-						Tracer.Exception(TRACE_MODULE.TRACE_MVISION,e);
+						Tracer.Exception(TRACE_MODULE.DTM1,e);
 					}
 					if (doc!=null) {
 					    // Takes the first VARIABLES element anywhere in the document.

@@ -77,7 +77,7 @@ namespace CustomSDKManagement.Channel
 		#region generic base channel implementation
 
 		/// <summary>
-		/// Only successful writes are shown. DATASET_INFORMATION maps to the INFO access type;
+		/// Only successful writes are shown. ONLINE maps to the INFO access type;
 		/// every other dataset maps to PARA.
 		/// </summary>
 		public override bool WriteValue(GenericBase.BaseClasses.DATASET enDataSet, int ValueId, object newValue)
@@ -86,7 +86,7 @@ namespace CustomSDKManagement.Channel
 			if (bResult && m_XPManager!=null)
 			{
 				m_XPManager.ShowObject(this,
-					(enDataSet == GenericBase.BaseClasses.DATASET.DATASET_INFORMATION) ? SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_INFO : SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_PARA,
+					(enDataSet == GenericBase.BaseClasses.DATASET.ONLINE) ? SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_INFO : SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_PARA,
 					DataSet[ValueId]);
 			}
 			return bResult;
@@ -124,7 +124,7 @@ namespace CustomSDKManagement.Channel
 				if (this.m_XPManager!=null)
 				{
 					m_XPManager.ShowObject(
-						(enDataSet==GenericBase.BaseClasses.DATASET.DATASET_INFORMATION) ? SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_INFO : SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_PARA,
+						(enDataSet==GenericBase.BaseClasses.DATASET.ONLINE) ? SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_INFO : SDKTYPELIBLib.enumSDKAccessType.SDK_ACCESS_TYPE_PARA,
 						DataSet[ValueId]);
 				}
 			}
@@ -152,8 +152,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "OnInit: Invalid GUIConector");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnInit: Invalid GUIConector");
 			}
 			return bResult;
 		}
@@ -169,8 +169,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "GetInnerControlGUID: Invalid GUIConector");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "GetInnerControlGUID: Invalid GUIConector");
 			}
 			return strResult;
 		}
@@ -197,8 +197,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "OnInnerControlCreated: Invalid GUIConector");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnInnerControlCreated: Invalid GUIConector");
 			}
 			return;
 		}
@@ -214,8 +214,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "OnPrepareToRelease: Invalid GUIConector");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnPrepareToRelease: Invalid GUIConector");
 			}
 			return bResult;
 		}
@@ -230,8 +230,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "OnError: Invalid GUIConector");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnError: Invalid GUIConector");
 			}
 			return;
 		}
@@ -247,8 +247,8 @@ namespace CustomSDKManagement.Channel
 			}
 			else
 			{
-				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.APPLIC, 
-					GenericBase.Tracer.TRACE_LEVEL.FATAL, "SetGuiInformer: Invalid GUIConector2");
+				DTMModule.Tracer?.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, 
+					GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "SetGuiInformer: Invalid GUIConector2");
 			}
 			return;
 		}

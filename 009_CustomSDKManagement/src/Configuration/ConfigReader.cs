@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using GenericBase.BaseClasses;
-using GenericBase.DeviceDescription;
 using GenericBase.Tracer;
 using System.IO;
 using System.Collections;

@@ -6,12 +6,10 @@ using System.Diagnostics;
 using GenericBase.Tracer;
 using GenericBase.FdtStateMachine;
 using GenericBase.BaseClasses;
-using GenericBase.Data;
 using GenericBase.BusinessObject;
 using GenericBase.Channel;
 using GenericBase.Communication;
 using GenericBase.DataBase;
-using GenericBase.DataBase.OldPropertyChange;
 using CustomSDKManagement.Configuration;
 using CustomSDKManagement.Channel;
 using System.Collections.Generic;
@@ -175,7 +173,7 @@ namespace CustomSDKManagement.Management
 		private void OnStateChange(FDT_STATE oldState, FDT_STATE newState)
 		{
 			// if entering state 4 read the xml-file and start all sdk-modules
-			if (newState == FDT_STATE.FDT_STATE_4)
+			if (newState == FDT_STATE.RUNNING)
 			{
 				ConfigReader = new ConfigReader();
 				if (ConfigReader.LoadSDKConfig(this.DTMModule.DtmDataPath))
@@ -188,7 +186,7 @@ namespace CustomSDKManagement.Management
 				if (!BaseFunctions.FindWindow(null, "CWTestTool").Equals(new IntPtr(0)))
 				{
 				    if (Tracer.IsEnabled)
-						Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1,
+						Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS,
 							"Connecting to CWTestTool...");
                     StartSDKModule("SDKTestToolModule", "CWTESTTOOL.MODULECP", "", 0);
 				}
@@ -207,7 +205,7 @@ namespace CustomSDKManagement.Management
 								SDKModuleDataType sdkModule = (SDKModuleDataType)m_StartedSDKModules["SDKResourceManager"];
 								m_ExternalResourceManager = (SDKTYPELIBLib.ISDKResource) sdkModule.Module;
 							}
-							catch (Exception excp) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_ACTIVEX_HANDLING, excp); }
+							catch (Exception excp) { Tracer.Exception(TRACE_MODULE.SDK, excp); }
 						}
 					}
 				}
@@ -218,7 +216,7 @@ namespace CustomSDKManagement.Management
 			// are forwarded.
 			if (m_bFullyInitialized)
 			{
-				if (newState == FDT_STATE.FDT_STATE_8)
+				if (newState == FDT_STATE.ONLINE)
 				{
 					foreach (DictionaryEntry entry in m_StartedGUIModules)
 					{
@@ -231,7 +229,7 @@ namespace CustomSDKManagement.Management
 						sdkModuleData.Module.OnConnectionStatusChange("", SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTION_ONLINE); // no events here
 					}
 				}
-				else if (newState == FDT_STATE.FDT_STATE_9)
+				else if (newState == FDT_STATE.GOINGOFFLINE)
 				{
 					foreach (DictionaryEntry entry in m_StartedGUIModules)
 					{
@@ -244,8 +242,8 @@ namespace CustomSDKManagement.Management
 						sdkModuleData.Module.OnConnectionStatusChange("", SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTION_LOST); // no events here
 					}
 				}
-				else if (oldState == FDT_STATE.FDT_STATE_9
-					&& newState == FDT_STATE.FDT_STATE_6)
+				else if (oldState == FDT_STATE.GOINGOFFLINE
+					&& newState == FDT_STATE.COMMUNICATIONSET)
 				{
 					// Messages: disconnection from the device
 					foreach (DictionaryEntry entry in m_StartedGUIModules)
@@ -294,7 +292,7 @@ namespace CustomSDKManagement.Management
             else
             {
                 if (Tracer.IsEnabled)
-                    Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1,
+                    Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS,
                         "GetObjectID(2): Failed to find " + bstrVarName);
             }
             return objectID;
@@ -359,7 +357,7 @@ namespace CustomSDKManagement.Management
                 // Connection state and language are pushed before Initialize, so the module
                 // already knows both when it initializes. The module is also registered first, so
                 // state changes arriving during Initialize reach it.
-                if (this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_8)
+                if (this.DTMModule.CurrentState == FDT_STATE.ONLINE)
 				{
 					sdkModule.OnConnectionStatusChange("", SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTION_ONLINE);
 				}
@@ -426,7 +424,7 @@ namespace CustomSDKManagement.Management
 
                 m_StartedGUIModules.Add(strInvokeId, guiModule);
 
-                if (this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_8)
+                if (this.DTMModule.CurrentState == FDT_STATE.ONLINE)
                 {
                     sdkModule.OnConnectionStatusChange("", SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTION_ONLINE);
                 }
@@ -458,7 +456,7 @@ namespace CustomSDKManagement.Management
 				// "not registered" trace below.
 				moduletype = Type.GetTypeFromProgID(strModuleProgID);
 			}
-			catch (Exception e) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_MANAGEMENT, e); }
+			catch (Exception e) { Tracer.Exception(TRACE_MODULE.SDK, e); }
 
 			if (moduletype != null)
 				sdkModule = StartSDKModule(strModuleName, moduletype, strModuleProgID, strInitString, lFlags);
@@ -472,7 +470,7 @@ namespace CustomSDKManagement.Management
 			object moduleObject = null;
 
 			if (Tracer.IsEnabled)
-				Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "Starting SDKModule " + strModuleName + " [" + strModuleProgID + "]");
+				Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "Starting SDKModule " + strModuleName + " [" + strModuleProgID + "]");
 
 			if (dynActivate())
 			{
@@ -488,7 +486,7 @@ namespace CustomSDKManagement.Management
 					{
 						moduleObject = Activator.CreateInstance(moduletype);
 					}
-					catch (Exception e) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_MANAGEMENT, e); moduleObject = null; }
+					catch (Exception e) { Tracer.Exception(TRACE_MODULE.SDK, e); moduleObject = null; }
 
 					if (moduleObject != null)
 					{
@@ -502,7 +500,7 @@ namespace CustomSDKManagement.Management
 							sdkModule = (SDKTYPELIBLib.ISDKModule) moduleObject;
 							sdkModuleData.Module = (SDKTYPELIBLib.ISDKModule) sdkModule;
 						}
-						catch (Exception e) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_MANAGEMENT, e); sdkModuleData.Module = null; }
+						catch (Exception e) { Tracer.Exception(TRACE_MODULE.SDK, e); sdkModuleData.Module = null; }
 
 						// Module stays null only when the instance does not implement ISDKModule.
 						// Such an instance is not stored in the table and is not initialized.
@@ -510,7 +508,7 @@ namespace CustomSDKManagement.Management
 						{
 							m_StartedSDKModules.Add(strModuleName, sdkModuleData);
 
-                            if (this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_8)
+                            if (this.DTMModule.CurrentState == FDT_STATE.ONLINE)
 							{
 		                          sdkModuleData.Module.OnConnectionStatusChange("", SDKTYPELIBLib.enumSDKConnectionState.SDK_CONNECTION_ONLINE);
 							}
@@ -523,19 +521,19 @@ namespace CustomSDKManagement.Management
 		                    // manager as their host.
 		                    sdkModuleData.Module.Initialize(strModuleProgID, -1, strInitString, this);
 							if (Tracer.IsEnabled)
-								Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT,
-									TRACE_LEVEL.TRACE_LEVEL_1, "SDKModule " + strModuleName + " [" + strModuleProgID + "] successfully initialized");
+								Tracer.Trace(TRACE_MODULE.SDK,
+									TRACE_LEVEL.ALWAYS, "SDKModule " + strModuleName + " [" + strModuleProgID + "] successfully initialized");
 						}
 						else if (Tracer.IsEnabled)
 						{
-							Tracer.Error(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "SDKModule " + strModuleName + " [" + strModuleProgID + "] could not be initialized");
-							Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "Perhaps the control is not an SDKModule or it is a .net based SDKModule with wrong SDKTypeLib reference");
+							Tracer.Error(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "SDKModule " + strModuleName + " [" + strModuleProgID + "] could not be initialized");
+							Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "Perhaps the control is not an SDKModule or it is a .net based SDKModule with wrong SDKTypeLib reference");
 						}
 					}
 					else if (Tracer.IsEnabled)
 					{
-						Tracer.Error(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "SDKModule " + strModuleName + " [" + strModuleProgID + "] could not be initialized");
-						Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "Perhaps the control is not registered");
+						Tracer.Error(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "SDKModule " + strModuleName + " [" + strModuleProgID + "] could not be initialized");
+						Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "Perhaps the control is not registered");
 					}
 				}
 			}
@@ -580,10 +578,10 @@ namespace CustomSDKManagement.Management
 		    // state 4. In any later state the method tries to start the resource module at once
 		    // and returns true only if that start and the cast succeed.
 		    bool bValidState =
-                this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_0 ||
-                this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_1 ||
-                this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_2 ||
-                this.DTMModule.CurrentState == FDT_STATE.FDT_STATE_3 ;
+                this.DTMModule.CurrentState == FDT_STATE.NOTLOADED ||
+                this.DTMModule.CurrentState == FDT_STATE.NEWCREATED ||
+                this.DTMModule.CurrentState == FDT_STATE.EXISTINGCREATED ||
+                this.DTMModule.CurrentState == FDT_STATE.NEWENABLED ;
 
 			if (bValidState)
 			{
@@ -602,7 +600,7 @@ namespace CustomSDKManagement.Management
 							m_ExternalResourceManager = (SDKTYPELIBLib.ISDKResource) sdkModule.Module;
 							bResult = true;
 						}
-						catch (Exception excp) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_MANAGEMENT, excp); }
+						catch (Exception excp) { Tracer.Exception(TRACE_MODULE.SDK, excp); }
 					}
 				}
 			}
@@ -738,11 +736,11 @@ namespace CustomSDKManagement.Management
 		{
 			SDKObjectID objectID = null;
 
-		    // Master access looks up the FISCAL data set; any other access type uses CANDIDATE. An
+		    // Master access looks up the OFFLINE data set; any other access type uses ONLINE. An
 		    // ID of 0 means not found, and then null is returned.
 		    int id = enAccessType == SDKTYPELIBLib.enumSDKAccessType.SDK_MASTER_ACCESS
-		        ? this._BOModule.GetIdByName(DATASET.FISCAL, bstrVarName)
-		        : this._BOModule.GetIdByName(DATASET.CANDIDATE, bstrVarName);
+		        ? this._BOModule.GetIdByName(DATASET.OFFLINE, bstrVarName)
+		        : this._BOModule.GetIdByName(DATASET.ONLINE, bstrVarName);
 
 			if (0 != id)
 			{
@@ -752,7 +750,7 @@ namespace CustomSDKManagement.Management
 			}
 			else
 			{
-                Tracer.Trace(TRACE_MODULE.TRACE_MOD_MANAGEMENT, TRACE_LEVEL.TRACE_LEVEL_1, "GetObjectID: Failed to find " + bstrVarName);
+                Tracer.Trace(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "GetObjectID: Failed to find " + bstrVarName);
 			}
 
 			return objectID;
@@ -894,21 +892,21 @@ namespace CustomSDKManagement.Management
 			switch (enType)
 			{
 				case SDKTYPELIBLib.enumSDKMessageBoxTypes.SDK_MESSAGEBOX_INFORMATION:
-                    enMsgBoxType = MSGBOXTYPE.MSGBOX_TYPE_MESSAGE;
+                    enMsgBoxType = MSGBOXTYPE.INFORMATION;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxTypes.SDK_MESSAGEBOX_EXCLAMATION:
-                    enMsgBoxType = MSGBOXTYPE.MSGBOX_TYPE_WARNING;
+                    enMsgBoxType = MSGBOXTYPE.EXCLAMATION;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxTypes.SDK_MESSAGEBOX_QUESTION:
-                    enMsgBoxType = MSGBOXTYPE.MSGBOX_TYPE_QUESTION;
+                    enMsgBoxType = MSGBOXTYPE.QUESTION;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxTypes.SDK_MESSAGEBOX_ERROR:
-                    enMsgBoxType = MSGBOXTYPE.MSGBOX_TYPE_ERROR;
+                    enMsgBoxType = MSGBOXTYPE.STOP;
 					break;
 				// Values without a counterpart map to the NONE member; the same rule applies to
 				// the other three mappings.
 				default:
-                    enMsgBoxType = MSGBOXTYPE.MSGBOX_TYPE_NONE;
+                    enMsgBoxType = MSGBOXTYPE.UNKNOWN;
 					break;
 			}
 
@@ -916,25 +914,25 @@ namespace CustomSDKManagement.Management
 			switch (enButtons)
 			{
 				case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_ABORT_RETRY_IGNORE:
-                    enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_ARI;
+                    enMsgBoxBtnGroup = MSGBOXBTNGROUP.ABORT_RETRY_IGNORE;
 					break;
                 case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_OKCANCEL:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_OKCANCEL;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.OK_CANCEL;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_OK:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_OK;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.OK;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_RETRYCANCEL:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_RETRYCANCEL;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.RETRY_CANCEL;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_YESNO:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_YESNO;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.YES_NO;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButtonGroup.SDK_MESSAGEBOX_BUTTON_YESNOCANCEL:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_YESNOCANCEL;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.YES_NO_CANCEL;
 					break;
 				default:
-					enMsgBoxBtnGroup = MSGBOXBTNGROUP.MSGBOX_BTN_NONE;
+					enMsgBoxBtnGroup = MSGBOXBTNGROUP.UNKNOWN;
 					break;
 			}
 
@@ -942,28 +940,28 @@ namespace CustomSDKManagement.Management
 			switch (enDefault)
 			{
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_ABORT:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_ABORT;
+					enMsgBoxDefBtn = MSGBOXBTN.ABORT;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_NO:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_NO;
+					enMsgBoxDefBtn = MSGBOXBTN.NO;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_OK:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_OK;
+					enMsgBoxDefBtn = MSGBOXBTN.OK;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_RETRY:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_RETRY;
+					enMsgBoxDefBtn = MSGBOXBTN.RETRY;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_YES:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_YES;
+					enMsgBoxDefBtn = MSGBOXBTN.YES;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_CANCEL:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_CANCEL;
+					enMsgBoxDefBtn = MSGBOXBTN.CANCEL;
 					break;
 				case SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_IGNORE:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_IGNORE;
+					enMsgBoxDefBtn = MSGBOXBTN.IGNORE;
 					break;
 				default:
-					enMsgBoxDefBtn = MSGBOXBTN.MSGBOX_BTN_NONE;
+					enMsgBoxDefBtn = MSGBOXBTN.NONE;
 					break;
 			}
 
@@ -972,25 +970,25 @@ namespace CustomSDKManagement.Management
 			SDKTYPELIBLib.enumSDKMessageBoxButton enInterfaceResult;
 			switch (enResult)
 			{
-				case MSGBOXBTN.MSGBOX_BTN_ABORT:
+				case MSGBOXBTN.ABORT:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_ABORT;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_NO:
+				case MSGBOXBTN.NO:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_NO;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_OK:
+				case MSGBOXBTN.OK:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_OK;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_RETRY:
+				case MSGBOXBTN.RETRY:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_RETRY;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_YES:
+				case MSGBOXBTN.YES:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_YES;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_CANCEL:
+				case MSGBOXBTN.CANCEL:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_CANCEL;
 					break;
-				case MSGBOXBTN.MSGBOX_BTN_IGNORE:
+				case MSGBOXBTN.IGNORE:
 					enInterfaceResult = SDKTYPELIBLib.enumSDKMessageBoxButton.SDK_MSGBOX_IGNORE;
 					break;
 				default:
@@ -1038,25 +1036,25 @@ namespace CustomSDKManagement.Management
 			{
 				SDKGUIModuleDataType module = (SDKGUIModuleDataType) entry.Value;
 				STATUS enModuleStatus;
-				FEATURE enFeature = FEATURE.FEATURE_NONE;
+				FEATURE enFeature = FEATURE.NOTHING;
 
 				DATASET enDataSet;
-				// Online modules are listed against the CANDIDATE data set and offline ones
-				// against FISCAL.
+				// Online modules are listed against the ONLINE data set and offline ones
+				// against OFFLINE.
 				if (module.bIsOnline)
 				{
-					enModuleStatus = STATUS.STATUS_UPLOADED | STATUS.STATUS_ONLINE;
-					enDataSet = DATASET.CANDIDATE;
+					enModuleStatus = STATUS.ENABLED_ONLINE;
+					enDataSet = DATASET.ONLINE;
 				}
 				else
 				{
-					enModuleStatus = STATUS.STATUS_DOWNLOADED | STATUS.STATUS_OFFLINE;
-					enDataSet = DATASET.FISCAL;
+					enModuleStatus = STATUS.ENABLED_OFFLINE;
+					enDataSet = DATASET.OFFLINE;
 				}
 
 				if (module.bIsPrintable)
 				{
-					enFeature = enFeature | FEATURE.FEATURE_PRINT;
+					enFeature = enFeature | FEATURE.PRINTABLE;
 				}
 
 				FuncInfo.AddUserFunction(
@@ -1129,7 +1127,7 @@ namespace CustomSDKManagement.Management
 				StartActiveX(strModuleProgId, functionId,invokeId, (SDKTYPELIBLib.ISDKModule) ctrlInner);
 				bResult = true;
 			}
-			catch (Exception e) { Tracer.Exception(TRACE_MODULE.TRACE_MOD_ACTIVEX_HANDLING, e);  }
+			catch (Exception e) { Tracer.Exception(TRACE_MODULE.SDK, e);  }
 			return bResult;
 		}
 

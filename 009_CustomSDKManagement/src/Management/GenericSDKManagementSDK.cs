@@ -407,7 +407,7 @@ namespace CustomSDKManagement.Management
                 else
                 {
                     if(m_BO.Tracer.IsEnabled)
-                        m_BO.Tracer.Error(TRACE_MODULE.INT_SDKWRAPPER, TRACE_LEVEL.API, "PreValidateGUIValue failed for " + pElementID.ToString());
+                        m_BO.Tracer.Error(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "PreValidateGUIValue failed for " + pElementID.ToString());
                     // On rejection nothing is written and the object is shown again.
                     m_BO.ShowObject(CurrentDataset, pElementID.ID);
                 }
@@ -957,7 +957,7 @@ namespace CustomSDKManagement.Management
                 try
                 {
                     ISDKMODBUSProtocol modBusProtocol = (ISDKMODBUSProtocol)data;
-                    MODBUS_COMMAND commandType = MODBUS_COMMAND.UNDEFINED_MODBUS;
+                    MODBUS_COMMAND commandType = MODBUS_COMMAND.UNDEFINED;
                     // Command types not listed keep UNDEFINED_MODBUS, which builds no transaction.
                     switch (modBusProtocol.CommandType)
                     {
@@ -970,13 +970,13 @@ namespace CustomSDKManagement.Management
                         case enumSDKModBusCommandType.enSDK_MODBUS_WRITE_MULTIPLE_COILS:
                             { commandType = MODBUS_COMMAND.WRITE_MULTIPLE_COILS; break; }
                         case enumSDKModBusCommandType.enSDK_MODBUS_WRITE_REGISTERS:
-                            { commandType = MODBUS_COMMAND.WRITE_REGISTERS; break; }
+                            { commandType = MODBUS_COMMAND.WRITE_MULTIPLE_REGISTER; break; }
                         case enumSDKModBusCommandType.enSDK_MODBUS_WRITE_SINGLE_REGISTER:
                             { commandType = MODBUS_COMMAND.WRITE_SINGLE_REGISTER; break; }
                         case enumSDKModBusCommandType.enSDK_MODBUS_ENCAPSULATED_INTERFACE_TRANSPORT:
                             { commandType = MODBUS_COMMAND.ENCAPSULATED_INTERFACE_TRANSPORT; break; }
                         case enumSDKModBusCommandType.enSDK_MODBUS_READ_WRITE_REGISTERS:
-                            { commandType = MODBUS_COMMAND.READ_WRITE_REGISTERS; break; }      
+                            { commandType = MODBUS_COMMAND.DIAGNOSTIC; break; }      
                     }
                     ModBusTransactionInfo trans = null;
                     switch (commandType)
@@ -994,7 +994,7 @@ namespace CustomSDKManagement.Management
                                 break;
                             }
                         // Uses SubFunction plus a UInt16 payload converted to bytes.
-                        case GenericBase.Communication.MODBUS_COMMAND.READ_WRITE_REGISTERS:
+                        case GenericBase.Communication.MODBUS_COMMAND.DIAGNOSTIC:
                             {
                                 trans = new ModBusTransactionInfo(null, Convert.ToByte(CommModule.BusAddress),
                                                                    (byte)modBusProtocol.SubFunction,
@@ -1012,7 +1012,7 @@ namespace CustomSDKManagement.Management
                                                                     new CommServerContextInfo(pStatus, data, DIRECT_PROTOCOL.MODBUS));
                                 break;
                             }
-                        case GenericBase.Communication.MODBUS_COMMAND.UNDEFINED_MODBUS:
+                        case GenericBase.Communication.MODBUS_COMMAND.UNDEFINED:
                             {
 
                                 break;

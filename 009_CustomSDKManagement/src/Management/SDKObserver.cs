@@ -223,7 +223,7 @@ namespace CustomSDKManagement.Management
                 }
                 catch (Exception exception)
                 {
-                    Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of " + m_DataObject.Name, exception);
+                    Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of " + m_DataObject.Name, exception);
                 }
             }
             return true;
@@ -257,7 +257,7 @@ namespace CustomSDKManagement.Management
                     }
                     catch (Exception exception)
                     {
-                        Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of available attribute of " + m_DataObject.Name, exception);
+                        Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of available attribute of " + m_DataObject.Name, exception);
                     }
                 }
             }
@@ -282,7 +282,7 @@ namespace CustomSDKManagement.Management
                 }
                 catch (Exception exception)
                 {
-                    Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of available attribute of " + m_DataObject.Name, exception);
+                    Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of available attribute of " + m_DataObject.Name, exception);
                 }
 
             }
@@ -317,7 +317,7 @@ namespace CustomSDKManagement.Management
                     }
                     catch (Exception exception)
                     {
-                        Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of available attribute of " + m_DataObject.Name, exception);
+                        Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of available attribute of " + m_DataObject.Name, exception);
                     }
                 }
             }
@@ -356,7 +356,7 @@ namespace CustomSDKManagement.Management
                         }
                         catch (Exception exception)
                         {
-                            Tracer.Exception(TRACE_MODULE.OPC, exception);
+                            Tracer.Exception(TRACE_MODULE.SDK, exception);
                         }
                     }
                 }
@@ -377,7 +377,7 @@ namespace CustomSDKManagement.Management
                 }
                 catch (Exception exception)
                 {
-                    Tracer.Exception(TRACE_MODULE.OPC, exception);
+                    Tracer.Exception(TRACE_MODULE.SDK, exception);
                 }
                 // The data object delegate is registered once, on the first enabled module. It is
                 // removed again by Disable when the count returns to zero, or by Detach when no
@@ -427,7 +427,7 @@ namespace CustomSDKManagement.Management
                     }
                     catch (Exception exception)
                     {
-                        Tracer.Exception(TRACE_MODULE.OPC, exception);
+                        Tracer.Exception(TRACE_MODULE.SDK, exception);
                     }
                 }
             }
@@ -438,7 +438,7 @@ namespace CustomSDKManagement.Management
 
     public class SDKObserverHandling : SDKObserver
     {
-        private HANDLING m_OldValue = HANDLING.Undefined;
+        private HANDLING m_OldValue = HANDLING.NOTHING;
         public SDKObserverHandling()
         {
         }
@@ -447,7 +447,7 @@ namespace CustomSDKManagement.Management
         {
             // Broadcasts only when the handling value differs from the cached one, or on the first
             // call (m_bUpdated false). This means the first call still notifies when the value
-            // equals the initial HANDLING.Undefined.
+            // equals the initial HANDLING.NOTHING.
             if (changedObject.Handling != m_OldValue || m_bUpdated == false)
             {
                 m_OldValue = changedObject.Handling;
@@ -466,7 +466,7 @@ namespace CustomSDKManagement.Management
                         }
                         catch (Exception exception)
                         {
-                            Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
+                            Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
                         }
                     }
                 }
@@ -485,12 +485,12 @@ namespace CustomSDKManagement.Management
                 try
                 {
                     // Sends the cached value. Before the first ShowObject or Update this is
-                    // HANDLING.Undefined.
+                    // HANDLING.NOTHING.
                     pModule.pModuleCB.Update(pModule.hCallback, (int)m_OldValue);
                 }
                 catch (Exception exception)
                 {
-                    Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
+                    Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
                 }
                 if (m_lEnabledCounter == 1)
                 {
@@ -539,7 +539,7 @@ namespace CustomSDKManagement.Management
                         }
                         catch (Exception exception)
                         {
-                            Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
+                            Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of handling attribute of " + m_DataObject.Name, exception);
                         }
                     }
                 }
@@ -579,7 +579,7 @@ namespace CustomSDKManagement.Management
                         }
                         catch (Exception exception)
                         {
-                            Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
+                            Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
                         }
                     }
                 }
@@ -603,7 +603,7 @@ namespace CustomSDKManagement.Management
                 }
                 catch (Exception exception)
                 {
-                    Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
+                    Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
                 }
                 if (m_lEnabledCounter == 1)
                 {
@@ -650,7 +650,7 @@ namespace CustomSDKManagement.Management
                         }
                         catch (Exception exception)
                         {
-                            Tracer.Exception(TRACE_MODULE.OPC, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
+                            Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of icon attribute of " + m_DataObject.Name, exception);
                         }
                     }
                 }
@@ -723,15 +723,15 @@ namespace CustomSDKManagement.Management
                             Channel = pDDObject.Channel,
                             ObjectObserver = new SDKObjectObserver()
                         };
-                    // Parameters are looked up in DOT_PARAMETER. Every other access mode reads
-                    // from DOT_CHANNELS.
+                    // Parameters are looked up in ONLINE. Every other access mode reads
+                    // from OFFLINE.
                     if (pDDObject.AccessMode != enumSDKAccessType.SDK_AN_PARAMETER)
                     {
-                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, m_BO.GetObject(DATASET.DOT_CHANNELS, pDDObject.ID), null);
+                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, m_BO.GetObject(DATASET.OFFLINE, pDDObject.ID), null);
                     }
                     else
                     {
-                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, m_BO.GetObject(DATASET.DOT_PARAMETER, pDDObject.ID), null);
+                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, m_BO.GetObject(DATASET.ONLINE, pDDObject.ID), null);
                     }
                     ObjectObserver[(int) pDDObject.AccessMode].Add(pDDObject.ID, pObserverInfo);
                 }
@@ -766,11 +766,11 @@ namespace CustomSDKManagement.Management
                         };
                     if (pDDObject.AccessMode != enumSDKAccessType.SDK_AN_PARAMETER)
                     {
-                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, pDDObject.Channel.GetObject(DATASET.DOT_CHANNELS, pDDObject.ID), pDDObject.Channel);
+                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, pDDObject.Channel.GetObject(DATASET.OFFLINE, pDDObject.ID), pDDObject.Channel);
                     }
                     else
                     {
-                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, pDDObject.Channel.GetObject(DATASET.DOT_PARAMETER, pDDObject.ID), pDDObject.Channel);
+                        pObserverInfo.ObjectObserver.Initialize(this, m_BO.DTMModule, pDDObject.AccessMode, pDDObject.ID, pDDObject.Channel.GetObject(DATASET.ONLINE, pDDObject.ID), pDDObject.Channel);
                     }
                     ((ArrayList) ObjectObserver[(int) pDDObject.AccessMode + 2][pDDObject.ID]).Add(pObserverInfo);
                 }
@@ -849,13 +849,13 @@ namespace CustomSDKManagement.Management
                     pObserverInfo.bEnabled = true;
                     if (enAccessMode == enumSDKAccessType.SDK_AN_PARAMETER)
                     {
-                        pObserverInfo.ObjectObserver.ShowObject(m_BO.GetObject(DATASET.DOT_PARAMETER, hCallback));
-                        m_BO.StartObserveValue(DATASET.DOT_PARAMETER, hCallback);
+                        pObserverInfo.ObjectObserver.ShowObject(m_BO.GetObject(DATASET.ONLINE, hCallback));
+                        m_BO.StartObserveValue(DATASET.ONLINE, hCallback);
                     }
                     else
                     {
-                        pObserverInfo.ObjectObserver.ShowObject(m_BO.GetObject(DATASET.DOT_CHANNELS, hCallback));
-                        m_BO.StartObserveValue(DATASET.DOT_CHANNELS, hCallback);
+                        pObserverInfo.ObjectObserver.ShowObject(m_BO.GetObject(DATASET.OFFLINE, hCallback));
+                        m_BO.StartObserveValue(DATASET.OFFLINE, hCallback);
                     }
                 }
             }
@@ -869,9 +869,9 @@ namespace CustomSDKManagement.Management
                         {
                             pObserverInfo.bEnabled = true;
                             if (enAccessMode == enumSDKAccessType.SDK_AN_PARAMETER)
-                                pObserverInfo.ObjectObserver.ShowObject(pObserverInfo.Channel.GetObject(DATASET.DOT_PARAMETER, hCallback));
+                                pObserverInfo.ObjectObserver.ShowObject(pObserverInfo.Channel.GetObject(DATASET.ONLINE, hCallback));
                             else
-                                pObserverInfo.ObjectObserver.ShowObject(pObserverInfo.Channel.GetObject(DATASET.DOT_CHANNELS, hCallback));
+                                pObserverInfo.ObjectObserver.ShowObject(pObserverInfo.Channel.GetObject(DATASET.OFFLINE, hCallback));
                         }
                     }
                 }
@@ -891,11 +891,11 @@ namespace CustomSDKManagement.Management
                     ((ObjectObserverInfo) ObjectObserver[(int) enAccessMode][hCallback]).bEnabled = false;
                     if (enAccessMode == enumSDKAccessType.SDK_AN_PARAMETER)
                     {
-                        m_BO.StopObserveValue(DATASET.DOT_PARAMETER, hCallback);
+                        m_BO.StopObserveValue(DATASET.ONLINE, hCallback);
                     }
                     else
                     {
-                        m_BO.StopObserveValue(DATASET.DOT_CHANNELS, hCallback);
+                        m_BO.StopObserveValue(DATASET.OFFLINE, hCallback);
                     }
                 }
             }
@@ -931,11 +931,11 @@ namespace CustomSDKManagement.Management
                     {
                         if (enAccessMode == enumSDKAccessType.SDK_AN_PARAMETER)
                         {
-                            m_BO.StopObserveValue(DATASET.DOT_PARAMETER, hCallback);
+                            m_BO.StopObserveValue(DATASET.ONLINE, hCallback);
                         }
                         else
                         {
-                            m_BO.StopObserveValue(DATASET.DOT_CHANNELS, hCallback);
+                            m_BO.StopObserveValue(DATASET.OFFLINE, hCallback);
                         }
                     }
                     pObserverInfo.ObjectObserver.Release();

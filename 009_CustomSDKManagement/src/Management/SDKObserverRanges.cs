@@ -6,6 +6,7 @@ namespace CustomSDKManagement.Management {
 	using GenericBase;
 	using GenericBase.BaseClasses;
 	using GenericBase.DataBase;
+	using GenericBase.Tracer;
 	using DO = GenericBase.DataBase.CWGenericDataType;
 
 	/// <summary>
@@ -38,7 +39,7 @@ namespace CustomSDKManagement.Management {
 					// A failing module is logged and skipped so the remaining modules still
 					// receive the ranges.
 					try { Info.pModuleCB.Update(Info.hCallback, m_OldValue); }
-					catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
+					catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
 				}
 			}
 
@@ -57,7 +58,7 @@ namespace CustomSDKManagement.Management {
 
 			    ModuleInfoType Info = (ModuleInfoType)Modules[hCallback];
 			    try { Info.pModuleCB.Update(Info.hCallback, m_OldValue); }
-			    catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
+			    catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
 
 				// Subscribes on the first enabled module only, so the object holds one delegate
 				// for this observer.
@@ -94,7 +95,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 					    try { Info.pModuleCB.Update(Info.hCallback, newValue); }
-					    catch(Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
+					    catch(Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of ranges attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 
@@ -129,12 +130,12 @@ namespace CustomSDKManagement.Management {
 				switch (m_DataObject.DataType) {
 					// byte times decimal gives a decimal, e.g. 200 with factor 0.5 gives 100.0.
 					// Convert.ToByte throws OverflowException outside 0 to 255.
-					case DATATYPES.CWGDB_INT8   : oValue = (decimal)(Convert.ToByte(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-					case DATATYPES.CWGDB_INT32  : oValue = (decimal)(Convert.ToInt32(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-					case DATATYPES.CWGDB_UINT16 : oValue = (decimal)(Convert.ToUInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-					case DATATYPES.CWGDB_INT16  : oValue = (decimal)(Convert.ToInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+					case DATATYPES.TYPE_BYTE    : oValue = (decimal)(Convert.ToByte(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+					case DATATYPES.TYPE_INT     : oValue = (decimal)(Convert.ToInt32(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+					case DATATYPES.TYPE_USHORT  : oValue = (decimal)(Convert.ToUInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+					case DATATYPES.TYPE_SHORT   : oValue = (decimal)(Convert.ToInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
 					// Float stays float, e.g. 12.5 with factor 0.1 gives about 1.25.
-					case DATATYPES.CWGDB_FLOAT  : oValue = (Convert.ToSingle(objValue) * Convert.ToSingle(m_DataObject.ScalingFactor)); break;				
+					case DATATYPES.TYPE_FLOAT   : oValue = (Convert.ToSingle(objValue) * Convert.ToSingle(m_DataObject.ScalingFactor)); break;				
 				}
 			}
 			return oValue;

@@ -6,14 +6,15 @@ namespace CustomSDKManagement.Management {
 	using GenericBase;
 	using GenericBase.BaseClasses;
 	using GenericBase.DataBase;
+	using GenericBase.Tracer;
 	using DO = GenericBase.DataBase.CWGenericDataType;
 
 	/// <summary>
 	/// Forwards the object's status to enabled modules. Modules enabled before any status arrives
-	/// receive CWOB_ST_INTERNAL.
+	/// receive UNDEFINED.
 	/// </summary>
 	public class SDKObserverStatus : SDKObserver {
-		private OBJECT_STATUS _LastValue = OBJECT_STATUS.CWOB_ST_INTERNAL;
+		private OBJECT_STATUS _LastValue = OBJECT_STATUS.UNDEFINED;
 
 		public SDKObserverStatus() {}
 
@@ -35,7 +36,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 						try { Info.pModuleCB.Update(Info.hCallback, changedObject.Status); }
-						catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
+						catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 
@@ -53,7 +54,7 @@ namespace CustomSDKManagement.Management {
 
 				ModuleInfoType Info = (ModuleInfoType)Modules[hCallback];
 				try { Info.pModuleCB.Update(Info.hCallback, _LastValue); }
-				catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
+				catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
 
 				if (m_lEnabledCounter == 1)
 					m_DataObject.AddStatusDelegate(new StatusChanged(Update));
@@ -89,7 +90,7 @@ namespace CustomSDKManagement.Management {
 				Info = (ModuleInfoType)Enm.Value;
 				if (Info.bEnabled && !Info.bToRemove) {
 					try { Info.pModuleCB.Update(Info.hCallback, newValue); }
-					catch(Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
+					catch(Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of status attribute of "+m_DataObject.Name, exp); }
 				}
 			}
 

@@ -6,6 +6,7 @@ namespace CustomSDKManagement.Management {
 	using GenericBase;
 	using GenericBase.BaseClasses;
 	using GenericBase.DataBase;
+	using GenericBase.Tracer;
 	using DO = GenericBase.DataBase.CWGenericDataType;
 
 	/// <summary>
@@ -34,7 +35,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 						try { Info.pModuleCB.Update(Info.hCallback, changedObject.Unit); }
-						catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
+						catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 
@@ -52,7 +53,7 @@ namespace CustomSDKManagement.Management {
 
 				ModuleInfoType Info = (ModuleInfoType)Modules[hCallback];
 				try { Info.pModuleCB.Update(Info.hCallback, m_OldValue); }
-				catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
+				catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
 
 				if (m_lEnabledCounter == 1)
 					m_DataObject.AddUnitDelegate(new UnitChanged(Update));
@@ -87,7 +88,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 						try { Info.pModuleCB.Update(Info.hCallback, newValue); }
-						catch(Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
+						catch(Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of unit attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 

@@ -6,6 +6,7 @@ namespace CustomSDKManagement.Management {
 	using GenericBase;
 	using GenericBase.BaseClasses;
 	using GenericBase.DataBase;
+	using GenericBase.Tracer;
 	using DO = GenericBase.DataBase.CWGenericDataType;
 
 	/// <summary>
@@ -32,7 +33,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 						try { Info.pModuleCB.Update(Info.hCallback, changedObject.ValidEnums); }
-						catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
+						catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 
@@ -51,7 +52,7 @@ namespace CustomSDKManagement.Management {
 				// Update.
 				if (m_OldValue != null) {
 					try { Info.pModuleCB.Update(Info.hCallback, m_OldValue); }
-					catch (Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
+					catch (Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
 				}
 				// Subscribe once, on the first enabled module, so each change is delivered a
 				// single time.
@@ -88,7 +89,7 @@ namespace CustomSDKManagement.Management {
 					Info = (ModuleInfoType)Enm.Value;
 					if (Info.bEnabled && !Info.bToRemove) {
 						try { Info.pModuleCB.Update(Info.hCallback, newIndices); }
-						catch(Exception exp) { Tracer.Exception(Tracer.TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
+						catch(Exception exp) { Tracer.Exception(TRACE_MODULE.SDK, "Exception within update of enum items attribute of "+m_DataObject.Name, exp); }
 					}
 				}
 

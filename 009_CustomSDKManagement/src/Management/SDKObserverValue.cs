@@ -101,16 +101,16 @@ namespace CustomSDKManagement.Management {
 					switch (m_DataObject.DataType) {
 						// e.g. stored 200 with factor 0.5 becomes decimal 100.0. Float values stay
 						// float.
-						case DATATYPES.CWGDB_INT8   : oValue = (decimal)(Convert.ToByte(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-						case DATATYPES.CWGDB_INT32  : oValue = (decimal)(Convert.ToInt32(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-						case DATATYPES.CWGDB_UINT16 : oValue = (decimal)(Convert.ToUInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-						case DATATYPES.CWGDB_INT16  : oValue = (decimal)(Convert.ToInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
-						case DATATYPES.CWGDB_FLOAT  : oValue = (Convert.ToSingle(objValue) * Convert.ToSingle(m_DataObject.ScalingFactor)); break;				
+						case DATATYPES.TYPE_BYTE    : oValue = (decimal)(Convert.ToByte(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+						case DATATYPES.TYPE_INT     : oValue = (decimal)(Convert.ToInt32(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+						case DATATYPES.TYPE_USHORT  : oValue = (decimal)(Convert.ToUInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+						case DATATYPES.TYPE_SHORT   : oValue = (decimal)(Convert.ToInt16(objValue) * Convert.ToDecimal(m_DataObject.ScalingFactor)); break;
+						case DATATYPES.TYPE_FLOAT   : oValue = (Convert.ToSingle(objValue) * Convert.ToSingle(m_DataObject.ScalingFactor)); break;				
 					}
 				}
 				// Only trailing padding is removed, e.g. "AB" followed by three padding chars
 				// becomes "AB". Padding inside the text is kept.
-				if (m_DataObject.DataType == DATATYPES.CWGDB_CSTRING && m_DataObject.PaddingSize > 0)
+				if (m_DataObject.DataType == DATATYPES.TYPE_STRING && m_DataObject.PaddingSize > 0)
 					oValue = Convert.ToString(objValue).TrimEnd(m_DataObject.PaddingChar);
 			}
 

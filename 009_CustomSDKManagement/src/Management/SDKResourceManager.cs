@@ -70,7 +70,7 @@ namespace CustomSDKManagement.Management
 				}
 				else
 				{
-					_SDKManager.Tracer.Error(TRACE_MODULE.APPLIC, TRACE_LEVEL.FATAL, "Dianav.xml couldn't be loaded");
+					_SDKManager.Tracer.Error(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "Dianav.xml couldn't be loaded");
 				}
 			}
 		}
@@ -90,7 +90,7 @@ namespace CustomSDKManagement.Management
 				}
 				else
 				{
-					_SDKManager.Tracer.Error(TRACE_MODULE.APPLIC, TRACE_LEVEL.FATAL, "DianavLoc.xml couldn't be loaded");
+					_SDKManager.Tracer.Error(TRACE_MODULE.SDK, TRACE_LEVEL.ALWAYS, "DianavLoc.xml couldn't be loaded");
 				}
 			}
 		}

@@ -114,11 +114,11 @@ namespace CommDTM.TransactionManager.HART
 		}
 
 		/// <summary>
-		/// Gets the communication error type or COMMUNICATION_ERROR.noError (-1) if there was not any communication error.
+		/// Gets the communication error type or COMMUNICATION_ERROR.NONE (-1) if there was not any communication error.
 		/// </summary>
 		public COMMUNICATION_ERROR CommunicationError
 		{
-			get { return this.communicationError == null ? COMMUNICATION_ERROR.noError : this.communicationError.CommunicationErrorType; }
+			get { return this.communicationError == null ? COMMUNICATION_ERROR.NONE : (COMMUNICATION_ERROR)this.communicationError.CommunicationErrorType; }
 		}
 
 		/// <summary>
@@ -145,14 +145,14 @@ namespace CommDTM.TransactionManager.HART
 		/// <param name="errorCode">The error code.</param>
 		public void SetCommunicationError(COMMUNICATION_ERROR errorType, string description = null, byte[] errorCode = null)
 		{
-			// Passing noError clears any earlier error, and description and errorCode are ignored.
-			if (errorType == COMMUNICATION_ERROR.noError)
+			// Passing NONE clears any earlier error, and description and errorCode are ignored.
+			if (errorType == COMMUNICATION_ERROR.NONE)
 			{
 				this.communicationError = null;
 				return;
 			}
 
-			this.communicationError = new CommunicationError() { CommunicationErrorType = errorType, Descriptor = description, ErrorCode = errorCode };
+			this.communicationError = new CommunicationError() { CommunicationErrorType = (Enumerations.CommunicationErrors)errorType, Descriptor = description, ErrorCode = errorCode };
 		}
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace CommDTM.TransactionManager.HART
 		{
 			// An error response carries only the error element, so the preamble check below does
 			// not apply to it.
-			if (this.CommunicationError != COMMUNICATION_ERROR.noError)
+			if (this.CommunicationError != COMMUNICATION_ERROR.NONE)
 			{
 				var fdt = new Fdt()
 				{

@@ -100,7 +100,7 @@ namespace CommDTM.TransactionManager.Infrastructure
                 {
                     this.ManufacturerIdentificationCode = BitConverter.ToUInt16(data.Skip(17).Take(2).Reverse().ToArray(), 0);
                     this.PrivateLabelDistributor = BitConverter.ToUInt16(data.Skip(19).Take(2).Reverse().ToArray(), 0);
-                    this.DeviceProfile = data.Skip(12).Take(1).First();
+                    this.DeviceProfile = data.Skip(21).Take(1).First();
                 }
 
 

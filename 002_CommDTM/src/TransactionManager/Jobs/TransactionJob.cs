@@ -113,7 +113,7 @@ namespace CommDTM.TransactionManager.Jobs
                 if (success)
                 {
                     transactionInfo.SetResponseData(e.Payload);
-                    transactionInfo.CommError = COMMUNICATION_ERROR.ERR_NO_ERROR;
+                    transactionInfo.CommError = COMMUNICATION_ERROR.NONE;
                     trx.HartFrameResponseData = e.Payload;
                     trx.ResponseData = transactionInfo.DataResponse;
                     trx.State = new byte[] { (byte)transactionInfo.CommandResponse, transactionInfo.DeviceStatus };
@@ -127,13 +127,13 @@ namespace CommDTM.TransactionManager.Jobs
                     switch (e.Status)
                     {
                         case ErrorCode.ResponseCodeError:
-                            transactionInfo.CommError = COMMUNICATION_ERROR.ERR_DEVICE_ERROR;
+                            transactionInfo.CommError = COMMUNICATION_ERROR.DTM_SPECIFIC;
                             break;
                         case ErrorCode.PolledDeviceOffline:
-                            transactionInfo.CommError = COMMUNICATION_ERROR.ERR_NO_DEVICE;
+                            transactionInfo.CommError = COMMUNICATION_ERROR.NO_CONNECTION;
                             break;
                         default:
-                            transactionInfo.CommError = COMMUNICATION_ERROR.ERR_COMMUNICATIONS_FAILED;
+                            transactionInfo.CommError = COMMUNICATION_ERROR.NO_CONNECTION;
                             break;
                     }
 
@@ -201,7 +201,7 @@ namespace CommDTM.TransactionManager.Jobs
                 default:
                     string error = "Unknown";
                     SetError(AsyncJobErrorState.Unknown, error);
-                    transactionInfo.CommError = COMMUNICATION_ERROR.ERR_COMMUNICATIONS_FAILED;
+                    transactionInfo.CommError = COMMUNICATION_ERROR.NO_CONNECTION;
                     return false;
             }
         }
@@ -209,9 +209,9 @@ namespace CommDTM.TransactionManager.Jobs
         private bool HandleAbortOrCancel(HARTTransactionInfo transactionInfo, List<byte> hartFrame, bool isAbort)
         {
             string error = isAbort ? "Job aborted by user" : "Job canceled";
-            SetError(isAbort ? AsyncJobErrorState.Aborted : AsyncJobErrorState.Canceled, error);
+            SetError(isAbort ? AsyncJobErrorState.JobAbortedByUser : AsyncJobErrorState.JobCanceled, error);
             // An abort maps to an unspecified error and a cancel maps to a device error.
-            transactionInfo.CommError = isAbort ? COMMUNICATION_ERROR.ERR_ERROR_UNSPECIFIED : COMMUNICATION_ERROR.ERR_DEVICE_ERROR;
+            transactionInfo.CommError = isAbort ? COMMUNICATION_ERROR.UNKNOWN_ERROR : COMMUNICATION_ERROR.DTM_SPECIFIC;
 
             var trx = CreateBaseTransactionLog(transactionInfo, hartFrame);
             trx.Error = ErrorCode.CommunicationError;

@@ -4,9 +4,7 @@ namespace CommDTM.UI.Container
   using System.ComponentModel;
   using System.Runtime.InteropServices;
   using System.Windows.Forms;
-  using CommDTM.Object;
   using CommDTM.UI.Display;
-  using CommDTM.Workspace;
   using GuiControls.Containers;
 
   /// <summary>

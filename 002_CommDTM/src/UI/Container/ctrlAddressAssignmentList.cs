@@ -6,10 +6,7 @@ namespace CommDTM.UI.Container
   using System.ComponentModel;
   using System.Drawing;
   using System.Runtime.InteropServices;
-  using CommDTM.Object;
-  using CommDTM.UI.Communication;
   using CommDTM.UI.Display;
-  using CommDTM.Workspace;
   using GuiControls.Containers;
   using SDKTYPELIBLib;
 

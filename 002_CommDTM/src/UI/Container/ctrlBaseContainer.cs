@@ -8,8 +8,6 @@ namespace CommDTM.UI.Container
   using System.Runtime.InteropServices;
   using System.Windows.Forms;
   using Microsoft.Win32;
-  using CommDTM.UI.Communication;
-  using CommDTM.UI.Communication.Responses;
   using CommDTM.UI.Controls;
   using GuiControls.Containers;
 

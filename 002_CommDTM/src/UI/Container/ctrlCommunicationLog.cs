@@ -3,9 +3,7 @@ namespace CommDTM.UI.Container
   using System;
   using System.ComponentModel;
   using System.Runtime.InteropServices;
-  using CommDTM.Object;
   using CommDTM.UI.Display;
-  using CommDTM.Workspace;
   using GuiControls.Containers;
 
   /// <summary>

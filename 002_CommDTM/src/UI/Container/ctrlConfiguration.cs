@@ -3,15 +3,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using SDKTYPELIBLib;
-using GuiControls.Display;
 using GuiControls.Interfaces;
-using GuiControls.Validations;
 using GuiControls.Controls;
 using GuiControls.Classes;
 using GuiControls.Containers;
-using GuiCommand;
-using GuiControls.IO;
-using GuiControls.Tables;
 
 namespace CommDTM.UI.Container
 {
@@ -19,7 +14,7 @@ namespace CommDTM.UI.Container
     /// Summary description for ctrlConfiguration.
     /// </summary>
     [ComVisible(true), Guid("3E283BC9-CA49-4BAE-9E2C-27DCD290B40D"), ProgId("LORVINOR.HART.CommDTM.ConfigCtrl")]
-    public class ctrlConfiguration : GuiControls.Containers.FDTGuiContainer.ctrlBaseContainer
+    public class ctrlConfiguration : ctrlBaseContainer
     {
         /// <summary>
         /// regasm calls this when the assembly is registered for COM. The work is handed to the

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using SDKTYPELIBLib;
-using GuiControls.Display;
-using GuiControls.Validations;
 using GuiControls.Controls;
 using GuiControls.Classes;
 using GuiControls.Containers;
@@ -17,7 +15,7 @@ namespace CommDTM.UI.Container
     /// in the default button slot.
     /// </summary>
     [ComVisible(true), Guid("47811E72-5526-4EB5-8E40-0742ED915296"), ProgId("LORVINOR.HART.CommDTM.DevAdrAssignCtrl")]
-    public class ctrlDeviceAddressAssignmentList : GuiControls.Containers.FDTGuiContainer.ctrlBaseContainer
+    public class ctrlDeviceAddressAssignmentList : ctrlBaseContainer
     {
         [ComRegisterFunction()]
         static new void ComRegister(Type t)

@@ -15,7 +15,7 @@ namespace CommDTM.UI.Container
     /// shows.
     /// </summary>
     [ComVisible(true), Guid("C0679A16-24CD-482F-BAF4-EB3F7029E469"), ProgId("LORVINOR.HART.CommDTM.SetChAddrCtrl")]
-    public class ctrlSetChildAddress: GuiControls.Containers.FDTGuiContainer.ctrlBaseContainer
+    public class ctrlSetChildAddress: ctrlBaseContainer
     {
         [ComRegisterFunction()]
         static new void ComRegister(Type t)
@@ -29,7 +29,7 @@ namespace CommDTM.UI.Container
             GuiControls.Containers.FDTGuiContainer.ComUnregisterGui(t);
         }
 
-        private ctrlDisplaySetChildAddress ctrlDisplaySetChildAddress;
+        private ctrlDisplayAddressAssignmentList ctrlDisplaySetChildAddress;
 
         private readonly System.ComponentModel.Container components = null;
 
@@ -68,7 +68,7 @@ namespace CommDTM.UI.Container
         /// </summary>
         private void InitializeComponent()
         {
-            this.ctrlDisplaySetChildAddress = new CommDTM.UI.Display.ctrlDisplaySetChildAddress();
+            this.ctrlDisplaySetChildAddress = new CommDTM.UI.Display.ctrlDisplayAddressAssignmentList();
             this.SuspendLayout();
             // 
             // ctrlDisplayConfiguration

@@ -142,7 +142,7 @@ namespace CommDTM.UI.Display
                     var transLogData = newValue as String;
                     list = string.IsNullOrEmpty(transLogData) ?
                         null :
-                        transLogData.Deserialize<TransactionLog>();
+                        DtmSerialization.Deserialize<TransactionLog>(transLogData);
                 }
                 catch
                 {

@@ -8,6 +8,7 @@ using CommDTM.Helpers;
 using CommDTM.Variables;
 using GenericSDK.ControlBase;
 using GuiControls;
+using CommDTM.UI.User;
 using GuiControls.Classes;
 using GuiControls.Controls;
 using SDKTYPELIBLib;

@@ -235,7 +235,7 @@ namespace CommDTM.Variables.BaseClasses
 				// runs.
 				if (item != null && item.IsDeviceVariable)
 				{
-					item.SetToBeWrittenState(tobewritten: true);
+					item.SetToBeWrittenState(value: true);
 				}
 				writingsuceeded = base.WriteGUIValue(enDataSet, ObjectId, Value);
 				// Runs even when the base write returned false.

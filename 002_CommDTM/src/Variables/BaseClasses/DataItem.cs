@@ -733,17 +733,17 @@ namespace CommDTM.Variables.BaseClasses
                 {
                     case DATATYPES.Float:
                         // With a factor set, "2.5" and a factor of 10 give 25.0.
-                        value = value.ToString().ToUltraFloat();
+                        value = ToUltraFloat(value.ToString());
 
                         if (IsDefaultScaleFactorSet)
                             value = DefaultScaleFactor * (float)value;
 
                         break;
                     case DATATYPES.Integer32Bit:
-                        value = ((string)value).ToInt();
+                        value = ToInt((string)value);
                         break;
                     case DATATYPES.Unsigned8Bit:
-                        value = ((string)value).ToByte();
+                        value = ToByte((string)value);
                         break;
                     case DATATYPES.Signed16Bit:
                         value = ToShort(value);

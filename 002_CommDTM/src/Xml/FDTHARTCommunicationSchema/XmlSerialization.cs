@@ -99,16 +99,6 @@ namespace CommDTM.Xml.FDTHARTCommunicationSchema
 
 	/// <remarks/>
 	[System.Serializable()]
-	[System.Xml.Serialization.XmlTypeAttribute(Namespace="x-schema:FDTHARTCommunicationSchema.xml")]
-	public class Abort
-	{
-		/// <remarks/>
-		[System.Xml.Serialization.XmlAttributeAttribute("communicationReference")]
-		public System.Guid CommunicationReference { get; set; }
-	}
-
-	/// <remarks/>
-	[System.Serializable()]
 	[System.Xml.Serialization.XmlRootAttribute(Namespace="x-schema:FDTHARTCommunicationSchema.xml", ElementName="FDT")]
 	public class Fdt : XmlSerialization
 	{

@@ -1,0 +1,27 @@
+#!/usr/bin/env bash
+# Builds the solution and runs every xunit test assembly (tests/*.Tests) under mono, windows under Xvfb.
+# Prints "N passed, N failed" alone on the last line; exits non-zero on a build error or a failed test.
+set -u
+cd "$(dirname "$0")/.."
+dotnet build HartCommDTM.sln -nologo -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+asms=()
+for p in tests/*.Tests/*.Tests.csproj; do
+  n=$(basename "$p" .csproj)
+  grep -q "$n.csproj" HartCommDTM.sln && asms+=("out/$n.dll")
+done
+rm -f out/test-results.xml
+export MONO_IOMAP=all
+timeout 3000 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow
+rc=$?
+python3 - <<'PY'
+import xml.etree.ElementTree as ET
+try:
+    r = ET.parse('out/test-results.xml').getroot()
+    p = sum(int(a.get('passed', 0)) for a in r.iter('assembly'))
+    f = sum(int(a.get('failed', 0)) + int(a.get('errors', 0)) for a in r.iter('assembly'))
+except Exception:
+    p, f = 0, 1
+print(f'{p} passed, {f} failed')
+PY
+exit $rc
