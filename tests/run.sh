@@ -12,7 +12,7 @@ for p in tests/*.Tests/*.Tests.csproj; do
 done
 rm -f out/test-results.xml
 export MONO_IOMAP=all
-timeout 3000 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow
+timeout 3000 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow -appdomains denied
 rc=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET

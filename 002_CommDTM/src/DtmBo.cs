@@ -288,7 +288,7 @@ namespace CommDTM
 
                     case (int)OBJID.VarCommunicationInterface:
                         // The description is "COM" plus the value, so a value of 2 gives "COM2".
-                        this.GetObject(DATASET.DEVDESC, (int)OBJID.VarSerialInterfaceDes).Value = string.Format("COM{0}", Value);
+                        this.GetObject(DATASET.OFFLINE, (int)OBJID.VarSerialInterfaceDes).Value = string.Format("COM{0}", Value);
                         break;
 
                     case (int)OBJID.VarDeviceAddressAssignmentNewAddress:
@@ -449,7 +449,7 @@ namespace CommDTM
             base.OnCommunicationSet();
 
             // This flag mirrors the communication state: 1 after set, 0 after release.
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarConnected).Value = 1;
+            this.GetObject(DATASET.OFFLINE, (int)OBJID.VarConnected).Value = 1;
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace CommDTM
         {
             base.OnCommunicationReleased();
 
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarConnected).Value = 0;
+            this.GetObject(DATASET.OFFLINE, (int)OBJID.VarConnected).Value = 0;
         }
 
         /// <summary>
@@ -542,7 +542,7 @@ namespace CommDTM
         /// </summary>
         internal void SetPrivateDialogEnabled(bool enabled)
         {
-            this.GetObject(DATASET.DEVDESC, (int)OBJID.VarPrivateDialogsEnabled).Value = enabled ? 1 : 0;
+            this.GetObject(DATASET.OFFLINE, (int)OBJID.VarPrivateDialogsEnabled).Value = enabled ? 1 : 0;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using GenericBase.BusinessObject;
 namespace CommDTM
 {
     /// <summary>
-    /// Typed reads from the DEVICE_DATA dataset, keyed by OBJID.
+    /// Typed reads from the OFFLINE dataset, keyed by OBJID.
     /// </summary>
     public class DtmDataset
     {
@@ -20,17 +20,17 @@ namespace CommDTM
         {
             // A negative value makes Convert.ToUInt32 throw OverflowException instead of wrapping
             // around.
-            return Convert.ToUInt32(_bo.GetObject(DATASET.DEVICE_DATA, (int)varId).Int);
+            return Convert.ToUInt32(_bo.GetObject(DATASET.OFFLINE, (int)varId).Int);
         }
 
         public UInt16 GetUShortValue(OBJID varId)
         {
-            return _bo.GetObject(DATASET.DEVICE_DATA, (int)varId).UShort;
+            return _bo.GetObject(DATASET.OFFLINE, (int)varId).UShort;
         }
 
         public string GetStringValue(OBJID varId)
         {
-            return _bo.GetObject(DATASET.DEVICE_DATA, (int)varId).String;
+            return _bo.GetObject(DATASET.OFFLINE, (int)varId).String;
         }
     }
 }

@@ -246,24 +246,23 @@ namespace CommDTM
                 
                 // The last argument is a COM ProgId and must match the ProgId of the control
                 // class. An open UI function is Enabled; otherwise it is only Visible.
-                FuncInfo.AddStandardFunction(APPLIDS.APPLID_SYSTEM_DEVICE, string.Empty, string.Empty, 100, ((DtmBo)BOModule).IsUiFunctionOpen(100) ? STATUS.Enabled : STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.None, "LORVINOR.HART.CommDTM.ConfigCtrl");
+                FuncInfo.AddStandardFunction(APPLIDS.APPLID_SYSTEM_DEVICE, string.Empty, string.Empty, 100, ((DtmBo)BOModule).IsUiFunctionOpen(100) ? STATUS.Enabled : STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.ConfigCtrl");
 
-                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelReassignAddress.ToString(), "#SlotAssignment#"), string.Empty, string.Empty, 200, ((DtmBo)BOModule).IsUiFunctionOpen(200) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.None, "LORVINOR.HART.CommDTM.AdrAssignCtrl");
+                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelReassignAddress.ToString(), "#SlotAssignment#"), string.Empty, string.Empty, 200, ((DtmBo)BOModule).IsUiFunctionOpen(200) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AdrAssignCtrl");
                 
-                // Unlike the other entries, this one is Disabled while not open, and it is tied to
-                // the dirty flag dataset.
-                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.Enabled : STATUS.Disabled, FEATURE.Disabled, string.Empty, string.Empty, DATASET.DirtyFlag, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
+                // Unlike the other entries, this one is Disabled while not open.
+                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.Enabled : STATUS.Disabled, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
                 
-				FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelCommunicationLog.ToString(), "#CommunicationLog#"), string.Empty, string.Empty, 400, ((DtmBo)BOModule).IsUiFunctionOpen(400) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.None, "LORVINOR.HART.CommDTM.CommLogControl");
+				FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelCommunicationLog.ToString(), "#CommunicationLog#"), string.Empty, string.Empty, 400, ((DtmBo)BOModule).IsUiFunctionOpen(400) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.CommLogControl");
 
-                FuncInfo.AddUserFunction(DianavLoc(DianavLocID.MenuAbout, "#About#"), string.Empty, string.Empty, 300, ((DtmBo)BOModule).IsUiFunctionOpen(300) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.None, "LORVINOR.HART.CommDTM.AboutControl");
+                FuncInfo.AddUserFunction(DianavLoc(DianavLocID.MenuAbout, "#About#"), string.Empty, string.Empty, 300, ((DtmBo)BOModule).IsUiFunctionOpen(300) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AboutControl");
 
                 if (!string.IsNullOrEmpty(((DtmBo)BOModule).DeviceDescriptor.HelpFilename))
                 {
                     // Id 190 must match the check in HandleIDtm_InvokeFunctionRequest. No control
                     // ProgId is passed here, so invoking it goes through that handler. The entry
                     // is only listed when a help file name exists.
-                    FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(OBJID.MenuHelp.ToString(), "#Help#"), string.Empty, string.Empty, 190, STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.None);
+                    FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(OBJID.MenuHelp.ToString(), "#Help#"), string.Empty, string.Empty, 190, STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.OFFLINE);
                 }
 
                 bResult = true;

@@ -269,7 +269,7 @@ namespace CommDTM
             this.currentActionStep = 0;
 
             // Set to 1 here; the finalize job always writes it back to 0.
-            this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarDeviceScanActive, 1);
+            this.Channel.BOModule.WriteValue(DATASET.OFFLINE, (int)OBJID.VarDeviceScanActive, 1);
 
             UpdateScanProgress();
         }
@@ -285,7 +285,7 @@ namespace CommDTM
             // listScanResponse.
             this.Channel.DTMModule.JobManager.QueueJob(new AsyncJob(4, JobType.Scan.ToString(), (Job, synchronous) =>
             {
-                this.Channel.BOModule.WriteValue(DATASET.TRANSMITTER_SPECIFIC, (int)OBJID.VarDeviceScanActive, 0); //this should happen regardless of the BO
+                this.Channel.BOModule.WriteValue(DATASET.OFFLINE, (int)OBJID.VarDeviceScanActive, 0); //this should happen regardless of the BO
 
                 // An aborted scan reports an empty result list.
                 if (this.Aborted)

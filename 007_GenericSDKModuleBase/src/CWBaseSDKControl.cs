@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using SDKTYPELIBLib;
 
 namespace GenericSDK.ModuleBase
@@ -12,7 +10,7 @@ namespace GenericSDK.ModuleBase
     /// </summary>
     public class CWBaseSDKControl : ISDKModule
     {
-        private Hashtable _InitParameters = new Hashtable();
+        private string _strInitialization = string.Empty;
         private bool _bOnInitializedCalled;
 
         /// <summary>
@@ -34,11 +32,18 @@ namespace GenericSDK.ModuleBase
         protected string CurrentLanguageID { get; private set; } = "en";
 
         /// <summary>
-        /// Value of one entry of the init string "Name=Value;Name=Value", or null when it is absent.
+        /// Reads one entry of the init string passed to Initialize, written as
+        /// "key=value;key=value" as for the controls. Returns null when the key is absent.
         /// </summary>
-        public string GetInitParameter(string name)
+        public string GetInitParameter(string key)
         {
-            return _InitParameters[name] as string;
+            foreach (string entry in _strInitialization.Split(';'))
+            {
+                int iSeparator = entry.IndexOf('=');
+                if (iSeparator > 0 && entry.Substring(0, iSeparator).Trim() == key)
+                    return entry.Substring(iSeparator + 1);
+            }
+            return null;
         }
 
         /// <summary>
@@ -76,13 +81,7 @@ namespace GenericSDK.ModuleBase
         public void Initialize(string moduleID, int lFunctionId, string bstrInitialization, ISDKManager pSDKManager)
         {
             SDKManager = pSDKManager;
-            _InitParameters.Clear();
-            foreach (string entry in (bstrInitialization ?? "").Split(';'))
-            {
-                int iSep = entry.IndexOf('=');
-                if (iSep > 0)
-                    _InitParameters[entry.Substring(0, iSep).Trim()] = entry.Substring(iSep + 1).Trim();
-            }
+            _strInitialization = bstrInitialization ?? string.Empty;
             _bOnInitializedCalled = true;
             OnInitialized();
         }

@@ -21,7 +21,8 @@ namespace GenericBase.BaseClasses
     /// </summary>
     ENABLED = ENABLED_ONLINE | ENABLED_OFFLINE,
     SEPARATOR = 1 << 3,
-    HIDDEN = 1 << 4
+    HIDDEN = 1 << 4,
+    READONLY = 1 << 5
   };
 
   #endregion

@@ -292,12 +292,12 @@ namespace GenericBase.BaseClasses
 
                 if (iFeature != (BaseConstants.FEATURE.NOTHING))
                 {
-                    if ((iFeature & BaseConstants.FEATURE.PRINT) > 0)
+                    if ((iFeature & BaseConstants.FEATURE.PRINTABLE) > 0)
                         sFunction += "printable=\"1\" ";
                     else
                         sFunction += "printable=\"0\" ";
 
-                    if ((iFeature & BaseConstants.FEATURE.RESIZE) > 0)
+                    if ((iFeature & BaseConstants.FEATURE.NOT_RESIZABLE) > 0)
                         sFunction += "resizable=\"0\" ";
                     else
                         sFunction += "resizable=\"1\" ";

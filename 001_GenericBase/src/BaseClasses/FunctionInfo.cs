@@ -113,9 +113,9 @@ namespace GenericBase.BaseClasses
 						{
 							// Printable is "1" only when PRINTABLE is set and the status enables
 							// the current mode. For example, a status with only
-							// QUERYAVAILABLEOFFLINE gives "0" while communication is present.
-							if (((Status & STATUS.QUERYAVAILABLEONLINE) > 0 && bHasCommmunication) ||
-								 ((Status & STATUS.QUERYAVAILABLEOFFLINE) > 0 && !bHasCommmunication))
+							// ENABLED_OFFLINE gives "0" while communication is present.
+							if (((Status & STATUS.ENABLED_ONLINE) > 0 && bHasCommmunication) ||
+								 ((Status & STATUS.ENABLED_OFFLINE) > 0 && !bHasCommmunication))
 							{
 								if (IsStandardFunction)
 									returnValue += "printableStandardFunction=\"1\" ";
@@ -138,7 +138,7 @@ namespace GenericBase.BaseClasses
 								returnValue += "printable=\"0\" ";
 						}
 
-						if ((Feature & FEATURE.RESIZABLE) > 0)
+						if ((Feature & FEATURE.NOT_RESIZABLE) > 0)
 						{
 							if (IsStandardFunction)
 								returnValue += "resizableStandardFunction=\"0\" ";
@@ -567,8 +567,8 @@ namespace GenericBase.BaseClasses
 				{
 					// HIDDEN counts as available in both modes. guiprogid stays "" whenever the
 					// result is false.
-					if ((((Function.Status & STATUS.QUERYAVAILABLEONLINE) > 0) && _bHasCommunication) ||
-					   (((Function.Status & STATUS.QUERYAVAILABLEOFFLINE) > 0) && !_bHasCommunication) ||
+					if ((((Function.Status & STATUS.ENABLED_ONLINE) > 0) && _bHasCommunication) ||
+					   (((Function.Status & STATUS.ENABLED_OFFLINE) > 0) && !_bHasCommunication) ||
 						((Function.Status & STATUS.HIDDEN) > 0))
 					{
                         guiprogid = Function.GuiProgId;
@@ -723,8 +723,8 @@ namespace GenericBase.BaseClasses
 			else
 				returnValue += "checked=\"0\" ";
 
-			if (((iStatus & STATUS.QUERYAVAILABLEONLINE) > 0 && bShowOnlineFunctions)
-			  || ((iStatus & STATUS.QUERYAVAILABLEOFFLINE) > 0 && !bShowOnlineFunctions))
+			if (((iStatus & STATUS.ENABLED_ONLINE) > 0 && bShowOnlineFunctions)
+			  || ((iStatus & STATUS.ENABLED_OFFLINE) > 0 && !bShowOnlineFunctions))
 				returnValue += "enabled=\"1\" ";
 			else
 				returnValue += "enabled=\"0\" ";

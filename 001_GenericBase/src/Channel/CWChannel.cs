@@ -208,8 +208,8 @@ namespace GenericBase.Channel
                 {
                     if (Tracer.IsEnabled)
                     {
-                        Tracer.Error(Tracer.TRACE_MODULE.FDT, Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest by Frame, while old request was not responded!");
-                        Tracer.Trace(Tracer.TRACE_MODULE.FDT, Tracer.TRACE_LEVEL.ALWAYS, "Old ScanRequest discarded!");
+                        Tracer.Error(GenericBase.Tracer.TRACE_MODULE.FDT, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest by Frame, while old request was not responded!");
+                        Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Old ScanRequest discarded!");
                     }
 
                     //make observer respond!
@@ -224,7 +224,7 @@ namespace GenericBase.Channel
                 }
                 catch (Exception e)
                 {
-                    Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                    Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                 }
 
                 // A rejected or failed scan clears ActiveScan, so IsScanning stays false and the
@@ -236,7 +236,7 @@ namespace GenericBase.Channel
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest rejected due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest rejected due to wrong FDT state");
             }
 
             return bToReturn;
@@ -257,12 +257,12 @@ namespace GenericBase.Channel
                 }
                 catch (Exception e)
                 {
-                    Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                    Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                 }
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "OnAddChild ignored due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnAddChild ignored due to wrong FDT state");
             }
         }
 
@@ -279,12 +279,12 @@ namespace GenericBase.Channel
                 }
                 catch (Exception e)
                 {
-                    Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                    Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                 }
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "OnRemoveChild ignored due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "OnRemoveChild ignored due to wrong FDT state");
             }
         }
 
@@ -330,7 +330,7 @@ namespace GenericBase.Channel
                         }
                         catch (Exception e)
                         {
-                            Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                            Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                             bToReturn = false;
                         }
                     }
@@ -338,7 +338,7 @@ namespace GenericBase.Channel
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ValidateAddChild rejected due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ValidateAddChild rejected due to wrong FDT state");
             }
 
             return bToReturn;
@@ -366,14 +366,14 @@ namespace GenericBase.Channel
                     }
                     catch (Exception e)
                     {
-                        Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                        Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                         bToReturn = false;
                     }
                 }
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ValidateRemoveChild rejected due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ValidateRemoveChild rejected due to wrong FDT state");
             }
 
             return bToReturn;
@@ -397,7 +397,7 @@ namespace GenericBase.Channel
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
             }
 
             return XMLDocument;
@@ -418,7 +418,7 @@ namespace GenericBase.Channel
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
             }
 
             // Stays empty unless the handler fills it. The default handler leaves it empty.
@@ -440,7 +440,7 @@ namespace GenericBase.Channel
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
             }
 
             return ActiveXProgId;
@@ -458,7 +458,7 @@ namespace GenericBase.Channel
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
             }
 
             return InstanceData;
@@ -474,7 +474,7 @@ namespace GenericBase.Channel
             }
             catch (Exception e)
             {
-                Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
             }
 
             return bToReturn;
@@ -487,16 +487,16 @@ namespace GenericBase.Channel
             Tracer.TraceIn();
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.FREQUENTLY, "SequnceBegin [XmlDocument:" + fieldbusFrame + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.FREQUENTLY, "SequnceBegin [XmlDocument:" + fieldbusFrame + "]");
             }
             bool Return = false;
 
 			// Invoke handler, handlers must be registered and channel in CFG/Comm/OL state
 			try { Return = HandleIFdtCommunication_SequenceBegin(fieldbusFrame); }
-            catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+            catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "SequenceBegin [Return: " + Return.ToString() + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "SequenceBegin [Return: " + Return.ToString() + "]");
             }
 
             Tracer.TraceOut();
@@ -508,16 +508,16 @@ namespace GenericBase.Channel
             Tracer.TraceIn();
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.FREQUENTLY, "SequenceStart [XmlDocument:" + fieldbusFrame + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.FREQUENTLY, "SequenceStart [XmlDocument:" + fieldbusFrame + "]");
             }
             bool Return = false;
 
 			// Invoke handler, handlers must be registered and channel in CFG/Comm/OL state
 			try { Return = HandleIFdtCommunication_SequenceStart(fieldbusFrame); }
-            catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+            catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "SequenceStart [Return: " + Return.ToString() + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "SequenceStart [Return: " + Return.ToString() + "]");
             }
 
             Tracer.TraceOut();
@@ -529,16 +529,16 @@ namespace GenericBase.Channel
             Tracer.TraceIn();
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.FREQUENTLY, "SequenceEnd [XmlDocument:" + fieldbusFrame + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.FREQUENTLY, "SequenceEnd [XmlDocument:" + fieldbusFrame + "]");
             }
             bool Return = false;
 
 			// Invoke handler, handlers must be registered and channel in CFG/Comm/OL state
 			try { Return = HandleIFdtCommunication_SequenceEnd(fieldbusFrame); }
-            catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+            catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "SequenceEnd [Return: " + Return.ToString() + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "SequenceEnd [Return: " + Return.ToString() + "]");
             }
 
             Tracer.TraceOut();
@@ -559,13 +559,13 @@ namespace GenericBase.Channel
                 {
                     if (Tracer.IsEnabled)
                     {
-                        Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "ConnectRequest [Callback:" + callBack.ToString() + "] [InvokeId: " + invokeId + "][ProtocolId: " + protocolId + "]");
-                        Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.FREQUENTLY, "ConnectRequest [XmlDocument:" + fieldbusFrame + "]");
+                        Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "ConnectRequest [Callback:" + callBack.ToString() + "] [InvokeId: " + invokeId + "][ProtocolId: " + protocolId + "]");
+                        Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.FREQUENTLY, "ConnectRequest [XmlDocument:" + fieldbusFrame + "]");
                     }
 
                     // Invoke handler
                     try { Return = HandleIFdtCommunication_ConnectRequest(callBack, invokeId, protocolId, fieldbusFrame); }
-                    catch (Exception ex) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+                    catch (Exception ex) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
                 }
                 else
                 {
@@ -573,7 +573,7 @@ namespace GenericBase.Channel
                     {
                         // Only reached when XMLConverter is non-null, because a null converter
                         // already passed the check above.
-                        Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ConnectRequest: Wrong ProtocolId [Expected:" + XMLConverter.ProtocolId() + "  Found:" + protocolId + "]");
+                        Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ConnectRequest: Wrong ProtocolId [Expected:" + XMLConverter.ProtocolId() + "  Found:" + protocolId + "]");
                     }
                 }
             }
@@ -581,13 +581,13 @@ namespace GenericBase.Channel
             {
                 if (Tracer.IsEnabled)
                 {
-                    Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ConnectRequest: Callback reference is NULL");
+                    Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ConnectRequest: Callback reference is NULL");
                 }
             }
 
             if (Tracer.IsEnabled)
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "ConnectRequest [Return: " + Return.ToString() + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "ConnectRequest [Return: " + Return.ToString() + "]");
             }
 
             Tracer.TraceOut();
@@ -599,17 +599,17 @@ namespace GenericBase.Channel
             Tracer.TraceIn();
             if ( Tracer.IsEnabled )
             {
-                Tracer.Params(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED,
+                Tracer.Params(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED,
                     new object[] {invokeId, fieldbusFrame});
             }
             bool Return = false;
 
 			// Invoke handler
 			try { Return = HandleIFdtCommunication_DisconnectRequest(invokeId, fieldbusFrame); }
-			catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+			catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.AVERAGED, "DisconnectRequest [Return: " + Return.ToString() + "]");
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, "DisconnectRequest [Return: " + Return.ToString() + "]");
             }
 
 			Tracer.TraceOut();
@@ -622,7 +622,7 @@ namespace GenericBase.Channel
 
 			// Invoke handler
 			try { HandleIFdtCommunication_Abort(fieldbusFrame); }
-			catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+			catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             if ( Tracer.IsEnabled ) { Tracer.TraceOut(); }
 		}
 
@@ -634,7 +634,7 @@ namespace GenericBase.Channel
 
 			// Invoke handler
 			try { HandleIFdtCommunication_GetSupportedProtocols(ref SupportedProtocols); }
-            catch (Exception ex) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+            catch (Exception ex) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
             
             if ( Tracer.IsEnabled ) { Tracer.TraceOut(); }
 
@@ -671,7 +671,7 @@ namespace GenericBase.Channel
 					toReturn = HandleIFdtCommunication_TransactionRequest(invokeId, fieldbusFrame);
 				}
             }
-            catch ( Exception ex ) { Tracer.Exception(Tracer.TRACE_MODULE.FDT, ex); }
+            catch ( Exception ex ) { Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, ex); }
 
             if ( Tracer.IsEnabled ) { Tracer.TraceOut(); }
 
@@ -893,18 +893,18 @@ namespace GenericBase.Channel
                     }
                     catch (Exception ex)
                     {
-                        Tracer.Exception(Tracer.TRACE_MODULE.COMMUNICATION, ex);
+                        Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, ex);
                     }
                     if (bRetVal)
                     {
                         if (Tracer.IsEnabled)
                         {
-                            Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS,"HandleIFdtCommunication_ConnectRequest: Handled and Accepted.");
+                            Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS,"HandleIFdtCommunication_ConnectRequest: Handled and Accepted.");
                         }
                     }
                     else
                     {
-                        if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Rejecting"); }
+                        if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Rejecting"); }
                     }
                 }
                 else if (DTMModule.CurrentState == FDT_STATE.COMMUNICATIONSET)
@@ -921,16 +921,16 @@ namespace GenericBase.Channel
                         // this entry. It is dropped here so it cannot be answered later with a
                         // stale callback.
                         PendingConnectRequests.Remove(invokeId);
-                        if ( Tracer.IsEnabled ) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Rejecting (ConnectRequest in CommModule failed)"); }
+                        if ( Tracer.IsEnabled ) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Rejecting (ConnectRequest in CommModule failed)"); }
                     }
                     else
                     {
-                        if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Stored and Accepted. Triggering GoingOnline."); }
+                        if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest: Stored and Accepted. Triggering GoingOnline."); }
                     }
                 }
                 else
                 {
-                    if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest Stored and Accepted. Waiting for online state."); }
+                    if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_ConnectRequest Stored and Accepted. Waiting for online state."); }
 
                     // store connect request in hashtable and handle later at state transition (GoingOnline function)
                     PendingConnectRequests.Add(invokeId, CInfo);
@@ -978,23 +978,23 @@ namespace GenericBase.Channel
                     }
                     catch (Exception ex)
                     {
-                        Tracer.Exception(Tracer.TRACE_MODULE.CHANNEL, ex);
+                        Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.CHANNEL, ex);
                     }
                 }
                 else
                 {
                     // No such CommRef registered
-                    if ( Tracer.IsEnabled ) { Tracer.Error(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest: CommRef " + CommRef + " not found"); }
+                    if ( Tracer.IsEnabled ) { Tracer.Error(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest: CommRef " + CommRef + " not found"); }
                 }
             }
             else
             {
-                if ( Tracer.IsEnabled ) { Tracer.Error(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest can't be handled because the DTM is not online"); }
+                if ( Tracer.IsEnabled ) { Tracer.Error(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest can't be handled because the DTM is not online"); }
             }
 
             if ( Tracer.IsEnabled )
             {
-                Tracer.Trace(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest returns " + bToReturn.ToString());
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_DisconnectRequest returns " + bToReturn.ToString());
                 Tracer.TraceOut();
             }
             return bToReturn;
@@ -1015,16 +1015,16 @@ namespace GenericBase.Channel
                 if (CInfo != null)
                 {
                     RemoveCommLink(CInfo.CommRef);
-                    if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort: CommRef " + CommRef + " removed"); }
+                    if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort: CommRef " + CommRef + " removed"); }
                 }
                 else
                 {
-                    if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort: CommRef " + CommRef + " not found"); }
+                    if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort: CommRef " + CommRef + " not found"); }
                 }
             }
             else
             {
-                if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort can't be handled, because the DTM is not online"); }
+                if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "HandleIFdtCommunication_Abort can't be handled, because the DTM is not online"); }
             }
 
             if (Tracer.IsEnabled) { Tracer.TraceOut(); }
@@ -1072,14 +1072,14 @@ namespace GenericBase.Channel
         // Called from Comm for all pending connect requests on transition to online
         internal void ConnectionResult(bool bResult)
         {
-            if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: Got connection result (" + bResult.ToString() + ")"); }
+            if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: Got connection result (" + bResult.ToString() + ")"); }
 
             if (PendingConnectRequests != null)
             {
                 foreach (DictionaryEntry entry in PendingConnectRequests)
                 {
                     BaseConnectInfo CInfo = (BaseConnectInfo)entry.Value;
-                    if (Tracer.IsEnabled) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: Handle " + CInfo.OriginInvokeId); }
+                    if (Tracer.IsEnabled) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: Handle " + CInfo.OriginInvokeId); }
                     Handle_OnConnectResponse(bResult, CInfo);
                 }
                 PendingConnectRequests.Clear();
@@ -1091,7 +1091,7 @@ namespace GenericBase.Channel
         {
             if (bResult)
             {
-                if ( Tracer.IsEnabled ) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: Added CommLink " + CInfo.CommRef); }
+                if ( Tracer.IsEnabled ) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: Added CommLink " + CInfo.CommRef); }
                 //Add the new link to the list of open links
                 AddCommLink(CInfo.CommRef, CInfo);
             }
@@ -1099,8 +1099,8 @@ namespace GenericBase.Channel
             string strFbFrame = XMLConverter.ConvertConnectResponse(bResult, CInfo);
             if ( Tracer.IsEnabled ) 
             { 
-                Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: OnConnectResponse " + CInfo.OriginInvokeId);
-                Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.AVERAGED, strFbFrame);
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: OnConnectResponse " + CInfo.OriginInvokeId);
+                Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.AVERAGED, strFbFrame);
             }
             // Return result to callback
             CInfo.Callback.OnConnectResponse(CInfo.OriginInvokeId, strFbFrame);
@@ -1113,11 +1113,11 @@ namespace GenericBase.Channel
         {
             if (bResult)
             {
-                if ( Tracer.IsEnabled ) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: Removed CommLink " + CInfo.CommRef); }
+                if ( Tracer.IsEnabled ) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: Removed CommLink " + CInfo.CommRef); }
                 RemoveCommLink(CInfo.CommRef);
             }
 
-            if ( Tracer.IsEnabled ) { Tracer.Trace(Tracer.TRACE_MODULE.COMMUNICATION, Tracer.TRACE_LEVEL.ALWAYS, "Channel: OnDisconnectResponse " + CInfo.OriginInvokeId); }
+            if ( Tracer.IsEnabled ) { Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Channel: OnDisconnectResponse " + CInfo.OriginInvokeId); }
             // Return result to callback
             CInfo.Callback.OnDisconnectResponse(CInfo.OriginInvokeId, XMLConverter.ConvertDisconnectResponse(bResult, CInfo));
             return true;
@@ -1227,7 +1227,7 @@ namespace GenericBase.Channel
                 }
                 catch (Exception ex)
                 {
-                    Tracer.Exception(Tracer.TRACE_MODULE.CHANNEL, ex);
+                    Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.CHANNEL, ex);
                 }
                 // ... finally fire the Abort event
                 CInfo.Callback.OnAbort((string)entry.Key);
@@ -1321,8 +1321,8 @@ namespace GenericBase.Channel
                 {
                     if (Tracer.IsEnabled)
                     {
-                        Tracer.Error(Tracer.TRACE_MODULE.FDT, Tracer.TRACE_LEVEL.ALWAYS, "IFdtChannelScan->ScanRequest by Frame, while old request was not responded!");
-                        Tracer.Trace(Tracer.TRACE_MODULE.FDT, Tracer.TRACE_LEVEL.ALWAYS, "Old ScanRequest discarded!");
+                        Tracer.Error(GenericBase.Tracer.TRACE_MODULE.FDT, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "IFdtChannelScan->ScanRequest by Frame, while old request was not responded!");
+                        Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "Old ScanRequest discarded!");
                     }
 
                     // Sending empty response here...
@@ -1335,7 +1335,7 @@ namespace GenericBase.Channel
                 }
                 catch (Exception e)
                 {
-                    Tracer.Exception(Tracer.TRACE_MODULE.FDT, e);
+                    Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.FDT, e);
                 }
 
                 // A rejected or failed scan clears the id, so a later response is not delivered
@@ -1350,7 +1350,7 @@ namespace GenericBase.Channel
             }
             else if (Tracer.IsEnabled)
             {
-                Tracer.Error(Tracer.TRACE_MODULE.CHANNEL, Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest rejected due to wrong FDT state");
+                Tracer.Error(GenericBase.Tracer.TRACE_MODULE.CHANNEL, GenericBase.Tracer.TRACE_LEVEL.ALWAYS, "ScanRequest rejected due to wrong FDT state");
             }
 
             return retval;

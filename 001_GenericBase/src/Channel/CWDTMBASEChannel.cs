@@ -530,9 +530,9 @@ namespace GenericBase.Channel
                 {
                     CWGenericDataType data = (CWGenericDataType)entry.Value;
 
-                    // PERSISTENT.NO variables are not written. Any other mode saves the value, and
+                    // PERSISTENT.NOTHING variables are not written. Any other mode saves the value, and
                     // only ALL adds the validity, handling and unit entries.
-                    if (data.MakePersistent != PERSISTENT.NO)
+                    if (data.MakePersistent != PERSISTENT.NOTHING)
                     {
                         // Create the name
                         string name = ChannelName + data.Name;

@@ -924,7 +924,7 @@ namespace GenericBase.Communication
 					_htWaitingTransactionBlocks.Add(TBlock.InvokeId, TBlock);
 
 					TBlock.SetCurrentState = 
-                        (TBlock.Transactions.Count > 0) ? TBLOCK_STATE.WAITING_FOR_PROCESSING : TBLOCK_STATE.ZOMBIE;
+                        (TBlock.Transactions.Count > 0) ? TBLOCK_STATE.WAITING : TBLOCK_STATE.ZOMBIE;
 					if (Tracer.IsEnabled)
 					{
 						Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.JOB, GenericBase.Tracer.TRACE_LEVEL.ALWAYS,

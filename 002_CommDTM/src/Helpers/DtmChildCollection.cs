@@ -91,7 +91,7 @@ namespace CommDTM.Helpers
         {
             // Only the first entry with a matching system tag is returned. The result is null when
             // there is none.
-            var obj = BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId);
+            var obj = BOModule.GetObject(DATASET.OFFLINE, (int)variableId);
             var info = DtmChildCollection.Deserialize(obj.Value as string);
             var result = info.Find(x => x.SystemTag == systemTag);
             return result;
@@ -135,7 +135,7 @@ namespace CommDTM.Helpers
         /// <returns>The list of known child <see cref="ChildDeviceInfo"/>.</returns>
         public List<ChildDeviceInfo> GetChildren()
         {
-            var obj = BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId);
+            var obj = BOModule.GetObject(DATASET.OFFLINE, (int)variableId);
             var info = DtmChildCollection.Deserialize(obj.Value as string);
             return info;
         }
@@ -151,11 +151,11 @@ namespace CommDTM.Helpers
             // checked, so adding the same system tag twice stores two entries.
             if (GetDTMInfo(childsystemtag, out item))
             {
-                var obj = BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId);
+                var obj = BOModule.GetObject(DATASET.OFFLINE, (int)variableId);
                 var devlist = DtmChildCollection.Deserialize(obj.Value as string);
                 devlist.Add(item);
                 // Each call reads the whole list, changes it, and writes it back.
-                BOModule.WriteValue(DATASET.DATASET_RAM, (int)variableId, DtmChildCollection.Serialize(devlist));
+                BOModule.WriteValue(DATASET.OFFLINE, (int)variableId, DtmChildCollection.Serialize(devlist));
             }
         }
 
@@ -169,7 +169,7 @@ namespace CommDTM.Helpers
             // A null or empty system tag leaves the dataset untouched.
             if (!string.IsNullOrEmpty(childsystemtag))
             {
-                var obj = BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId);
+                var obj = BOModule.GetObject(DATASET.OFFLINE, (int)variableId);
                 var devlist = DtmChildCollection.Deserialize(obj.Value as string);
                 var result = devlist.Select(x =>
                 {
@@ -184,7 +184,7 @@ namespace CommDTM.Helpers
                 });
 
                 // ToList runs the lazy Select before serializing.
-                BOModule.WriteValue(DATASET.DATASET_RAM, (int)variableId, DtmChildCollection.Serialize(result.ToList()));
+                BOModule.WriteValue(DATASET.OFFLINE, (int)variableId, DtmChildCollection.Serialize(result.ToList()));
             }
         }
 
@@ -194,13 +194,13 @@ namespace CommDTM.Helpers
         /// <param name="childsystemtag">The device system tag.</param>
         public void RemoveChild(string childsystemtag)
         {
-            var obj = BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId);
+            var obj = BOModule.GetObject(DATASET.OFFLINE, (int)variableId);
             var devs = DtmChildCollection.Deserialize(obj.Value as string);
             // Every entry with this tag is dropped. If none matches, the unchanged list is still
             // written back.
             var newdevs = devs.FindAll(x => x.SystemTag != childsystemtag).ToList();
 
-            BOModule.WriteValue(DATASET.DATASET_RAM, (int)variableId, DtmChildCollection.Serialize(newdevs));
+            BOModule.WriteValue(DATASET.OFFLINE, (int)variableId, DtmChildCollection.Serialize(newdevs));
         }
 
 		/// <summary>
@@ -216,9 +216,9 @@ namespace CommDTM.Helpers
             {
                 // update the child device dataset using a new list
                 BOModule.WriteValue(
-                    DATASET.DATASET_RAM,
+                    DATASET.OFFLINE,
                     (int)variableId,
-                    DtmChildCollection.Serialize((DtmChildCollection.Deserialize(BOModule.GetObject(DATASET.DATASET_RAM, (int)variableId).Value as string))
+                    DtmChildCollection.Serialize((DtmChildCollection.Deserialize(BOModule.GetObject(DATASET.OFFLINE, (int)variableId).Value as string))
                         /* for each child device */.Select(item =>
                         {
                             var systemtag = item.SystemTag;

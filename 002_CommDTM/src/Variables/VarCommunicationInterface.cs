@@ -19,7 +19,7 @@ namespace CommDTM.Variables
 		/// </summary>
 		public static CommunicationInterfaceType GetValue(CWBaseBusinessObject dtmBo)
 		{
-			string communicationInterfaceType = dtmBo.GetObject(DATASET.DATASET_DEVICE, 10).Value.ToString();
+			string communicationInterfaceType = dtmBo.GetObject(DATASET.OFFLINE, 10).Value.ToString();
 			return (CommunicationInterfaceType)System.Enum.Parse(typeof(CommunicationInterfaceType), communicationInterfaceType);
 		}
 	}

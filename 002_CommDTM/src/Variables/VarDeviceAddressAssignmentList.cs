@@ -36,12 +36,12 @@ namespace CommDTM.Variables
 			// Serializes a copy, so the caller's list object is not used by the serializer.
 			List<AddressAssignment> writelist = list.ToList();
 			string serializedvalue = DtmSerialization.Serialize(writelist);
-			dtmBo.WriteValue(DATASET.DATASET_DEVICE, 40, serializedvalue);
+			dtmBo.WriteValue(DATASET.OFFLINE, 40, serializedvalue);
 		}
 
 		public static List<AddressAssignment> GetValue(DtmBo dtmBo)
 		{
-			return ToValue(dtmBo.GetObject(DATASET.DATASET_DEVICE, 40).Value);
+			return ToValue(dtmBo.GetObject(DATASET.OFFLINE, 40).Value);
 		}
 	}
 }

@@ -22,12 +22,12 @@ namespace CommDTM.Variables
 		public static void WriteValue(DtmBo dtmBo, DeviceAddressAssignmentState value)
 		{
 			// The enum value is written, not its name. ToValue copes with either through ToString.
-			dtmBo.WriteValue(DATASET.DATASET_DEVICE, 44, value);
+			dtmBo.WriteValue(DATASET.OFFLINE, 44, value);
 		}
 
 		public static DeviceAddressAssignmentState GetValue(DtmBo dtmBo)
 		{
-			return ToValue(dtmBo.GetObject(DATASET.DATASET_DEVICE, 44).Value);
+			return ToValue(dtmBo.GetObject(DATASET.OFFLINE, 44).Value);
 		}
 	}
 }

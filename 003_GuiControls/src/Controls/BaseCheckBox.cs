@@ -295,7 +295,7 @@ namespace GuiControls.Controls
         }
 
         /// <summary>
-        /// Does nothing in UseGUIValuesOnSave mode, where edits are already written. Returns true
+        /// Does nothing in AutoWrite mode, where edits are already written. Returns true
         /// only when an edit was reverted.
         /// </summary>
         public bool DiscardUnsavedChanges()
@@ -331,7 +331,7 @@ namespace GuiControls.Controls
         /// <summary>
         /// Only user edits reach this branch, because SDK updates set m_ChangeBlocked first. Until
         /// InitializeControl supplies a writer, edits are not tracked at all. Bold marks an unsaved
-        /// edit. In UseGUIValuesOnSave mode the edit is written at once.
+        /// edit. In AutoWrite mode the edit is written at once.
         /// </summary>
         protected override void OnCheckedChanged(EventArgs e)
         {
@@ -364,7 +364,7 @@ namespace GuiControls.Controls
         }
 
         /// <summary>
-        /// UseContainerSetting resolves to the display manager's default, or to UseGUIValuesOnSave
+        /// UseContainerSetting resolves to the display manager's default, or to AutoWrite
         /// before InitializeControl has run.
         /// </summary>
         private enumWriteValueMode ControlWriteValueMode

@@ -226,7 +226,7 @@ namespace GuiControls.Controls
             switch (enObserver) {
                 // A value that does not convert becomes -1, which gives no selection. Unsaved
                 // edits are discarded before the new value is applied, except in
-                // UseGUIValuesOnSave mode. m_Value is set afterwards, so a later discard restores
+                // AutoWrite mode. m_Value is set afterwards, so a later discard restores
                 // this value.
                 case enumSDKStdAttributeObserver.Value:
                     long newSelectedValue;

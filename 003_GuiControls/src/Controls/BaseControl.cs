@@ -267,7 +267,7 @@ namespace GuiControls.Controls
             // registered there instead.
             if (ComponentManager != null)
             {
-                // Scope is fixed to "GLOBAL" and only LabtypVAL is requested, so callbacks carry
+                // Scope is fixed to "GLOBAL" and only Label is requested, so callbacks carry
                 // the label value and nothing else.
                 ComponentManager.AddComponent(obsdesc.VariableName,
                                               new CWLabelModuleObserver(enumSDKAccessType.enumSDKUser,

@@ -213,7 +213,7 @@ namespace GuiControls.Controls
             {
                 case (enumSDKStdAttributeObserver.SDKStdAttrObsValue):
                 case (enumSDKStdAttributeObserver.SDKStdAttrObsUnit):
-                // This is the same cast value that LabtypVAL updates are forwarded with, and that
+                // This is the same cast value that Label updates are forwarded with, and that
                 // InitializeControl uses when no label observer applies.
                 case ((enumSDKStdAttributeObserver) 11 ):
                     string                  str;
@@ -473,7 +473,7 @@ namespace GuiControls.Controls
                     id = SDKComponentObserverDesc.GetNextId();
 
                     // ValueEnum also needs LabtypDAT to build the mapping. With OnlyLabelObserver
-                    // set, no label observer is added at all. Value always gets its LabtypVAL
+                    // set, no label observer is added at all. Value always gets its Label
                     // observer.
                     if (LabelType == EnumBaseLabelType.ValueEnum)
                     {

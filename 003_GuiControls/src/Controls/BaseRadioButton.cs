@@ -77,7 +77,7 @@ namespace GuiControls.Controls
         {
             if (disposing)
             {
-                // In WriteDirectly mode a pending selection is written before the writer reference
+                // In AutoWrite mode a pending selection is written before the writer reference
                 // is dropped below. Moving the null assignments above this would lose it.
                 if (m_VariableWriter != null)
                 {
@@ -175,7 +175,7 @@ namespace GuiControls.Controls
                 }
 
                 // ValueEnum and ValueText get a second, label-module observer. Only ValueEnum asks
-                // for LITERAL, which sets the text from the enumeration entry matching CheckValue.
+                // for EnumItemList, which sets the text from the enumeration entry matching CheckValue.
                 if (LabelType == EnumBaseLabelType.ValueEnum || LabelType == EnumBaseLabelType.ValueText)
                 {
                     int valueobserverId = SDKComponentObserverDesc.GetNextId();
@@ -412,7 +412,7 @@ namespace GuiControls.Controls
         public bool DiscardUnsavedChanges()
         {
             bool bRetCode = false;
-            // In WriteDirectly mode nothing is pending to discard, so this returns false without
+            // In AutoWrite mode nothing is pending to discard, so this returns false without
             // touching state.
             if (this.ControlWriteValueMode != enumWriteValueMode.AutoWrite)
             {
@@ -552,7 +552,7 @@ namespace GuiControls.Controls
                 if (this.WriteValueMode == enumWriteValueMode.UseContainerSetting)
                 {
                    // Before InitializeControl supplies a display manager, container setting falls
-                   // back to WriteDirectly.
+                   // back to AutoWrite.
                    enReturnValue = m_DisplayManager != null ? m_DisplayManager.DefaultWriteValueMode : enumWriteValueMode.AutoWrite;
                 }
                 return enReturnValue;

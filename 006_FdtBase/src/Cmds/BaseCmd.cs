@@ -220,7 +220,7 @@ namespace FdtBase.Cmds
             bool res = false;
             // On a communication error nothing is handed to the business object and the flags keep
             // their state.
-            if (info.CommError == CwErrorCode.CW_COMERROR_NONE)
+            if (info.CommError == COMMUNICATION_ERROR.NONE)
             {
                 bool ret = true;
                 // The lock keeps concurrent responses from seeing each other's temporary Dataset.
@@ -288,7 +288,7 @@ namespace FdtBase.Cmds
             bool res = false;
             // A failed write keeps every variable marked as to be written, so its value stays
             // pending.
-            if (info.CommError == CwErrorCode.CW_COMERROR_NONE)
+            if (info.CommError == COMMUNICATION_ERROR.NONE)
             {
                 res = true;
                 // A successful write clears the flag of every variable in VarList, whatever

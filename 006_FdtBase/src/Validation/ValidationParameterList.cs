@@ -82,7 +82,7 @@ using GenericBase.FdtStateMachine;
                                 if (node.Name=="VARIABLE" && node.HasAttribute("Name")) {
                                     string name = node.GetAttribute("Name");
                                     if (name!="") {
-										int id = dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,name);
+										int id = dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,name);
 										// Names that do not resolve to an id above 0 are skipped.
 										// For a duplicate id, the first entry wins.
 										if (id>0 && !m_RangeList.Contains(id)){

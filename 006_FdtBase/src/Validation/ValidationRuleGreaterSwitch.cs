@@ -32,24 +32,24 @@ namespace FdtBase.Validation {
 				}
 				if (baseelement.HasAttribute("SwitchName")) {
 					string switchname=baseelement.GetAttribute("SwitchName");
-					int switchid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,switchname);
+					int switchid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,switchname);
 					if (switchid>0) {
-						m_SwitchObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,switchid);
+						m_SwitchObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,switchid);
 					}
 				}
 				if (baseelement.HasAttribute("ValidationName")) {
 					string validationname=baseelement.GetAttribute("ValidationName");
-					int validationid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,validationname);
+					int validationid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,validationname);
 					if (validationid>0) {
-						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,validationid);
+						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,validationid);
 					}
 					
 				}
 				if (baseelement.HasAttribute("ValidationNameAdd")) {
 					string validationaddname=baseelement.GetAttribute("ValidationNameAdd");
-					int validationaddid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,validationaddname);
+					int validationaddid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,validationaddname);
 					if (validationaddid>0) {
-						m_ValidationAddObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,validationaddid);
+						m_ValidationAddObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,validationaddid);
 					}
 				}
 				

@@ -57,9 +57,9 @@ namespace FdtBase.Validation {
 
 				if (baseelement.HasAttribute("Name")) {
 					string variablename=baseelement.GetAttribute("Name");
-					int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,variablename);
+					int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,variablename);
 					if (variableid>0) {
-						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,variableid);
+						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,variableid);
 					}
 					
 				}

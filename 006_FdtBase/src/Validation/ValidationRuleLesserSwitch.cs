@@ -34,24 +34,24 @@ namespace FdtBase.Validation {
 				}
 				if (baseelement.HasAttribute("SwitchName")) {
 					string switchname=baseelement.GetAttribute("SwitchName");
-					int switchid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,switchname);
+					int switchid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,switchname);
 					if (switchid>0) {
-						m_SwitchObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,switchid);
+						m_SwitchObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,switchid);
 					}
 				}
 				if (baseelement.HasAttribute("ValidationName")) {
 					string validationname=baseelement.GetAttribute("ValidationName");
-					int validationid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,validationname);
+					int validationid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,validationname);
 					if (validationid>0) {
-						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,validationid);
+						m_ValidationObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,validationid);
 					}
 					
 				}
 				if (baseelement.HasAttribute("ValidationNameDiff")) {
 					string validationdiffname=baseelement.GetAttribute("ValidationNameDiff");
-					int validationdiffid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,validationdiffname);
+					int validationdiffid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,validationdiffname);
 					if (validationdiffid>0) {
-						m_ValidationDiffObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,validationdiffid);
+						m_ValidationDiffObject=dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,validationdiffid);
 					}
 					
 				}

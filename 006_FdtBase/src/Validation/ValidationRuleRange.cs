@@ -43,12 +43,12 @@ namespace FdtBase.Validation {
 						}
 						if (subnode.HasAttribute("MinVariable")) {
 							string variablename=subnode.GetAttribute("MinVariable");
-							int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,variablename);
+							int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,variablename);
 							if (variableid>0) {
 								// The variable's value is read once, at construction. Later
 								// changes to that variable do not move the bound. It is converted
 								// through float precision.
-								minval=Convert.ToSingle(dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,variableid).Value);
+								minval=Convert.ToSingle(dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,variableid).Value);
 							}
 						}
 						if (subnode.HasAttribute("Max")) {
@@ -56,9 +56,9 @@ namespace FdtBase.Validation {
 						}
 						if (subnode.HasAttribute("MaxVariable")) {
 							string variablename=subnode.GetAttribute("MaxVariable");
-							int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.UNIT,variablename);
+							int variableid=dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,variablename);
 							if (variableid>0) {
-								maxval=Convert.ToSingle(dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.UNIT,variableid).Value);
+								maxval=Convert.ToSingle(dtm.BOModule.GetObject(GenericBase.BaseClasses.DATASET.OFFLINE,variableid).Value);
 							}
 						}
 						// This keeps each entry non-empty. For example, Min 30 with Max 20 becomes

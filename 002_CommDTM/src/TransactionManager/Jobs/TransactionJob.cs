@@ -241,7 +241,7 @@ namespace CommDTM.TransactionManager.Jobs
         {
             string serializedMessage = DtmSerialization.Serialize(commItem);
             // Each entry is serialized and written into the session dataset.
-            CommModule.BOModule.WriteValue(DATASET.DS_SESSION, 45, serializedMessage);
+            CommModule.BOModule.WriteValue(DATASET.OFFLINE, 45, serializedMessage);
         }
 
         protected override void Dispose(bool disposing)

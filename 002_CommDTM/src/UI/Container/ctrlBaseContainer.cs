@@ -222,7 +222,7 @@ namespace CommDTM.UI.Container
       // 
       this.btDefault.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_PersistWrite;
       this.btDefault.Enabled = false;
-      this.btDefault.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_OnlyValue;
+      this.btDefault.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
       this.btDefault.Location = new System.Drawing.Point(6, 8);
       this.btDefault.Name = "btDefault";
       this.btDefault.Size = new System.Drawing.Size(86, 22);
@@ -238,7 +238,7 @@ namespace CommDTM.UI.Container
       // 
       this.btApply.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_PersistWrite;
       this.btApply.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-      this.btApply.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_OnlyValue;
+      this.btApply.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
       this.btApply.Location = new System.Drawing.Point(482, 8);
       this.btApply.Name = "btApply";
       this.btApply.Size = new System.Drawing.Size(86, 22);
@@ -255,7 +255,7 @@ namespace CommDTM.UI.Container
       this.btDiscard.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_PersistWrite;
       this.btDiscard.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
       this.btDiscard.Enabled = false;
-      this.btDiscard.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_OnlyValue;
+      this.btDiscard.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
       this.btDiscard.Location = new System.Drawing.Point(572, 8);
       this.btDiscard.Name = "btDiscard";
       this.btDiscard.Size = new System.Drawing.Size(86, 22);
@@ -272,7 +272,7 @@ namespace CommDTM.UI.Container
       this.btClose.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_PersistWrite;
       this.btClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
       this.btClose.Enabled = false;
-      this.btClose.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_OnlyValue;
+      this.btClose.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
       this.btClose.Location = new System.Drawing.Point(664, 8);
       this.btClose.Name = "btClose";
       this.btClose.Size = new System.Drawing.Size(86, 22);

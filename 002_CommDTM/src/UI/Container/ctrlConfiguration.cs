@@ -77,7 +77,7 @@ namespace CommDTM.UI.Container
             this.cmbCommunucationInterface.SelectedIndexChanged += new System.EventHandler(this.cmbCommunucationInterface_SelectedIndexChanged);
 
             //all new controls are write on value changed
-            this.DefaultWriteValueMode = enumWriteValueMode.WRITEVALUE_ON_CHANGED;
+            this.DefaultWriteValueMode = enumWriteValueMode.AutoWrite;
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace CommDTM.UI.Container
             this.cmbCommunucationInterface.Name = "cmbCommunucationInterface";
             this.cmbCommunucationInterface.ReadOnlyBackColor = System.Drawing.Color.Empty;
             this.cmbCommunucationInterface.Scope = "GLOBAL";
-            this.cmbCommunucationInterface.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SHOW_ENUMTEXT | GuiControls.Controls.enumSDKShowEnumItems.SHOW_ENUMINDEX;
+            this.cmbCommunucationInterface.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.UseItemVariable;
             this.cmbCommunucationInterface.Size = new System.Drawing.Size(436, 21);
             this.cmbCommunucationInterface.TabIndex = 104;
             // 
@@ -158,8 +158,8 @@ namespace CommDTM.UI.Container
             // 
             this.lblCommunucationInterface.AccessType = SDKTYPELIBLib.enumSDKAccessType.DSM_SDK_VAR_ACCESS_INPUT;
             this.lblCommunucationInterface.AutoSize = true;
-            this.lblCommunucationInterface.LabelType = GuiControls.Controls.EnumBaseLabelType.Normal;
-            this.lblCommunucationInterface.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.DSM_SDK_HELP_LBL_NORMAL;
+            this.lblCommunucationInterface.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCommunucationInterface.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCommunucationInterface.Location = new System.Drawing.Point(30, 10);
             this.lblCommunucationInterface.Name = "lblCommunucationInterface";
             this.lblCommunucationInterface.Size = new System.Drawing.Size(124, 13);
@@ -168,7 +168,7 @@ namespace CommDTM.UI.Container
             this.lblCommunucationInterface.Text = "Communication Interface";
             this.lblCommunucationInterface.UseValidity = true;
             this.lblCommunucationInterface.VariableName = "";
-            this.lblCommunucationInterface.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.WRITEVALUE_ON_EXIT;
+            this.lblCommunucationInterface.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.EnterKeyTrigger;
             // 
             // dispConfiguration
             // 

@@ -17,13 +17,13 @@ namespace CommDTM.UI.Display
             : base(displayname, false)
         {
             InitializeComponent();
-            // These run after InitializeComponent because it sets every label to Standard. Set
+            // These run after InitializeComponent because it sets every label to Label. Set
             // earlier, they would be overwritten.
-            this.lblDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.TextValueStatic;
-            this.lblDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.TextValueStatic;
-            this.lblBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.TextValueStatic;
-            this.lblInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.TextValueStatic;
-            this.lblManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.TextValueStatic;
+            this.lblDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.Value;
+            this.lblDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.Value;
+            this.lblBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.Value;
+            this.lblInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.Value;
+            this.lblManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.Value;
             // Fixed after InitializeComponent, replacing the designer's empty text.
             this.lblManufacturer.Text = "Dordevel+Quadalio GmbH";
         }
@@ -82,8 +82,8 @@ namespace CommDTM.UI.Display
             // 
             this.baseLabel1.AccessType = enumSDKAccessType.ReadOnly;
             this.baseLabel1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
-            this.baseLabel1.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.baseLabel1.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.baseLabel1.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.baseLabel1.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.baseLabel1.Location = new System.Drawing.Point(150, 182);
             this.baseLabel1.Name = "baseLabel1";
             this.baseLabel1.Size = new System.Drawing.Size(500, 24);
@@ -93,15 +93,15 @@ namespace CommDTM.UI.Display
             this.baseLabel1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.baseLabel1.UseValidity = true;
             this.baseLabel1.VariableName = "";
-            this.baseLabel1.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.baseLabel1.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblCDevice
             // 
             this.lblCDevice.AccessType = enumSDKAccessType.ReadOnly;
             this.lblCDevice.BackColor = System.Drawing.Color.Transparent;
             this.lblCDevice.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblCDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblCDevice.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblCDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCDevice.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCDevice.Location = new System.Drawing.Point(12, 9);
             this.lblCDevice.Name = "lblCDevice";
             this.lblCDevice.Size = new System.Drawing.Size(132, 24);
@@ -111,7 +111,7 @@ namespace CommDTM.UI.Display
             this.lblCDevice.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblCDevice.UseValidity = true;
             this.lblCDevice.VariableName = "";
-            this.lblCDevice.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblCDevice.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblDevice
             // 
@@ -119,8 +119,8 @@ namespace CommDTM.UI.Display
             this.lblDevice.BackColor = System.Drawing.Color.Transparent;
             this.lblDevice.BorderStyle = BorderStyle.Fixed3D;
             this.lblDevice.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblDevice.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblDevice.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblDevice.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblDevice.Location = new System.Drawing.Point(150, 9);
             this.lblDevice.Name = "lblDevice";
             this.lblDevice.Size = new System.Drawing.Size(500, 24);
@@ -130,15 +130,15 @@ namespace CommDTM.UI.Display
             this.lblDevice.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblDevice.UseValidity = true;
             this.lblDevice.VariableName = "";
-            this.lblDevice.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblDevice.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblCDtmVersion
             // 
             this.lblCDtmVersion.AccessType = enumSDKAccessType.ReadOnly;
             this.lblCDtmVersion.BackColor = System.Drawing.Color.Transparent;
             this.lblCDtmVersion.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblCDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblCDtmVersion.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblCDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCDtmVersion.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCDtmVersion.Location = new System.Drawing.Point(17, 42);
             this.lblCDtmVersion.Name = "lblCDtmVersion";
             this.lblCDtmVersion.Size = new System.Drawing.Size(127, 24);
@@ -148,7 +148,7 @@ namespace CommDTM.UI.Display
             this.lblCDtmVersion.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblCDtmVersion.UseValidity = true;
             this.lblCDtmVersion.VariableName = "";
-            this.lblCDtmVersion.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblCDtmVersion.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblDtmVersion
             // 
@@ -156,8 +156,8 @@ namespace CommDTM.UI.Display
             this.lblDtmVersion.BackColor = System.Drawing.Color.Transparent;
             this.lblDtmVersion.BorderStyle = BorderStyle.Fixed3D;
             this.lblDtmVersion.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblDtmVersion.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblDtmVersion.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblDtmVersion.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblDtmVersion.Location = new System.Drawing.Point(150, 42);
             this.lblDtmVersion.Name = "lblDtmVersion";
             this.lblDtmVersion.Size = new System.Drawing.Size(500, 24);
@@ -167,15 +167,15 @@ namespace CommDTM.UI.Display
             this.lblDtmVersion.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblDtmVersion.UseValidity = true;
             this.lblDtmVersion.VariableName = "";
-            this.lblDtmVersion.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblDtmVersion.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblCBuildDate
             // 
             this.lblCBuildDate.AccessType = enumSDKAccessType.ReadOnly;
             this.lblCBuildDate.BackColor = System.Drawing.Color.Transparent;
             this.lblCBuildDate.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblCBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblCBuildDate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblCBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCBuildDate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCBuildDate.Location = new System.Drawing.Point(22, 82);
             this.lblCBuildDate.Name = "lblCBuildDate";
             this.lblCBuildDate.Size = new System.Drawing.Size(122, 24);
@@ -185,7 +185,7 @@ namespace CommDTM.UI.Display
             this.lblCBuildDate.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblCBuildDate.UseValidity = true;
             this.lblCBuildDate.VariableName = "";
-            this.lblCBuildDate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblCBuildDate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblBuildDate
             // 
@@ -193,8 +193,8 @@ namespace CommDTM.UI.Display
             this.lblBuildDate.BackColor = System.Drawing.Color.Transparent;
             this.lblBuildDate.BorderStyle = BorderStyle.Fixed3D;
             this.lblBuildDate.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblBuildDate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblBuildDate.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblBuildDate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblBuildDate.Location = new System.Drawing.Point(150, 82);
             this.lblBuildDate.Name = "lblBuildDate";
             this.lblBuildDate.Size = new System.Drawing.Size(500, 24);
@@ -204,7 +204,7 @@ namespace CommDTM.UI.Display
             this.lblBuildDate.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblBuildDate.UseValidity = true;
             this.lblBuildDate.VariableName = "";
-            this.lblBuildDate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblBuildDate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             this.lblBuildDate.TextChanged += new System.EventHandler(this.lblBuildDate_TextChanged);
             // 
             // lblCInstallPath
@@ -212,8 +212,8 @@ namespace CommDTM.UI.Display
             this.lblCInstallPath.AccessType = enumSDKAccessType.ReadOnly;
             this.lblCInstallPath.BackColor = System.Drawing.Color.Transparent;
             this.lblCInstallPath.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblCInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblCInstallPath.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblCInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCInstallPath.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCInstallPath.Location = new System.Drawing.Point(17, 158);
             this.lblCInstallPath.Name = "lblCInstallPath";
             this.lblCInstallPath.Size = new System.Drawing.Size(127, 24);
@@ -223,7 +223,7 @@ namespace CommDTM.UI.Display
             this.lblCInstallPath.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblCInstallPath.UseValidity = true;
             this.lblCInstallPath.VariableName = "";
-            this.lblCInstallPath.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblCInstallPath.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblInstallPath
             // 
@@ -232,8 +232,8 @@ namespace CommDTM.UI.Display
             this.lblInstallPath.BackColor = System.Drawing.Color.Transparent;
             this.lblInstallPath.BorderStyle = BorderStyle.Fixed3D;
             this.lblInstallPath.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblInstallPath.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblInstallPath.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblInstallPath.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblInstallPath.Location = new System.Drawing.Point(150, 158);
             this.lblInstallPath.Name = "lblInstallPath";
             this.lblInstallPath.Size = new System.Drawing.Size(500, 24);
@@ -243,15 +243,15 @@ namespace CommDTM.UI.Display
             this.lblInstallPath.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblInstallPath.UseValidity = true;
             this.lblInstallPath.VariableName = "";
-            this.lblInstallPath.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblInstallPath.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblCManufacturer
             // 
             this.lblCManufacturer.AccessType = enumSDKAccessType.ReadOnly;
             this.lblCManufacturer.BackColor = System.Drawing.Color.Transparent;
             this.lblCManufacturer.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblCManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblCManufacturer.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblCManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCManufacturer.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCManufacturer.Location = new System.Drawing.Point(17, 121);
             this.lblCManufacturer.Name = "lblCManufacturer";
             this.lblCManufacturer.Size = new System.Drawing.Size(127, 24);
@@ -261,7 +261,7 @@ namespace CommDTM.UI.Display
             this.lblCManufacturer.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblCManufacturer.UseValidity = true;
             this.lblCManufacturer.VariableName = "";
-            this.lblCManufacturer.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblCManufacturer.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // lblManufacturer
             // 
@@ -269,8 +269,8 @@ namespace CommDTM.UI.Display
             this.lblManufacturer.BackColor = System.Drawing.Color.Transparent;
             this.lblManufacturer.BorderStyle = BorderStyle.Fixed3D;
             this.lblManufacturer.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.Standard;
-            this.lblManufacturer.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.TextValue;
+            this.lblManufacturer.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblManufacturer.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblManufacturer.Location = new System.Drawing.Point(150, 121);
             this.lblManufacturer.Name = "lblManufacturer";
             this.lblManufacturer.Size = new System.Drawing.Size(500, 24);
@@ -280,7 +280,7 @@ namespace CommDTM.UI.Display
             this.lblManufacturer.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblManufacturer.UseValidity = true;
             this.lblManufacturer.VariableName = "";
-            this.lblManufacturer.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Visualize;
+            this.lblManufacturer.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.ExplicitTrigger;
             // 
             // ctrlDisplayAbout
             // 

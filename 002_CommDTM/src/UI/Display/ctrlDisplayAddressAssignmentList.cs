@@ -124,8 +124,8 @@ namespace CommDTM.UI.Display
             this.lblTitle.AccessType = SDKTYPELIBLib.enumSDKAccessType.sdk;
             this.lblTitle.Dock = System.Windows.Forms.DockStyle.Fill;
             this.lblTitle.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblTitle.LabelType = GuiControls.Controls.EnumBaseLabelType.Info;
-            this.lblTitle.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.lblLabel;
+            this.lblTitle.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblTitle.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblTitle.Location = new System.Drawing.Point(0, 0);
             this.lblTitle.Name = "lblTitle";
             this.lblTitle.Size = new System.Drawing.Size(1325, 72);
@@ -135,7 +135,7 @@ namespace CommDTM.UI.Display
             this.lblTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblTitle.UseValidity = true;
             this.lblTitle.VariableName = "LabelAddressListTitle";
-            this.lblTitle.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.immediatly;
+            this.lblTitle.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // pnlData
             // 

@@ -154,8 +154,8 @@ namespace CommDTM.UI.Display {
             this.lblTitle.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_WriteOnly;
             this.lblTitle.Dock = System.Windows.Forms.DockStyle.Fill;
             this.lblTitle.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblTitle.LabelType = GuiControls.Controls.EnumBaseLabelType.Labelbase_VariableValue;
-            this.lblTitle.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_General;
+            this.lblTitle.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblTitle.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblTitle.Location = new System.Drawing.Point(0, 0);
             this.lblTitle.Name = "lblTitle";
             this.lblTitle.Size = new System.Drawing.Size(1348, 72);
@@ -165,7 +165,7 @@ namespace CommDTM.UI.Display {
             this.lblTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.lblTitle.UseValidity = true;
             this.lblTitle.VariableName = "LabelAddressListTitle";
-            this.lblTitle.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.enumWriteValueMode_General;
+            this.lblTitle.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.UseContainerSetting;
             // 
             // pnlData
             // 
@@ -192,8 +192,8 @@ namespace CommDTM.UI.Display {
             // 
             this.lblBannerMessage.AccessType = SDKTYPELIBLib.enumSDKAccessType.enumSDKAccessType_WriteOnly;
             this.lblBannerMessage.AutoSize = true;
-            this.lblBannerMessage.LabelType = GuiControls.Controls.EnumBaseLabelType.Labelbase_VariableValue;
-            this.lblBannerMessage.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.enumSDKLabelUsage_General;
+            this.lblBannerMessage.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblBannerMessage.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblBannerMessage.Location = new System.Drawing.Point(174, 40);
             this.lblBannerMessage.Name = "lblBannerMessage";
             this.lblBannerMessage.Size = new System.Drawing.Size(392, 79);
@@ -202,7 +202,7 @@ namespace CommDTM.UI.Display {
             this.lblBannerMessage.Text = "DTM is searching for HART Devices. Please wait a moment.";
             this.lblBannerMessage.UseValidity = true;
             this.lblBannerMessage.VariableName = "";
-            this.lblBannerMessage.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.enumWriteValueMode_General;
+            this.lblBannerMessage.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.UseContainerSetting;
             // 
             // txbNewPath
             // 

@@ -73,8 +73,8 @@ namespace CommDTM.UI.Display
             // 
             this.lblSerialInterface.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblSerialInterface.AutoSize = true;
-            this.lblSerialInterface.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblSerialInterface.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblSerialInterface.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblSerialInterface.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblSerialInterface.Location = new System.Drawing.Point(30, 19);
             this.lblSerialInterface.Name = "lblSerialInterface";
             this.lblSerialInterface.Size = new System.Drawing.Size(80, 17);
@@ -84,14 +84,14 @@ namespace CommDTM.UI.Display
             this.lblSerialInterface.UseCompatibleTextRendering = true;
             this.lblSerialInterface.UseValidity = true;
             this.lblSerialInterface.VariableName = "";
-            this.lblSerialInterface.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblSerialInterface.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblHARTProtocol
             // 
             this.lblHARTProtocol.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblHARTProtocol.AutoSize = true;
-            this.lblHARTProtocol.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblHARTProtocol.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblHARTProtocol.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblHARTProtocol.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblHARTProtocol.Location = new System.Drawing.Point(30, 185);
             this.lblHARTProtocol.Name = "lblHARTProtocol";
             this.lblHARTProtocol.Size = new System.Drawing.Size(79, 13);
@@ -100,14 +100,14 @@ namespace CommDTM.UI.Display
             this.lblHARTProtocol.Text = "HART Protocol";
             this.lblHARTProtocol.UseValidity = true;
             this.lblHARTProtocol.VariableName = "";
-            this.lblHARTProtocol.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblHARTProtocol.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblAddressScan
             // 
             this.lblAddressScan.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblAddressScan.AutoSize = true;
-            this.lblAddressScan.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblAddressScan.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblAddressScan.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblAddressScan.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblAddressScan.Location = new System.Drawing.Point(30, 273);
             this.lblAddressScan.Name = "lblAddressScan";
             this.lblAddressScan.Size = new System.Drawing.Size(73, 13);
@@ -116,14 +116,14 @@ namespace CommDTM.UI.Display
             this.lblAddressScan.Text = "Address Scan";
             this.lblAddressScan.UseValidity = true;
             this.lblAddressScan.VariableName = "";
-            this.lblAddressScan.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblAddressScan.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblCommTimeout
             // 
             this.lblCommTimeout.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblCommTimeout.AutoSize = true;
-            this.lblCommTimeout.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblCommTimeout.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblCommTimeout.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCommTimeout.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCommTimeout.Location = new System.Drawing.Point(30, 333);
             this.lblCommTimeout.Name = "lblCommTimeout";
             this.lblCommTimeout.Size = new System.Drawing.Size(120, 13);
@@ -132,7 +132,7 @@ namespace CommDTM.UI.Display
             this.lblCommTimeout.Text = "Communication Timeout";
             this.lblCommTimeout.UseValidity = true;
             this.lblCommTimeout.VariableName = "";
-            this.lblCommTimeout.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblCommTimeout.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // cmbSerialInterface
             // 
@@ -143,7 +143,7 @@ namespace CommDTM.UI.Display
             this.cmbSerialInterface.Name = "cmbSerialInterface";
             this.cmbSerialInterface.ReadOnlyBackColor = Color.Empty;
             this.cmbSerialInterface.Scope = "GLOBAL";
-            this.cmbSerialInterface.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_BOTH_CAPTION_AND_VALUE;
+            this.cmbSerialInterface.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.UseItemVariable;
             this.cmbSerialInterface.Size = new System.Drawing.Size(436, 21);
             this.cmbSerialInterface.TabIndex = 0;
             // 
@@ -156,7 +156,7 @@ namespace CommDTM.UI.Display
             this.cmbMaster.Name = "cmbMaster";
             this.cmbMaster.ReadOnlyBackColor = Color.Empty;
             this.cmbMaster.Scope = "GLOBAL";
-            this.cmbMaster.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbMaster.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbMaster.Size = new System.Drawing.Size(187, 21);
             this.cmbMaster.TabIndex = 6;
             // 
@@ -169,7 +169,7 @@ namespace CommDTM.UI.Display
             this.cmbNumberOfCommunicationretries.Name = "cmbNumberOfCommunicationretries";
             this.cmbNumberOfCommunicationretries.ReadOnlyBackColor = Color.Empty;
             this.cmbNumberOfCommunicationretries.Scope = "GLOBAL";
-            this.cmbNumberOfCommunicationretries.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbNumberOfCommunicationretries.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbNumberOfCommunicationretries.Size = new System.Drawing.Size(187, 21);
             this.cmbNumberOfCommunicationretries.TabIndex = 8;
             // 
@@ -182,7 +182,7 @@ namespace CommDTM.UI.Display
             this.cmbPreamble.Name = "cmbPreamble";
             this.cmbPreamble.ReadOnlyBackColor = Color.Empty;
             this.cmbPreamble.Scope = "GLOBAL";
-            this.cmbPreamble.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbPreamble.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbPreamble.Size = new System.Drawing.Size(187, 21);
             this.cmbPreamble.TabIndex = 7;
             // 
@@ -195,7 +195,7 @@ namespace CommDTM.UI.Display
             this.cmbStartAddress.Name = "cmbStartAddress";
             this.cmbStartAddress.ReadOnlyBackColor = Color.Empty;
             this.cmbStartAddress.Scope = "GLOBAL";
-            this.cmbStartAddress.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_BOTH_CAPTION_AND_VALUE;
+            this.cmbStartAddress.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.UseItemVariable;
             this.cmbStartAddress.Size = new System.Drawing.Size(187, 21);
             this.cmbStartAddress.TabIndex = 9;
             // 
@@ -208,7 +208,7 @@ namespace CommDTM.UI.Display
             this.cmbEndAddress.Name = "cmbEndAddress";
             this.cmbEndAddress.ReadOnlyBackColor = Color.Empty;
             this.cmbEndAddress.Scope = "GLOBAL";
-            this.cmbEndAddress.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_BOTH_CAPTION_AND_VALUE;
+            this.cmbEndAddress.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.UseItemVariable;
             this.cmbEndAddress.Size = new System.Drawing.Size(187, 21);
             this.cmbEndAddress.TabIndex = 10;
             // 
@@ -216,8 +216,8 @@ namespace CommDTM.UI.Display
             // 
             this.lblMaster.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblMaster.AutoSize = true;
-            this.lblMaster.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblMaster.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblMaster.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblMaster.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblMaster.Location = new System.Drawing.Point(218, 185);
             this.lblMaster.Name = "lblMaster";
             this.lblMaster.Size = new System.Drawing.Size(39, 13);
@@ -226,14 +226,14 @@ namespace CommDTM.UI.Display
             this.lblMaster.Text = "Master";
             this.lblMaster.UseValidity = true;
             this.lblMaster.VariableName = "";
-            this.lblMaster.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblMaster.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblPreamble
             // 
             this.lblPreamble.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblPreamble.AutoSize = true;
-            this.lblPreamble.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblPreamble.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblPreamble.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblPreamble.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblPreamble.Location = new System.Drawing.Point(218, 210);
             this.lblPreamble.Name = "lblPreamble";
             this.lblPreamble.Size = new System.Drawing.Size(51, 13);
@@ -242,14 +242,14 @@ namespace CommDTM.UI.Display
             this.lblPreamble.Text = "Preamble";
             this.lblPreamble.UseValidity = true;
             this.lblPreamble.VariableName = "";
-            this.lblPreamble.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblPreamble.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblNumberOfCommunicationretries
             // 
             this.lblNumberOfCommunicationretries.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblNumberOfCommunicationretries.AutoSize = true;
-            this.lblNumberOfCommunicationretries.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblNumberOfCommunicationretries.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblNumberOfCommunicationretries.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblNumberOfCommunicationretries.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblNumberOfCommunicationretries.Location = new System.Drawing.Point(218, 236);
             this.lblNumberOfCommunicationretries.Name = "lblNumberOfCommunicationretries";
             this.lblNumberOfCommunicationretries.Size = new System.Drawing.Size(164, 13);
@@ -258,14 +258,14 @@ namespace CommDTM.UI.Display
             this.lblNumberOfCommunicationretries.Text = "Number of Communication Reries";
             this.lblNumberOfCommunicationretries.UseValidity = true;
             this.lblNumberOfCommunicationretries.VariableName = "";
-            this.lblNumberOfCommunicationretries.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblNumberOfCommunicationretries.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblStartAddress
             // 
             this.lblStartAddress.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblStartAddress.AutoSize = true;
-            this.lblStartAddress.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblStartAddress.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblStartAddress.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblStartAddress.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblStartAddress.Location = new System.Drawing.Point(218, 273);
             this.lblStartAddress.Name = "lblStartAddress";
             this.lblStartAddress.Size = new System.Drawing.Size(70, 13);
@@ -274,14 +274,14 @@ namespace CommDTM.UI.Display
             this.lblStartAddress.Text = "Start Address";
             this.lblStartAddress.UseValidity = true;
             this.lblStartAddress.VariableName = "";
-            this.lblStartAddress.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblStartAddress.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblEndAddress
             // 
             this.lblEndAddress.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblEndAddress.AutoSize = true;
-            this.lblEndAddress.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblEndAddress.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblEndAddress.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblEndAddress.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblEndAddress.Location = new System.Drawing.Point(218, 299);
             this.lblEndAddress.Name = "lblEndAddress";
             this.lblEndAddress.Size = new System.Drawing.Size(67, 13);
@@ -290,7 +290,7 @@ namespace CommDTM.UI.Display
             this.lblEndAddress.Text = "End Address";
             this.lblEndAddress.UseValidity = true;
             this.lblEndAddress.VariableName = "";
-            this.lblEndAddress.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblEndAddress.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // cmbCommTimeout
             // 
@@ -302,7 +302,7 @@ namespace CommDTM.UI.Display
             this.cmbCommTimeout.Name = "cmbCommTimeout";
             this.cmbCommTimeout.ReadOnlyBackColor = Color.Empty;
             this.cmbCommTimeout.Scope = "GLOBAL";
-            this.cmbCommTimeout.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_BOTH_CAPTION_AND_VALUE;
+            this.cmbCommTimeout.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.UseItemVariable;
             this.cmbCommTimeout.Size = new System.Drawing.Size(174, 21);
             this.cmbCommTimeout.TabIndex = 11;
             // 
@@ -311,8 +311,8 @@ namespace CommDTM.UI.Display
             this.lblCommTimeoutUnit.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblCommTimeoutUnit.AutoSize = true;
             this.lblCommTimeoutUnit.ImageAlign = ContentAlignment.BottomRight;
-            this.lblCommTimeoutUnit.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblCommTimeoutUnit.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblCommTimeoutUnit.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblCommTimeoutUnit.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblCommTimeoutUnit.Location = new System.Drawing.Point(642, 333);
             this.lblCommTimeoutUnit.Name = "lblCommTimeoutUnit";
             this.lblCommTimeoutUnit.Size = new System.Drawing.Size(12, 13);
@@ -321,14 +321,14 @@ namespace CommDTM.UI.Display
             this.lblCommTimeoutUnit.Text = "s";
             this.lblCommTimeoutUnit.UseValidity = true;
             this.lblCommTimeoutUnit.VariableName = "";
-            this.lblCommTimeoutUnit.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblCommTimeoutUnit.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblBaudrate
             // 
             this.lblBaudrate.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblBaudrate.AutoSize = true;
-            this.lblBaudrate.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblBaudrate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblBaudrate.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblBaudrate.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblBaudrate.Location = new System.Drawing.Point(218, 44);
             this.lblBaudrate.Name = "lblBaudrate";
             this.lblBaudrate.Size = new System.Drawing.Size(50, 13);
@@ -337,14 +337,14 @@ namespace CommDTM.UI.Display
             this.lblBaudrate.Text = "Baudrate";
             this.lblBaudrate.UseValidity = true;
             this.lblBaudrate.VariableName = "";
-            this.lblBaudrate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblBaudrate.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblRTSControl
             // 
             this.lblRTSControl.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblRTSControl.AutoSize = true;
-            this.lblRTSControl.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblRTSControl.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblRTSControl.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblRTSControl.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblRTSControl.Location = new System.Drawing.Point(218, 148);
             this.lblRTSControl.Name = "lblRTSControl";
             this.lblRTSControl.Size = new System.Drawing.Size(65, 13);
@@ -353,7 +353,7 @@ namespace CommDTM.UI.Display
             this.lblRTSControl.Text = "RTS Control";
             this.lblRTSControl.UseValidity = true;
             this.lblRTSControl.VariableName = "";
-            this.lblRTSControl.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblRTSControl.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // cmbBaudrate
             // 
@@ -364,7 +364,7 @@ namespace CommDTM.UI.Display
             this.cmbBaudrate.Name = "cmbBaudrate";
             this.cmbBaudrate.ReadOnlyBackColor = Color.Empty;
             this.cmbBaudrate.Scope = "GLOBAL";
-            this.cmbBaudrate.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbBaudrate.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbBaudrate.Size = new System.Drawing.Size(187, 21);
             this.cmbBaudrate.TabIndex = 1;
             // 
@@ -377,7 +377,7 @@ namespace CommDTM.UI.Display
             this.cmbRTSControl.Name = "cmbRTSControl";
             this.cmbRTSControl.ReadOnlyBackColor = Color.Empty;
             this.cmbRTSControl.Scope = "GLOBAL";
-            this.cmbRTSControl.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbRTSControl.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbRTSControl.Size = new System.Drawing.Size(187, 21);
             this.cmbRTSControl.TabIndex = 3;
             // 
@@ -385,8 +385,8 @@ namespace CommDTM.UI.Display
             // 
             this.lblNumberOfStopBits.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblNumberOfStopBits.AutoSize = true;
-            this.lblNumberOfStopBits.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblNumberOfStopBits.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblNumberOfStopBits.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblNumberOfStopBits.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblNumberOfStopBits.Location = new System.Drawing.Point(218, 70);
             this.lblNumberOfStopBits.Name = "lblNumberOfStopBits";
             this.lblNumberOfStopBits.Size = new System.Drawing.Size(101, 13);
@@ -395,14 +395,14 @@ namespace CommDTM.UI.Display
             this.lblNumberOfStopBits.Text = "Number of Stop Bits";
             this.lblNumberOfStopBits.UseValidity = true;
             this.lblNumberOfStopBits.VariableName = "";
-            this.lblNumberOfStopBits.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblNumberOfStopBits.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblDTRControl
             // 
             this.lblDTRControl.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblDTRControl.AutoSize = true;
-            this.lblDTRControl.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblDTRControl.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblDTRControl.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblDTRControl.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblDTRControl.Location = new System.Drawing.Point(218, 122);
             this.lblDTRControl.Name = "lblDTRControl";
             this.lblDTRControl.Size = new System.Drawing.Size(66, 13);
@@ -411,14 +411,14 @@ namespace CommDTM.UI.Display
             this.lblDTRControl.Text = "DTR Control";
             this.lblDTRControl.UseValidity = true;
             this.lblDTRControl.VariableName = "";
-            this.lblDTRControl.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblDTRControl.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // lblParity
             // 
             this.lblParity.AccessType = SDKTYPELIBLib.enumSDKAccessType.ACCESS_USER;
             this.lblParity.AutoSize = true;
-            this.lblParity.LabelType = GuiControls.Controls.EnumBaseLabelType.BASE_LABEL_COMBO_BOX;
-            this.lblParity.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.SDK_USAGE_DEFAULT;
+            this.lblParity.LabelType = GuiControls.Controls.EnumBaseLabelType.Label;
+            this.lblParity.LabelUsage = GuiControls.Interfaces.enumSDKLabelUsage.Text;
             this.lblParity.Location = new System.Drawing.Point(218, 96);
             this.lblParity.Name = "lblParity";
             this.lblParity.Size = new System.Drawing.Size(33, 13);
@@ -427,7 +427,7 @@ namespace CommDTM.UI.Display
             this.lblParity.Text = "Parity";
             this.lblParity.UseValidity = true;
             this.lblParity.VariableName = "";
-            this.lblParity.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.Instant;
+            this.lblParity.WriteValueMode = GuiControls.Interfaces.enumWriteValueMode.AutoWrite;
             // 
             // cmbNumberOfStopBits
             // 
@@ -438,7 +438,7 @@ namespace CommDTM.UI.Display
             this.cmbNumberOfStopBits.Name = "cmbNumberOfStopBits";
             this.cmbNumberOfStopBits.ReadOnlyBackColor = Color.Empty;
             this.cmbNumberOfStopBits.Scope = "GLOBAL";
-            this.cmbNumberOfStopBits.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbNumberOfStopBits.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbNumberOfStopBits.Size = new System.Drawing.Size(187, 21);
             this.cmbNumberOfStopBits.TabIndex = 2;
             // 
@@ -451,7 +451,7 @@ namespace CommDTM.UI.Display
             this.cmbDTRControl.Name = "cmbDTRControl";
             this.cmbDTRControl.ReadOnlyBackColor = Color.Empty;
             this.cmbDTRControl.Scope = "GLOBAL";
-            this.cmbDTRControl.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbDTRControl.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbDTRControl.Size = new System.Drawing.Size(187, 21);
             this.cmbDTRControl.TabIndex = 4;
             // 
@@ -464,7 +464,7 @@ namespace CommDTM.UI.Display
             this.cmbParity.Name = "cmbParity";
             this.cmbParity.ReadOnlyBackColor = Color.Empty;
             this.cmbParity.Scope = "GLOBAL";
-            this.cmbParity.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.SDK_SHOW_CAPTION;
+            this.cmbParity.ShowEnumItems = GuiControls.Controls.enumSDKShowEnumItems.AllItems;
             this.cmbParity.Size = new System.Drawing.Size(187, 21);
             this.cmbParity.TabIndex = 5;
             // 

@@ -519,7 +519,7 @@ namespace CommDTM.Variables.BaseClasses
         {
             // The online dataset requires an online object; unlike ValueObjectOnline, there is no
             // null check here.
-            return dataset == DATASET.Offline
+            return dataset == DATASET.OFFLINE
                 ? GenericDataObject.Value
                 : GenericDataObjectOnline.Value;
         }
@@ -549,7 +549,7 @@ namespace CommDTM.Variables.BaseClasses
 
             if (bo.SupportOnlineVariables)
             {
-                GenericDataObjectOnline = bo.GetObject(DATASET.Online, Id);
+                GenericDataObjectOnline = bo.GetObject(DATASET.ONLINE, Id);
                 // A null online default leaves the online object with whatever value the business
                 // object gave it.
                 if (DefaultValueOnlineObject != null)
@@ -643,7 +643,7 @@ namespace CommDTM.Variables.BaseClasses
         private void OnGenericDataObjectChanged(CWGenericDataType dataobject)
         {
             //test if this is the localobject
-            if (dataobject.DataSet == DATASET.Offline)
+            if (dataobject.DataSet == DATASET.OFFLINE)
             {
                 // Offline changes are reported with frompersistentdata false. The overridable hook
                 // runs before external subscribers.
@@ -713,7 +713,7 @@ namespace CommDTM.Variables.BaseClasses
         /// </summary>
         public void SetValue(DATASET dataset, object value)
         {
-            if (dataset == DATASET.Offline)
+            if (dataset == DATASET.OFFLINE)
                 GenericDataObject.Value = value;
             else
                 GenericDataObjectOnline.Value = value;
