@@ -82,13 +82,13 @@ namespace CommDTM
                 base.OnInitializeDataset(devdesc);
 
                 //Private Dialog enable 
-                this.AddObjectInt((int)OBJID.VarPrivateDialogsEnabled, 0);
+                this.AddObjectInt((int)OBJID.VarPrivateDialogsEnabled, 0, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 //Communication Enabled 
-                this.AddObjectInt((int)OBJID.VarConnected, 0);
+                this.AddObjectInt((int)OBJID.VarConnected, 0, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 //Communication Interface 
-                this.AddDataItem(new DataItem<int>(OBJID.VarCommunicationInterface, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarCommunicationInterface, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
                 this.AddDataItem(new DataItem<string>(OBJID.VarCommunicationInterfaceList, CreateCommInterfaceList(), false, false));
 
                 //serial Interface
@@ -100,44 +100,44 @@ namespace CommDTM
 
                 //Communication settings 
                 //Master Type
-                this.AddDataItem(new DataItem<int>(OBJID.VarMasterType, 1, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarMasterType, 1, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 //Preamble Count
-                this.AddDataItem(new DataItem<int>(OBJID.VarPreambleCount, 5, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarPreambleCount, 5, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 //Retries 
-                this.AddDataItem(new DataItem<int>(OBJID.VarRetries, 3, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarRetries, 3, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
                 
                 //Address Scan start
-                this.AddDataItem(new DataItem<int>(OBJID.VarScanStartAddress, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarScanStartAddress, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
                 // This yields 61 entries, "0=0|1=1|...|60=60". Start and stop addresses share the
                 // same range.
                 this.AddDataItem(new DataItem<string>(OBJID.VarScanStartAddressList, CreateNumberList(0, 60), false, true));
 
                 //Address Scan stop
-                this.AddDataItem(new DataItem<int>(OBJID.VarScanStopAddress, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarScanStopAddress, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
                 this.AddDataItem(new DataItem<string>(OBJID.VarScanStopAddressList, CreateNumberList(0, 60), false, true));
 
                 //Communication Timeout + timeput unit 
-                this.AddDataItem(new DataItem<int>(OBJID.VarCommunicationTimeout, 2, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarCommunicationTimeout, 2, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
                 // The timeout list starts at 1, so zero is never offered, and the default of 2
                 // lies inside it.
                 this.AddDataItem(new DataItem<string>(OBJID.VarCommunicationTimeoutList, CreateNumberList(1, 60), false, true));
 
                 //Baud Rate 
-                this.AddDataItem(new DataItem<int>(OBJID.VarBaudRate, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarBaudRate, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 //RTS
-                this.AddDataItem(new DataItem<int>(OBJID.VarRts, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarRts, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
              
                 //Nr. of stopbits 
-                this.AddDataItem(new DataItem<int>(OBJID.VarNumofStopBits, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarNumofStopBits, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 //DTR 
-                this.AddDataItem(new DataItem<int>(OBJID.VarDtr, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarDtr, 0, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 //Parity
-                this.AddDataItem(new DataItem<int>(OBJID.VarParity, 1, true, true) { ReadOnlyOffline = enumReadOnlyHandling.NO_WRITE_OFFLINE });
+                this.AddDataItem(new DataItem<int>(OBJID.VarParity, 1, true, true) { ReadOnlyOffline = enumReadOnlyHandling.ReadOnlyOffline });
 
                 this.AddDataItem(new DataItem<string>(OBJID.LabelCommunicationTimeoutUnit, string.Empty, false, false));
 
@@ -146,50 +146,50 @@ namespace CommDTM
                 this.AddDataItem(new DataItem<string>(OBJID.LabelHartProtocoll, string.Empty, false, false));
 
                 //DeviceName
-                this.AddObjectInt((int)OBJID.VarDtmName, devdesc.DeviceName);
+                this.AddObjectInt((int)OBJID.VarDtmName, devdesc.DeviceName, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 //DevicePicture
-                this.AddObjectInt((int)OBJID.VarDevicePicture, devdesc.DevicePicture);
+                this.AddObjectInt((int)OBJID.VarDevicePicture, devdesc.DevicePicture, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.DT_Tag, string.Empty);
+                this.AddObjectInt((int)OBJID.DT_Tag, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.DT_Long_Tag, string.Empty);
+                this.AddObjectInt((int)OBJID.DT_Long_Tag, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarDtmVersion, this.dtmInfo.CDEVDTM_VERSION);
+                this.AddObjectInt((int)OBJID.VarDtmVersion, this.dtmInfo.CDEVDTM_VERSION, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarDtmBuildDate, this.dtmInfo.CDEV_DATE.ToShortDateString());
+                this.AddObjectInt((int)OBJID.VarDtmBuildDate, this.dtmInfo.CDEV_DATE.ToShortDateString(), string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 // This is the directory of the assembly that defines the runtime type of this
                 // object.
-                this.AddObjectInt((int)OBJID.VarDtmInstallPath, Path.GetDirectoryName(Assembly.GetAssembly(this.GetType()).Location));
+                this.AddObjectInt((int)OBJID.VarDtmInstallPath, Path.GetDirectoryName(Assembly.GetAssembly(this.GetType()).Location), string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarDtmManufacturer, this.dtmInfo.CDEV_COMPANY);
+                this.AddObjectInt((int)OBJID.VarDtmManufacturer, this.dtmInfo.CDEV_COMPANY, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.ProjectTagModemAddress, string.Empty);
+                this.AddObjectInt((int)OBJID.ProjectTagModemAddress, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarError, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarError, 0, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarComplError, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarComplError, 0, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarCommandResponseCode, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarCommandResponseCode, 0, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarCommandResponseStatus, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarCommandResponseStatus, 0, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarDeviceStatus, 0, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarDeviceStatus, 0, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarCommandErrorMessage, string.Empty, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarCommandErrorMessage, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
-                this.AddObjectInt((int)OBJID.VarProcessVariables, string.Empty, enumReadOnlyHandling.NO_WRITE_ONLINE);
+                this.AddObjectInt((int)OBJID.VarProcessVariables, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, enumReadOnlyHandling.ReadOnlyOnline, false);
 
                 // Each collection adds its own object.
                 this.varChildrenList.InitializeDataset();
 
                 this.varChildrenAddresses.InitializeDataset();
 
-                this.AddObjectInt((int)OBJID.DeviceAddressAssignmentAddressScanWarningResult, 0);
+                this.AddObjectInt((int)OBJID.DeviceAddressAssignmentAddressScanWarningResult, 0, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 //cal locking
-                this.AddObjectInt((int)OBJID.VarLock, string.Empty);
+                this.AddObjectInt((int)OBJID.VarLock, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 CommDTM.Variables.VarDeviceAddressAssignmentList.Init(this);
 
@@ -197,11 +197,11 @@ namespace CommDTM
 
                 // Written by the device address list (refresh request, new address) and by each
                 // transaction (communication log record).
-                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentListRefresh, string.Empty);
+                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentListRefresh, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentNewAddress, string.Empty);
+                this.AddObjectInt((int)OBJID.VarDeviceAddressAssignmentNewAddress, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
-                this.AddObjectInt((int)OBJID.VarCommunicationLogList, string.Empty);
+                this.AddObjectInt((int)OBJID.VarCommunicationLogList, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
                 // Print
                 PrintRootMenu root = new PrintRootMenu(this.Tracer, OBJID.MenuConfigurationExtModem.ToString());
@@ -227,7 +227,7 @@ namespace CommDTM
             {
                 // Any exception during setup is traced and swallowed, so the dataset may be left
                 // partly built and TraceOut is skipped.
-                this.Tracer.Exception(TRACE_MODULE.TM_CCT_IMPLEMENTATION, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
 
@@ -412,7 +412,7 @@ namespace CommDTM
         /// <param name="newState">new state</param>
         private void OnStateChange(FDT_STATE oldState, FDT_STATE newState)
         {
-            if (newState == FDT_STATE.FDT_STATE_ONLINE)
+            if (newState == FDT_STATE.ONLINE)
             {
                 // The ActiveX handler is registered each time the DTM enters the online state.
                 this.DTMModule.ActiveX.AddDelegate(this.OnActiveXChange);
@@ -478,7 +478,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                this.Tracer.Exception(TRACE_MODULE.TM_CCT_IMPLEMENTATION, e);
+                this.Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
 
             IDtmParameter parameter = dtm as IDtmParameter;

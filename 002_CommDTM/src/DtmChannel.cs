@@ -149,7 +149,7 @@ namespace CommDTM
             catch (Exception ex)
             {
                 bResult = false;
-                Tracer.Exception(TRACE_MODULE.TM_COMM, ex);
+                Tracer.Exception(TRACE_MODULE.COMMUNICATION, ex);
             }
 
             return bResult;
@@ -261,7 +261,7 @@ namespace CommDTM
             }
             catch (Exception ex)
             {
-                Tracer.Exception(TRACE_MODULE.TM_COMM, ex);
+                Tracer.Exception(TRACE_MODULE.COMMUNICATION, ex);
             }
         }
 

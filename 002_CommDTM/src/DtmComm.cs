@@ -121,27 +121,27 @@ namespace CommDTM
                 // The client is only created when starting from offline. A call that finds the DTM
                 // already going online or in operation resumes at that later step, and each step
                 // runs only if the one before it succeeded.
-                if (result && DTMModule.CurrentState == FDT_STATE.FDT_OFFLINE)
+                if (result && DTMModule.CurrentState == FDT_STATE.COMMUNICATIONSET)
                 {
                     InitializeHartMaster();
-                    result = FDTStateChangeRequest(FDT_STATE.FDT_GOING_ONLINE);
+                    result = FDTStateChangeRequest(FDT_STATE.GOINGONLINE);
                 }
 
-                if (result && DTMModule.CurrentState == FDT_STATE.FDT_GOING_ONLINE)
+                if (result && DTMModule.CurrentState == FDT_STATE.GOINGONLINE)
                 {
                     result = GoingOnline();
                 }
 
-                if (result && DTMModule.CurrentState == FDT_STATE.FDT_IN_OPERATION)
+                if (result && DTMModule.CurrentState == FDT_STATE.ONLINE_VALIDATING)
                 {
-                    result = FDTStateChangeRequest(FDT_STATE.FDT_ONLINE);
+                    result = FDTStateChangeRequest(FDT_STATE.ONLINE);
                 }
 
                 Tracer.TraceOut();
             }
             catch (Exception ex)
             {
-                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.TM_COMM, ex);
+                Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, ex);
             }
 
             return result;
@@ -219,20 +219,20 @@ namespace CommDTM
                             DTMModule.Events.OnErrorMessage(string.Format("HartMaster exited unexpectedly with code {0}", e.ExitCode));
 
                             // Same order as DisconnectRequest: close the port, go to
-                            // GOING_OFFLINE, dispose the client, then go to OFFLINE.
+                            // GOINGOFFLINE, dispose the client, then go to COMMUNICATIONSET.
                             MasterClient.ClosePort();
 
-                            FDTStateChangeRequest(FDT_STATE.FDT_GOING_OFFLINE);
+                            FDTStateChangeRequest(FDT_STATE.GOINGOFFLINE);
                             MasterClient.Dispose();
                             MasterClient = null;
-                            FDTStateChangeRequest(FDT_STATE.FDT_OFFLINE);
+                            FDTStateChangeRequest(FDT_STATE.COMMUNICATIONSET);
 
                             return true;
                         }));
                 };
 
                 // finish going online
-                result = FDTStateChangeRequest(FDT_STATE.FDT_IN_OPERATION);
+                result = FDTStateChangeRequest(FDT_STATE.ONLINE_VALIDATING);
             }
             else
             {
@@ -240,7 +240,7 @@ namespace CommDTM
                 // ConnectRequest starts again with a new client.
                 MasterClient.Dispose();
                 MasterClient = null;
-                FDTStateChangeRequest(FDT_STATE.FDT_OFFLINE);
+                FDTStateChangeRequest(FDT_STATE.COMMUNICATIONSET);
             }
 
             return result;
@@ -257,7 +257,7 @@ namespace CommDTM
             try
             {
                 Tracer.TraceIn();
-                if (DTMModule.CurrentState == FDT_STATE.FDT_ONLINE)
+                if (DTMModule.CurrentState == FDT_STATE.ONLINE)
                 {
                     StopCommunication();
 
@@ -265,16 +265,16 @@ namespace CommDTM
                     // already have disposed the client and set it to null.
                     MasterClient?.ClosePort();
 
-                    FDTStateChangeRequest(FDT_STATE.FDT_GOING_OFFLINE);
+                    FDTStateChangeRequest(FDT_STATE.GOINGOFFLINE);
                     MasterClient?.Dispose();
                     MasterClient = null;
-                    FDTStateChangeRequest(FDT_STATE.FDT_OFFLINE);
+                    FDTStateChangeRequest(FDT_STATE.COMMUNICATIONSET);
                 }
                 Tracer.TraceOut();
             }
             catch (Exception ex)
             {
-                Tracer.Exception(TRACE_MODULE.TM_COMM, ex);
+                Tracer.Exception(TRACE_MODULE.COMMUNICATION, ex);
             }
             return true;
         }

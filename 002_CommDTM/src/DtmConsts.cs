@@ -34,7 +34,7 @@ namespace CommDTM
                 string.Empty,        //Model name of device
                 string.Empty,        //Hardware version of DTM
                 string.Empty,        //Software version of DTM
-                DTMACCESS.FDTDEVICE, //Supported DTM-Interface
+                DTMACCESS.READONLY, //Supported DTM-Interface
                 version,             //Version of DTM
                 date                 //Date of DTM Version
             )
@@ -45,7 +45,7 @@ namespace CommDTM
             foreach (var cat in BusCategories.Hart)
             {
                 // Every HART bus category is registered as MONO_COMM.
-                dti.AddBusCategory(cat.Id.ToString(), cat.DispayName, COMMTYPE.MONO_COMM);
+                dti.AddBusCategory(cat.Id.ToString(), cat.DispayName, COMMTYPE.SUPPORTED);
             }
 
             foreach (var langid in langids)

@@ -68,7 +68,7 @@ namespace CommDTM
 			{
 				Tracer.TraceIn();
 				
-				Configuration.ExportMode = EXPORT.AllFunctions;
+				Configuration.ExportMode = EXPORT.ALL;
 	
 				// A false result is reported to the frame but does not stop construction. Messages
 				// from the business object are routed to the frame's error event.
@@ -93,7 +93,7 @@ namespace CommDTM
 			}
 			catch (Exception e)
 			{
-				Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+				Tracer.Exception(TRACE_MODULE.DTM1, e);
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace CommDTM
 			}
 			catch (Exception e)
 			{
-				Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+				Tracer.Exception(TRACE_MODULE.DTM1, e);
 			}
 
 			return bResult;
@@ -198,7 +198,7 @@ namespace CommDTM
 
                 ParameterInfo.Initialize(DtmDeviceName, 
                     dtmInfo.CDEV_COMPANY, 
-                    DTMACCESS.ReadOnly, 
+                    DTMACCESS.READONLY, 
                     dtmInfo.CDEVDTM_VERSION, 
                     dtmInfo.CDEV_DATE);
 
@@ -212,7 +212,7 @@ namespace CommDTM
                 // Each HART bus category is announced as serial communication.
                 foreach (BusCategory busCategory in BusCategories.Hart)
                 {
-                    ParameterInfo.AddBusCategory(busCategory.Id.ToString(), busCategory.DispayName, COMMTYPE.Serial);
+                    ParameterInfo.AddBusCategory(busCategory.Id.ToString(), busCategory.DispayName, COMMTYPE.SUPPORTED);
                 }
 
                 //device image
@@ -224,7 +224,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             
             return bResult;
@@ -246,23 +246,23 @@ namespace CommDTM
                 
                 // The last argument is a COM ProgId and must match the ProgId of the control
                 // class. An open UI function is Enabled; otherwise it is only Visible.
-                FuncInfo.AddStandardFunction(APPLIDS.APPLID_SYSTEM_DEVICE, string.Empty, string.Empty, 100, ((DtmBo)BOModule).IsUiFunctionOpen(100) ? STATUS.Enabled : STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.ConfigCtrl");
+                FuncInfo.AddStandardFunction(APPLIDS.CONFIGURATION, string.Empty, string.Empty, 100, ((DtmBo)BOModule).IsUiFunctionOpen(100) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI | FEATURE.PRINTABLE, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.ConfigCtrl");
 
-                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelReassignAddress.ToString(), "#SlotAssignment#"), string.Empty, string.Empty, 200, ((DtmBo)BOModule).IsUiFunctionOpen(200) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AdrAssignCtrl");
+                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelReassignAddress.ToString(), "#SlotAssignment#"), string.Empty, string.Empty, 200, ((DtmBo)BOModule).IsUiFunctionOpen(200) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AdrAssignCtrl");
                 
                 // Unlike the other entries, this one is Disabled while not open.
-                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.Enabled : STATUS.Disabled, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
+                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.ENABLED : STATUS.NOTHING, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
                 
-				FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelCommunicationLog.ToString(), "#CommunicationLog#"), string.Empty, string.Empty, 400, ((DtmBo)BOModule).IsUiFunctionOpen(400) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.CommLogControl");
+				FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelCommunicationLog.ToString(), "#CommunicationLog#"), string.Empty, string.Empty, 400, ((DtmBo)BOModule).IsUiFunctionOpen(400) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.CommLogControl");
 
-                FuncInfo.AddUserFunction(DianavLoc(DianavLocID.MenuAbout, "#About#"), string.Empty, string.Empty, 300, ((DtmBo)BOModule).IsUiFunctionOpen(300) ? STATUS.Enabled : STATUS.Visible, FEATURE.Disabled, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AboutControl");
+                FuncInfo.AddUserFunction(DianavLoc(DianavLocID.MenuAbout, "#About#"), string.Empty, string.Empty, 300, ((DtmBo)BOModule).IsUiFunctionOpen(300) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AboutControl");
 
                 if (!string.IsNullOrEmpty(((DtmBo)BOModule).DeviceDescriptor.HelpFilename))
                 {
                     // Id 190 must match the check in HandleIDtm_InvokeFunctionRequest. No control
                     // ProgId is passed here, so invoking it goes through that handler. The entry
                     // is only listed when a help file name exists.
-                    FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(OBJID.MenuHelp.ToString(), "#Help#"), string.Empty, string.Empty, 190, STATUS.Visible, FEATURE.Normal, string.Empty, string.Empty, DATASET.OFFLINE);
+                    FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(OBJID.MenuHelp.ToString(), "#Help#"), string.Empty, string.Empty, 190, STATUS.ENABLED, FEATURE.HASGUI | FEATURE.PRINTABLE, string.Empty, string.Empty, DATASET.OFFLINE);
                 }
 
                 bResult = true;
@@ -271,7 +271,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             return bResult;
         }
@@ -340,7 +340,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
 
             return bResult;
@@ -377,7 +377,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
 
             return bResult;
@@ -406,7 +406,7 @@ namespace CommDTM
 
                 DtmInfo.Initialize("HART Communication DTM", 
                     dtmInfo.CDEV_COMPANY, 
-                    DTMACCESS.ReadOnly, 
+                    DTMACCESS.READONLY, 
                     dtmInfo.CDEVDTM_VERSION, 
                     dtmInfo.CDEV_DATE);
 
@@ -429,7 +429,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
         }
         	
@@ -460,7 +460,7 @@ namespace CommDTM
             }
             catch (Exception e)
             {
-                Tracer.Exception(TRACE_MODULE.APP_GENERAL, e);
+                Tracer.Exception(TRACE_MODULE.DTM1, e);
             }
             
 			return bResult;

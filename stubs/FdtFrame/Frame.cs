@@ -49,10 +49,10 @@ namespace FdtFrame
             var line = call + "(" + string.Join(", ", args) + ")";
             lock (calls)
             {
+                Console.WriteLine("<- " + line);
                 calls.Add(line);
                 Monitor.PulseAll(calls);
             }
-            Console.WriteLine("<- " + line);
         }
 
         internal int Mark()
@@ -128,7 +128,7 @@ namespace FdtFrame
             Answer("Environment", ok);
             if (ok && file == null)
             {
-                var information = Dtm.GetInformation();
+                var information = ((IDtmInformation)Dtm).GetInformation();
                 Answer("GetInformation", information);
                 var deviceType = DeviceTypeName(information);
                 ok = Dtm.InitNew("<FDT xmlns=\"x-schema:DTMInitSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><fdt:DtmDeviceType><fdt:VersionInformation name=\""
@@ -168,8 +168,12 @@ namespace FdtFrame
         internal bool Request(string name, Func<bool> call, string answer, int timeout = Timeout)
         {
             var mark = Mark();
-            var ok = Ui(call);
-            Answer(name, ok);
+            var ok = Ui(() =>
+            {
+                var accepted = call();
+                Answer(name, accepted);
+                return accepted;
+            });
             return ok && WaitFor(mark, answer, timeout);
         }
 
@@ -213,9 +217,10 @@ namespace FdtFrame
         internal bool Screenshot(string invokeId, string file)
         {
             var window = windows[invokeId];
-            using (var bitmap = new Bitmap(window.Width, window.Height))
+            using (var bitmap = new Bitmap(window.ClientSize.Width, window.ClientSize.Height))
+            using (var graphics = Graphics.FromImage(bitmap))
             {
-                window.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                graphics.CopyFromScreen(window.PointToScreen(Point.Empty), Point.Empty, bitmap.Size);
                 bitmap.Save(file, ImageFormat.Png);
             }
             return true;
@@ -443,18 +448,18 @@ namespace FdtFrame
 
         public void OnConnectResponse(string invokeId, string response)
         {
-            Print("OnConnectResponse", invokeId, response);
             var reference = Regex.Match(response ?? "", "communicationReference=\"([^\"]*)\"");
             if (reference.Success)
             {
                 CommunicationReference = reference.Groups[1].Value;
             }
+            Print("OnConnectResponse", invokeId, response);
         }
 
         public void OnDisconnectResponse(string invokeId, string response)
         {
-            Print("OnDisconnectResponse", invokeId, response);
             CommunicationReference = null;
+            Print("OnDisconnectResponse", invokeId, response);
         }
 
         public void OnTransactionResponse(string invokeId, string response)
@@ -464,11 +469,11 @@ namespace FdtFrame
 
         public void OnAbort(string communicationReference)
         {
-            Print("OnAbort", communicationReference);
             if (communicationReference == CommunicationReference)
             {
                 CommunicationReference = null;
             }
+            Print("OnAbort", communicationReference);
         }
 
         #endregion

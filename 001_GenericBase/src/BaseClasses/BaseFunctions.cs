@@ -20,8 +20,23 @@ namespace GenericBase.BaseClasses
         /// </summary>
         private const string pckASCII_tab = "@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_ !\"#$%&'()*+,-./0123456789:;<=>?";
 
-        [DllImport("user32.dll")]
-        public static extern IntPtr FindWindow(string className, string title);
+        [DllImport("user32.dll", EntryPoint = "FindWindow")]
+        private static extern IntPtr FindWindowNative(string className, string title);
+
+        /// <summary>
+        /// Where user32 is missing (off Windows) there is no window to find, and IntPtr.Zero is returned.
+        /// </summary>
+        public static IntPtr FindWindow(string className, string title)
+        {
+            try
+            {
+                return FindWindowNative(className, title);
+            }
+            catch (TypeLoadException)
+            {
+                return IntPtr.Zero;
+            }
+        }
 
         /// <summary>
         /// Returns an empty string for any category not listed, and AddBusCategory stores that

@@ -48,7 +48,7 @@ namespace GenericBase.BaseClasses
 			{
 				return null;
 			}
-			return Read(settings => XmlReader.Create(strFileName, settings), schemas, out Exception exception);
+			return Read(settings => XmlReader.Create(File.OpenRead(strFileName), settings), schemas, out Exception exception);
 		}
 
 		public static XmlDocument FactoryReadXmlString(string xml, XmlSchemaSet schemas, out Exception exception)
@@ -65,6 +65,7 @@ namespace GenericBase.BaseClasses
 				XmlReaderSettings settings = new XmlReaderSettings();
 				settings.Schemas.Add(schemas);
 				settings.ValidationType = ValidationType.Schema;
+				settings.CloseInput = true;
 				using (XmlReader reader = createReader(settings))
 				{
 					XmlDocument docRead = new XmlDocument();

@@ -78,7 +78,7 @@ namespace CommDTM.Helpers
             var strList = DtmChildCollection.Serialize(list);
             // An empty serialized list is stored so that later reads deserialize to an empty
             // collection. The variable is persistent and marked for export.
-            var obj = BOModule.AddObjectInt((int)variableId, strList, string.Empty, PERSISTENT.PERS_PERSISTENT, true, null, false);
+            var obj = BOModule.AddObjectInt((int)variableId, strList, string.Empty, PERSISTENT.VALUE, true, null, false);
             obj.ExportVariable = true;
         }
 

@@ -132,7 +132,7 @@ namespace CommDTM.Variables
 		private void RefreshPortList(List<PortItem> portitemlist)
 		{
 			// With no ports, the UI only shows the set value instead of offering a selection.
-			ReadOnlyOffline = portitemlist.Count > 0 ? enumReadOnlyHandling.EnableDisable : enumReadOnlyHandling.ReadSetValueOnUserInterface;
+			ReadOnlyOffline = portitemlist.Count > 0 ? enumReadOnlyHandling.ReadWrite : enumReadOnlyHandling.ReadOnly;
 			m_DataItemInterfaceList.Value = GetComboPortList(portitemlist);
 		}
 

@@ -12,7 +12,7 @@ namespace CommDTM.Variables
 			// Stores a serialized empty list rather than an empty string, so the stored value
 			// always has the serialized form.
 			string emptyList = DtmSerialization.Serialize(new List<AddressAssignment>());
-			dtmBo.AddObjectInt(40, emptyList, "", PERSISTENT.PRIVATE);
+			dtmBo.AddObjectInt(40, emptyList, "", PERSISTENT.NOTHING, true, null, false);
 		}
 
 		public static List<AddressAssignment> ToValue(object value)

@@ -9,7 +9,7 @@ namespace CommDTM.Variables
 		public static void Init(DtmBo dtmBo)
 		{
 			// Stored as the member name. The initial state is Idle.
-			dtmBo.AddObjectInt(44, DeviceAddressAssignmentState.Idle.ToString(), "", PERSISTENT.PRIVATE);
+			dtmBo.AddObjectInt(44, DeviceAddressAssignmentState.Idle.ToString(), "", PERSISTENT.NOTHING, true, null, false);
 		}
 
 		public static DeviceAddressAssignmentState ToValue(object newValue)

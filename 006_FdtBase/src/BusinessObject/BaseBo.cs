@@ -108,7 +108,7 @@ namespace FdtBase.BusinessObject
             if (SupportOnlineVariables)
             {
                 // The first dataset is the device-side dataset. It exists only when online
-                // variables are supported, and all DS_DEVICE accesses depend on this.
+                // variables are supported, and all DATASET.ONLINE accesses depend on this.
                 base.SetDataSet(new CWBaseDataSet(), new CWBaseDataSet());
             }
             else
@@ -165,7 +165,7 @@ namespace FdtBase.BusinessObject
                 {
                     case FDT_STATE.CONFIGURED:
                         // The flag and the connect and release handlers change only on a direct
-                        // switch between FS_NOT_CONNECTED and FS_CONNECTED. Other transitions
+                        // switch between CONFIGURED and COMMUNICATIONSET. Other transitions
                         // leave them untouched.
                         if (oldState == FDT_STATE.COMMUNICATIONSET)
                         {
@@ -356,8 +356,8 @@ namespace FdtBase.BusinessObject
                     GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
                 }
                 // On connect the device-side copy becomes writable unless it was registered with
-                // an initial online handling of HNDL_READ. The default VR_HND_UNKNOWN is not
-                // HNDL_READ, so such variables start read-only and become writable here.
+                // an initial online handling of READONLY. The default NOTHING is not
+                // READONLY, so such variables start read-only and become writable here.
                 if (SupportOnlineVariables && (int)vardesc.ReadonlyHandling != 0 && vardesc.InitialOnlineHandling != HANDLING.READONLY)
                 {
                     GetObject(DATASET.ONLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
@@ -401,7 +401,7 @@ namespace FdtBase.BusinessObject
                         GetObject(DATASET.OFFLINE, vardesc.VariableId).Handling = HANDLING.READWRITE;
                     }
                     // Without online variables the device dataset is null (see the constructor),
-                    // so every DS_DEVICE access here and elsewhere is behind
+                    // so every DATASET.ONLINE access here and elsewhere is behind
                     // SupportOnlineVariables.
                     if (!SupportOnlineVariables)
                     {
@@ -578,7 +578,7 @@ namespace FdtBase.BusinessObject
         }
         internal void FillBoValue(CWGenericDataType gobj, bool initialdataflag, object datavalue)
         {
-            // Either way the status ends as VRS_UPDATED, meaning in step with the device rather
+            // Either way the status ends as DEFAULT, meaning in step with the device rather
             // than pending a write.
             if (initialdataflag)
             {
@@ -656,7 +656,7 @@ namespace FdtBase.BusinessObject
                 }
             }
             // Only persistent variables can be device variables. The shorter overloads pass
-            // devicevariableflag as persistent != PERSISTENT_FALSE.
+            // devicevariableflag as persistent != NOTHING.
             if ((persistent != PERSISTENT.NOTHING) & devicevariableflag)
             {
                 m_DeviceVariableList.Add(var, varname);

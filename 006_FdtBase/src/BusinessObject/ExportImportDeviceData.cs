@@ -8,7 +8,6 @@ using GenericBase.BusinessObject;
 
 using GenericBase.BaseClasses;
 using GenericBase.DataBase;
-using GenericBase.Standard;
 using GenericBase.Tracer;
 
 using FdtBase.General;

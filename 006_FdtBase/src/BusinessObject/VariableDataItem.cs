@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 
 using GenericBase.BaseClasses;
-using GenericBase.Standard;
 using GenericBase.Tracer;
 
 using FdtBase.General;

@@ -32,7 +32,7 @@ namespace FdtBase.Communication
 
         /// <summary>
         /// timerintervall is in milliseconds and serves as both the initial delay and the period.
-        /// No timer is started here; it starts only when the CONNECTED state arrives. Exceptions
+        /// No timer is started here; it starts only when the ONLINE state arrives. Exceptions
         /// are traced rather than rethrown.
         /// </summary>
         public CyclicCmdReader(CWBaseDTM dtm, BaseCmd cmd, int timerintervall, bool abortconnectionontimeout)

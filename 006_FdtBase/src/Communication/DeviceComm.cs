@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using GenericBase.Communication;
-using GenericBase.DTMSettings;
 using FdtBase.BusinessObject;
 using GenericBase.BaseClasses;
 using FdtBase.Cmds;
@@ -94,9 +93,9 @@ namespace FdtBase.Communication
         }
         /// <summary>
         /// BOModule must be a BaseBo; otherwise reading the lists throws. Upload reads come first,
-        /// marked READ_ONLINE. Connect-command reads follow and keep the type GetReadTransaction
+        /// marked UPLOAD. Connect-command reads follow and keep the type GetReadTransaction
         /// gave them. For example, 3 upload and 2 connect commands give 5 transactions, the first 3
-        /// marked READ_ONLINE.
+        /// marked UPLOAD.
         /// </summary>
         public TransactionQueue GetUploadTransactions()
         {
@@ -121,7 +120,7 @@ namespace FdtBase.Communication
             return retValue;
         }
         /// <summary>
-        /// Only commands with DownloadSupported are written, each marked WRITE_ONLINE.
+        /// Only commands with DownloadSupported are written, each marked DOWNLOAD.
         /// Connect-command reads always follow the writes. For example, 4 download commands with
         /// one unsupported, plus 2 connect commands, give 3 writes then 2 reads.
         /// </summary>

@@ -92,7 +92,7 @@ namespace FdtBase.Dtm
                     Type t = asm.GetType("GenericSDK.LabelModule.LabelModuleBase");
                     if (t != null)
                     {
-                        retValue = compModuleProvider2.StartModule("LabelModule", t, "");
+                        retValue = compModuleProvider2.StartModule("LabelModule", t, "", 0);
                     }
                     else
                     {

@@ -17,7 +17,7 @@ namespace FdtBase.Printing {
         }
 
         /// <summary>
-        /// The constructor without a dataset leaves Dataset at UNIT.
+        /// The constructor without a dataset leaves Dataset at OFFLINE.
         /// </summary>
         protected PrintBase( CWTracer tracer , enumPrintNodeType printnodetype , string variableid, DATASET dataset) : this(tracer,printnodetype,variableid)  {
             Dataset = dataset;

@@ -5,7 +5,6 @@ namespace FdtBase.Validation {
 		using System.IO;
 		using System.Xml;
 	
-	    using GenericBase.FdtXmlCore;
 	    using GenericBase.BaseClasses;
 	using GenericBase.Tracer;
 	using GenericBase.DataBase;

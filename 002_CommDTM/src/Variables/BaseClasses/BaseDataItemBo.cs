@@ -79,7 +79,7 @@ namespace CommDTM.Variables.BaseClasses
 			}
 			catch (Exception ex)
 			{
-				base.Tracer.Exception(TRACE_MODULE.TM_MESSAGE_FILTERING, ex);
+				base.Tracer.Exception(TRACE_MODULE.DTM1, ex);
 			}
 		}
 
@@ -112,7 +112,7 @@ namespace CommDTM.Variables.BaseClasses
 			}
 			catch (Exception ex)
 			{
-				base.Tracer.Exception(TRACE_MODULE.TM_MESSAGE_FILTERING, ex);
+				base.Tracer.Exception(TRACE_MODULE.DTM1, ex);
 			}
 			return result;
 		}
@@ -184,7 +184,7 @@ namespace CommDTM.Variables.BaseClasses
 			}
 			catch (Exception ex)
 			{
-				base.Tracer.Exception(TRACE_MODULE.TM_MESSAGE_FILTERING, ex);
+				base.Tracer.Exception(TRACE_MODULE.DTM1, ex);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace CommDTM.Variables.BaseClasses
 			}
 			catch (Exception ex)
 			{
-				base.Tracer.Exception(TRACE_MODULE.TM_MESSAGE_FILTERING, ex);
+				base.Tracer.Exception(TRACE_MODULE.DTM1, ex);
 			}
 		}
 
@@ -247,7 +247,7 @@ namespace CommDTM.Variables.BaseClasses
 			}
 			catch (Exception ex)
 			{
-				base.Tracer.Exception(TRACE_MODULE.TM_MESSAGE_FILTERING, ex);
+				base.Tracer.Exception(TRACE_MODULE.DTM1, ex);
 				writingsuceeded = false;
 			}
 			return writingsuceeded;

@@ -37,10 +37,10 @@ namespace CommDTM.Variables.BaseClasses
         private bool m_IsVisible = true;
         private enumReadOnlyHandling m_ReadOnlyOffline = enumReadOnlyHandling.ReadWrite;
         /// <summary>
-        /// Until communication is set, ReadOnlyNotForWrRd disables the online value;
+        /// Until communication is set, ReadOnlyOffline disables the online value;
         /// OnCommunicationSet enables it.
         /// </summary>
-        private enumReadOnlyHandling m_ReadOnlyOnline = enumReadOnlyHandling.ReadOnlyNotForWrRd;
+        private enumReadOnlyHandling m_ReadOnlyOnline = enumReadOnlyHandling.ReadOnlyOffline;
 
         #endregion
         #region Interface Implementation
@@ -151,7 +151,7 @@ namespace CommDTM.Variables.BaseClasses
         /// <summary>
         /// Indicates whether this variable was written by the framework since its last readout
         /// </summary>
-        public bool HasToBeWritten => GenericDataObject != null && GenericDataObject.Status == OBJECT_STATUS.ToBeWritten;
+        public bool HasToBeWritten => GenericDataObject != null && GenericDataObject.Status == OBJECT_STATUS.TO_BE_WRITTEN;
 
         /// <summary>
         /// Unique ID of this variable
@@ -207,16 +207,16 @@ namespace CommDTM.Variables.BaseClasses
         {
             get
             {
-                // Only HANDLING.Possible reports true; any other handling, or no object yet,
+                // Only HANDLING.READWRITE reports true; any other handling, or no object yet,
                 // reports false.
                 var ispossible = false;
                 if (GenericDataObject != null)
                     switch (GenericDataObject.Handling)
                     {
-                        case HANDLING.Possible:
+                        case HANDLING.READWRITE:
                             ispossible = true;
                             break;
-                        case HANDLING.Disable:
+                        case HANDLING.READONLY:
                             ispossible = false;
                             break;
                     }
@@ -227,7 +227,7 @@ namespace CommDTM.Variables.BaseClasses
                 // Unlike ReadOnlyOffline, this value is not remembered, so setting it before
                 // CreateGenericDataObject has no effect.
                 if (GenericDataObject == null) return;
-                GenericDataObject.Handling = value ? HANDLING.Possible : HANDLING.Disable;
+                GenericDataObject.Handling = value ? HANDLING.READWRITE : HANDLING.READONLY;
             }
         }
 
@@ -242,10 +242,10 @@ namespace CommDTM.Variables.BaseClasses
                 if (GenericDataObjectOnline != null)
                     switch (GenericDataObjectOnline.Handling)
                     {
-                        case HANDLING.Possible:
+                        case HANDLING.READWRITE:
                             ispossible = true;
                             break;
-                        case HANDLING.Disable:
+                        case HANDLING.READONLY:
                             ispossible = false;
                             break;
                     }
@@ -256,7 +256,7 @@ namespace CommDTM.Variables.BaseClasses
                 // Ignored and not remembered while no online object exists.
                 if (GenericDataObjectOnline == null) return;
 
-                GenericDataObjectOnline.Handling = value ? HANDLING.Possible : HANDLING.Disable;
+                GenericDataObjectOnline.Handling = value ? HANDLING.READWRITE : HANDLING.READONLY;
             }
         }
 
@@ -270,13 +270,13 @@ namespace CommDTM.Variables.BaseClasses
             {
                 m_ReadOnlyOffline = value;
                 if (GenericDataObject == null) return;
-                // Only ReadOnly, or ReadOnlyNotForWrRd while communication is not set, disables
+                // Only ReadOnly, or ReadOnlyOffline while communication is not set, disables
                 // the object; every other value enables it. The result depends on
                 // IsCommunicationSet at the time of the call.
                 GenericDataObject.Handling = (value == enumReadOnlyHandling.ReadOnly ||
-                        (value == enumReadOnlyHandling.ReadOnlyNotForWrRd && !IsCommunicationSet))
-                        ? HANDLING.Disable
-                        : HANDLING.Possible;
+                        (value == enumReadOnlyHandling.ReadOnlyOffline && !IsCommunicationSet))
+                        ? HANDLING.READONLY
+                        : HANDLING.READWRITE;
             }
         }
 
@@ -292,9 +292,9 @@ namespace CommDTM.Variables.BaseClasses
                 if (GenericDataObjectOnline == null) return;
                 // Same rule as ReadOnlyOffline, applied to the online object.
                 GenericDataObjectOnline.Handling = (value == enumReadOnlyHandling.ReadOnly ||
-                        (value == enumReadOnlyHandling.ReadOnlyNotForWrRd && !IsCommunicationSet))
-                        ? HANDLING.Disable
-                        : HANDLING.Possible;
+                        (value == enumReadOnlyHandling.ReadOnlyOffline && !IsCommunicationSet))
+                        ? HANDLING.READONLY
+                        : HANDLING.READWRITE;
             }
         }
 
@@ -385,14 +385,14 @@ namespace CommDTM.Variables.BaseClasses
                 // system. Before creation the result is empty.
                 var returnval = "";
                 if (GenericDataObject != null)
-                    returnval = GenericDataObject.DataType == DATATYPES.Float
+                    returnval = GenericDataObject.DataType == DATATYPES.TYPE_FLOAT
                         ? GenericDataObject.Float.ToString(CultureInfo.InvariantCulture)
                         : GenericDataObject.String;
                 return returnval;
             }
             set
             {
-                if (GenericDataObject.DataType == DATATYPES.Float)
+                if (GenericDataObject.DataType == DATATYPES.TYPE_FLOAT)
                 {
                     // Text that does not convert to a float is swallowed, so the stored value
                     // stays as it was.
@@ -509,7 +509,7 @@ namespace CommDTM.Variables.BaseClasses
         internal void SetToBeWrittenState(bool value)
         {
             // Requires the offline object to exist.
-            GenericDataObject.Status = value ? OBJECT_STATUS.ToBeWritten : OBJECT_STATUS.Normal;
+            GenericDataObject.Status = value ? OBJECT_STATUS.TO_BE_WRITTEN : OBJECT_STATUS.DEFAULT;
         }
 
         /// <summary>
@@ -534,7 +534,7 @@ namespace CommDTM.Variables.BaseClasses
             if (GenericDataObject != null)
                 throw new InvalidOperationException("GenericDataObject " + Name + " already created");
 
-            GenericDataObject = new CWGenericDataType(Name, DefaultValueObject, Unit, IsPersistent ? PERSISTENT.Normal : PERSISTENT.Tempory)
+            GenericDataObject = new CWGenericDataType(Name, DefaultValueObject, Unit, IsPersistent ? PERSISTENT.VALUE : PERSISTENT.NOTHING)
             {
                 ExportVariable = m_IsExportVariable
             };
@@ -583,20 +583,20 @@ namespace CommDTM.Variables.BaseClasses
             // Offline Variable
             if (GenericDataObject != null)
             {
-                // While connected, NoReadWrite is disabled and ReadOnlyNotForWrRd is enabled;
+                // While connected, ReadOnlyOnline is disabled and ReadOnlyOffline is enabled;
                 // ReadOnly and ReadWrite keep their current handling.
-                if (ReadOnlyOffline == enumReadOnlyHandling.NoReadWrite)
-                    GenericDataObject.Handling = HANDLING.Disable;
-                else if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyNotForWrRd)
-                    GenericDataObject.Handling = HANDLING.Possible;
+                if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyOnline)
+                    GenericDataObject.Handling = HANDLING.READONLY;
+                else if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyOffline)
+                    GenericDataObject.Handling = HANDLING.READWRITE;
             }
 
             // Online Variable
             if (GenericDataObjectOnline == null) return;
-            if (ReadOnlyOnline == enumReadOnlyHandling.NoReadWrite)
-                GenericDataObjectOnline.Handling = HANDLING.Disable;
-            else if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyNotForWrRd)
-                GenericDataObjectOnline.Handling = HANDLING.Possible;
+            if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyOnline)
+                GenericDataObjectOnline.Handling = HANDLING.READONLY;
+            else if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyOffline)
+                GenericDataObjectOnline.Handling = HANDLING.READWRITE;
         }
 
         /// <summary>
@@ -604,16 +604,16 @@ namespace CommDTM.Variables.BaseClasses
         /// </summary>
         public virtual void OnCommunicationReleased()
         {
-            // Reverses OnCommunicationSet: NoReadWrite is enabled again and ReadOnlyNotForWrRd is
+            // Reverses OnCommunicationSet: ReadOnlyOnline is enabled again and ReadOnlyOffline is
             // disabled.
             IsCommunicationSet = false;
             if (GenericDataObject != null)
             {
                 // Offline Variable
-                if (ReadOnlyOffline == enumReadOnlyHandling.NoReadWrite)
-                    GenericDataObject.Handling = HANDLING.Possible;
-                else if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyNotForWrRd)
-                    GenericDataObject.Handling = HANDLING.Disable;
+                if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyOnline)
+                    GenericDataObject.Handling = HANDLING.READWRITE;
+                else if (ReadOnlyOffline == enumReadOnlyHandling.ReadOnlyOffline)
+                    GenericDataObject.Handling = HANDLING.READONLY;
 
                 // Off by default, so offline values survive a disconnect unless the item asks
                 // otherwise.
@@ -624,10 +624,10 @@ namespace CommDTM.Variables.BaseClasses
             if (GenericDataObjectOnline != null)
             {
                 // Online Variable
-                if (ReadOnlyOnline == enumReadOnlyHandling.NoReadWrite)
-                    GenericDataObjectOnline.Handling = HANDLING.Possible;
-                else if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyNotForWrRd)
-                    GenericDataObjectOnline.Handling = HANDLING.Disable;
+                if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyOnline)
+                    GenericDataObjectOnline.Handling = HANDLING.READWRITE;
+                else if (ReadOnlyOnline == enumReadOnlyHandling.ReadOnlyOffline)
+                    GenericDataObjectOnline.Handling = HANDLING.READONLY;
 
                 // On by default; the online value goes back to its online default, which may be
                 // null.
@@ -731,7 +731,7 @@ namespace CommDTM.Variables.BaseClasses
                 // ReSharper disable once SwitchStatementMissingSomeCases
                 switch (GenericDataObject.DataType)
                 {
-                    case DATATYPES.Float:
+                    case DATATYPES.TYPE_FLOAT:
                         // With a factor set, "2.5" and a factor of 10 give 25.0.
                         value = ToUltraFloat(value.ToString());
 
@@ -739,16 +739,16 @@ namespace CommDTM.Variables.BaseClasses
                             value = DefaultScaleFactor * (float)value;
 
                         break;
-                    case DATATYPES.Integer32Bit:
+                    case DATATYPES.TYPE_INT:
                         value = ToInt((string)value);
                         break;
-                    case DATATYPES.Unsigned8Bit:
+                    case DATATYPES.TYPE_BYTE:
                         value = ToByte((string)value);
                         break;
-                    case DATATYPES.Signed16Bit:
+                    case DATATYPES.TYPE_SHORT:
                         value = ToShort(value);
                         break;
-                    case DATATYPES.Unsigned16Bit:
+                    case DATATYPES.TYPE_USHORT:
                         value = ToUShort(value);
                         break;
                 }
