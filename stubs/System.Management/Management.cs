@@ -173,11 +173,12 @@ namespace System.Management
                 before = known;
                 known = now;
             }
-            foreach (var device in now.Keys.Where(d => !before.TryGetValue(d, out var port) || port != now[d]))
+            // An entry is a device with its COM name: a renamed port goes and comes back.
+            foreach (var added in now.Where(entry => !before.Contains(entry)))
             {
                 Raise("__InstanceCreationEvent");
             }
-            foreach (var device in before.Keys.Where(d => !now.TryGetValue(d, out var port) || port != before[d]))
+            foreach (var removed in before.Where(entry => !now.Contains(entry)))
             {
                 Raise("__InstanceDeletionEvent");
             }

@@ -1,7 +1,10 @@
+using System.Diagnostics;
+using System.IO;
 using CommDTM;
 using CommDTM.Extensions;
 using GenericBase.BaseClasses;
 using HartMaster.Client;
+using Jigfdt.Fdt100;
 using Xunit;
 
 namespace CommDTM.Tests
@@ -12,12 +15,38 @@ namespace CommDTM.Tests
     /// </summary>
     public class PortSettingsTests
     {
+        /// <summary>
+        /// The DTM lists the machine's serial ports when it builds its dataset; the HART master
+        /// stand-in plugs its modem the way the driver would.
+        /// </summary>
+        private static void PlugModem()
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(DtmMain).Assembly.Location), "HartMaster.exe");
+            using (var plug = Process.Start(new ProcessStartInfo(exe, "plug") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                plug.WaitForExit();
+            }
+        }
+
+        /// <summary>The frame's side of IDtm.Environment: schema path and dataset locks.</summary>
+        private sealed class Container : IFdtContainer
+        {
+            public string GetXmlSchemaPath() => string.Empty;
+            public bool LockDataSet(string systemTag) => true;
+            public bool UnlockDataSet(string systemTag) => true;
+            public bool SaveRequest(string systemTag) => true;
+        }
+
         [Fact]
         public void PortSettings_ComeFromTheDatasetCodes()
         {
+            PlugModem();
+            // The frame's start-up of a new instance.
             var dtm = new DtmMain();
+            ((Jigfdt.COMInterop.UCOMIPersistStreamInit)dtm).InitNew();
+            Assert.True(dtm.Environment("CommDTM1", new Container()));
+            Assert.True(dtm.InitNew("<FDT xmlns=\"x-schema:DTMInitSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><fdt:DtmDeviceType><fdt:VersionInformation name=\"HART Communication DTM\"/></fdt:DtmDeviceType></FDT>"));
             var bo = (DtmBo)dtm.BOModule;
-            bo.InitializeDataSet("HART Communication DTM");
 
             // The dataset defaults: baud code 0, odd parity, secondary master, 3 retries, 2 s.
             var defaults = bo.ToHartPortSettings();

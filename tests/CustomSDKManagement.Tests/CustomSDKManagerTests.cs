@@ -188,7 +188,7 @@ namespace CustomSDKManagement.Tests
             Assert.True(PumpUntil(() => cb.Count > 0));
 
             value.Detach(h);
-            PumpUntil(() => false, 300);
+            PumpUntil(() => false, 300);   // lets updates queued before the detach run
             int before = cb.Count;
             dtm.Manager.DDProcessing.ExecuteMenuObject(id, id, 5, new AsyncStatus());
             Assert.Equal(5, dtm.Bo.GetObject(DATASET.ONLINE, dtm.PvId).Value);
