@@ -164,7 +164,7 @@ namespace FdtFrame
             Dtm = null;
         }
 
-        /// <summary>Makes a call on the frame's thread and, when it is accepted, waits for the callback that answers it.</summary>
+        /// <summary>Makes a call on the frame's thread and, when it is accepted, waits for the callback that answers it (if one is named).</summary>
         internal bool Request(string name, Func<bool> call, string answer, int timeout = Timeout)
         {
             var mark = Mark();
@@ -174,7 +174,7 @@ namespace FdtFrame
                 Answer(name, accepted);
                 return accepted;
             });
-            return ok && WaitFor(mark, answer, timeout);
+            return ok && (answer == null || WaitFor(mark, answer, timeout));
         }
 
         #endregion

@@ -29,6 +29,8 @@ namespace FdtFrame
         private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
         private static List<Type> comClasses;
         private static string scanId;
+        /// <summary>The wait for the answer to a scan, done before the next command unless that is cancelscan.</summary>
+        private static Func<bool> scanAnswer;
 
         [STAThread]
         private static int Main(string[] args)
@@ -61,6 +63,11 @@ namespace FdtFrame
                     continue;
                 }
                 Console.WriteLine("> " + line.Trim());
+                if (scanAnswer != null && words[0] != "cancelscan")
+                {
+                    scanAnswer();
+                    scanAnswer = null;
+                }
                 if (words[0] == "quit")
                 {
                     break;
@@ -140,16 +147,14 @@ namespace FdtFrame
                         string.Format(hart, "<DisconnectRequest communicationReference=\"" + frame.CommunicationReference + "\"/>")), "OnDisconnectResponse(" + invokeId);
                     break;
                 case "scan":
-                    scanId = invokeId;
-                    frame.Request("ScanRequest", () => frame.Channel<IFdtChannelSubTopology>().ScanRequest(invokeId), "OnScanResponse(" + invokeId, 600000);
+                    Scan(frame, invokeId, "OnScanResponse(", () => frame.Channel<IFdtChannelSubTopology>().ScanRequest(invokeId));
                     break;
                 case "scan121":
-                    scanId = invokeId;
                     var range = arg(2) == null
                         ? "<ScanMode fdt:busCategory=\"" + Frame.HartProtocolId + "\" scanMode=\"allAddresses\"/>"
                         : "<BusAddressRanges fdt:busCategory=\"" + Frame.HartProtocolId + "\"><BusAddressRange busAddressBegin=\"" + byte.Parse(arg(1)) + "\" busAddressEnd=\"" + byte.Parse(arg(2)) + "\"/></BusAddressRanges>";
-                    frame.Request("ScanRequest", () => frame.Channel<IFdtChannelScan>().ScanRequest(invokeId,
-                        "<FDT xmlns=\"x-schema:FDTTopologyScanRequestSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" + range + "</FDT>"), "IDtmScanEvents.OnScanResponse(" + invokeId, 600000);
+                    Scan(frame, invokeId, "IDtmScanEvents.OnScanResponse(", () => frame.Channel<IFdtChannelScan>().ScanRequest(invokeId,
+                        "<FDT xmlns=\"x-schema:FDTTopologyScanRequestSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" + range + "</FDT>"));
                     break;
                 case "cancelscan":
                     Answer(frame.Ui(() => frame.Channel<IFdtChannelScan>().CancelAction(scanId)));
@@ -186,6 +191,17 @@ namespace FdtFrame
                 default:
                     Console.WriteLine(Usage);
                     break;
+            }
+        }
+
+        /// <summary>Starts a scan; its answer is waited for before the next command, so that a cancelscan right after it can still cancel it.</summary>
+        private static void Scan(Frame frame, string invokeId, string answer, Func<bool> request)
+        {
+            var mark = frame.Mark();
+            if (frame.Request("ScanRequest", request, null))
+            {
+                scanId = invokeId;
+                scanAnswer = () => frame.WaitFor(mark, answer + invokeId, 600000);
             }
         }
 
