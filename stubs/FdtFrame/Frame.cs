@@ -275,7 +275,7 @@ namespace FdtFrame
         public string GetXmlSchemaPath()
         {
             Print("GetXmlSchemaPath");
-            return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schemas");
+            return System.IO.Path.Combine(Program.Folder, "Schemas");
         }
 
         public bool LockDataSet(string systemTag)

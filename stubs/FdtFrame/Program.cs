@@ -26,7 +26,7 @@ namespace FdtFrame
             + " | open <functionId> [png-file] | connect <pollingAddress> | transaction <command> [hex data] | disconnect | scan | scan121 [first last] | cancelscan"
             + " | addchild <tag> <address> | removechild <tag> | save <file> | load <file> | plug <n> | unplug <n> | release | quit";
         private const string DeviceMapKey = @"HARDWARE\DEVICEMAP\SERIALCOMM";
-        private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+        internal static readonly string Folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
         private static List<Type> comClasses;
         private static string scanId;
         /// <summary>The wait for the answer to a scan, done before the next command unless that is cancelscan.</summary>
@@ -62,12 +62,12 @@ namespace FdtFrame
                 {
                     continue;
                 }
-                Console.WriteLine("> " + line.Trim());
                 if (scanAnswer != null && words[0] != "cancelscan")
                 {
                     scanAnswer();
                     scanAnswer = null;
                 }
+                Console.WriteLine("> " + line.Trim());
                 if (words[0] == "quit")
                 {
                     break;
@@ -80,6 +80,10 @@ namespace FdtFrame
                 {
                     Console.WriteLine("(" + words[0] + " failed: " + Inner(e) + ")");
                 }
+            }
+            if (scanAnswer != null)
+            {
+                scanAnswer();
             }
             try
             {
