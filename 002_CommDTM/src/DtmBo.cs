@@ -203,6 +203,10 @@ namespace CommDTM
 
                 this.AddObjectInt((int)OBJID.VarCommunicationLogList, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
 
+                // The menus the windows write under (SetWriteMenu, WriteVariable); a write under a name the dataset lacks fails.
+                this.AddObjectInt((int)OBJID.MenuConfiguration, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
+                this.AddObjectInt((int)OBJID.MenuDeviceAddressAssignmentList, string.Empty, string.Empty, PERSISTENT.NOTHING, true, null, false);
+
                 // Print
                 PrintRootMenu root = new PrintRootMenu(this.Tracer, OBJID.MenuConfigurationExtModem.ToString());
                 // Subnodes appear in the report in the order they are added below.

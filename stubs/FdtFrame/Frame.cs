@@ -25,10 +25,10 @@ namespace FdtFrame
         private const int Timeout = 60000;
         private const string UserInfo = "<FDT xmlns=\"x-schema:FDTUserInformationSchema.xml\"><FDTUserInformation userName=\"frame\" userLevel=\"planningEngineer\" administrator=\"1\" loginTime=\"{0:s}\" projectName=\"FdtFrame\"/></FDT>";
 
-        private readonly List<string> calls = new List<string>();
+        internal readonly List<string> calls = new List<string>();
         private readonly HashSet<string> locks = new HashSet<string>();
         private readonly Dictionary<string, ChildDtm> children = new Dictionary<string, ChildDtm>();
-        private readonly Dictionary<string, Form> windows = new Dictionary<string, Form>();
+        internal readonly Dictionary<string, Form> windows = new Dictionary<string, Form>();
         private int lastInvokeId;
 
         internal IDtm Dtm { get; private set; }

@@ -17,18 +17,23 @@ using Jigfdt.Fdt100;
 using Microsoft.Win32;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FdtFrame.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CommDTM.Communication.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CommDTM.Jobs.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CommDTM.Windows.Tests")]
 
 namespace FdtFrame
 {
     internal static class Program
     {
-        private const string Usage = "commands: register | info | params | functions | doc [functionId] | invoke <functionId> | setcomm | private on|off"
-            + " | open <functionId> [png-file] | connect <pollingAddress> | transaction <command> [hex data] | disconnect | scan | scan121 [first last] | cancelscan"
+        private const string Usage = "commands: register | info | params | set <variable> <number> | functions | doc [functionId] | invoke <functionId> | setcomm | private on|off"
+            + " | open <functionId> [png-file] | shot <png-file> | connect <pollingAddress> | transaction <command> [hex data] | disconnect | scan | scan121 [first last] | cancelscan"
             + " | addchild <tag> <address> | removechild <tag> | save <file> | load <file> | plug <n> | unplug <n> | release | quit";
         private const string DeviceMapKey = @"HARDWARE\DEVICEMAP\SERIALCOMM";
         internal static readonly string Folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
         private static List<Type> comClasses;
         private static string scanId;
+        /// <summary>The window of the last open command, which shot takes a picture of.</summary>
+        private static string openWindow;
         /// <summary>The wait for the answer to a scan, done before the next command unless that is cancelscan.</summary>
         private static Func<bool> scanAnswer;
 
@@ -114,6 +119,10 @@ namespace FdtFrame
                 case "params":
                     Answer(frame.Ui(() => ((IDtmParameter)dtm).GetParameters("FDT")));
                     break;
+                case "set":
+                    Answer(frame.Ui(() => ((IDtmParameter)dtm).SetParameters("FDT", "<FDT xmlns=\"x-schema:DTMParameterSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><DtmDevice fdt:tag=\"\"><ExportedVariables><fdt:DtmVariables name=\"OfflineParameter\"><fdt:DtmVariable name=\""
+                        + System.Security.SecurityElement.Escape(arg(1)) + "\"><fdt:Value><fdt:Variant dataType=\"int\"><fdt:NumberData number=\"" + int.Parse(arg(2)) + "\"/></fdt:Variant></fdt:Value></fdt:DtmVariable></fdt:DtmVariables></ExportedVariables></DtmDevice></FDT>")));
+                    break;
                 case "functions":
                     Answer(frame.Ui(() => dtm.GetFunctions("")));
                     break;
@@ -130,12 +139,17 @@ namespace FdtFrame
                     Answer(frame.Ui(() => dtm.PrivateDialogEnabled(arg(1) == "on")));
                     break;
                 case "open":
+                    openWindow = invokeId;
                     if (frame.Ui(() => frame.OpenWindow(invokeId, Frame.FunctionCall(arg(1)))) && arg(2) != null)
                     {
                         Thread.Sleep(2000);
                         frame.Ui(() => frame.Screenshot(invokeId, arg(2)));
                         frame.Request("PrepareToRelease " + invokeId, () => frame.CloseWindow(invokeId), "OnApplicationClosed(" + invokeId);
                     }
+                    break;
+                case "shot":
+                    Thread.Sleep(1000);
+                    frame.Ui(() => frame.Screenshot(openWindow, arg(1)));
                     break;
                 case "connect":
                     frame.Request("ConnectRequest", () => frame.Channel<IFdtCommunication>().ConnectRequest(frame, invokeId, Frame.HartProtocolId,

@@ -12,16 +12,17 @@ namespace SDKTYPELIBLib
     /// they are 0 or 1; -1 means "not set: take it from the container".</summary>
     public enum enumSDKAccessType
     {
-        // online / parameter / master access, the container default
-        SDK_MASTER_ACCESS = 0, enumSDKAccessOOP = 0, SDK_AN_PARAMETER = 0, SDK_ACCESS_TYPE_INFO = 0,
-        enumACCESS_ONLINE = 0, DD_ACTION = 0,
+        // master access and the container default: the DTM's parameter (OFFLINE) data, where the manager
+        // resolves the names
+        SDK_MASTER_ACCESS = 0, enumACCESS_ONLINE = 0, DD_ACTION = 0,
         // control defaults and the fixed values callers pass (same data as the container default)
         ACCESS_READ = 0, BY_CONTAINER = 0, GLOBAL = 0, enAccess_BEST = 0, Plant = 0, enumSDKUser = 0,
         manufacturerSDK = 0, SDK_ACCESS_PUBLIC = 0, enSDKASindirectAdjust = 0, ReadOnly = 0, dtm = 0, sdk = 0,
         ACCESS_USER = 0, enumSDKAccessType_WriteOnly = 0, enumSDKAccessType_PersistWrite = 0,
         DSM_SDK_VAR_ACCESS_INPUT = 0,
-        // the partner of the two-way splits
-        SDK_ACCESS_TYPE_PARA = 1,
+        SDK_ACCESS_TYPE_PARA = 0,
+        // the device-side (ONLINE) data, the partner of the two-way splits
+        enumSDKAccessOOP = 1, SDK_AN_PARAMETER = 1, SDK_ACCESS_TYPE_INFO = 1,
         // not set
         enumSDKAccessNone = -1, enumACCESS_NOTSET = -1, DD_NONE = -1, ACCESS_UNDEFINED = -1, UNDEFINED = -1,
         UNDEF = -1, Unknown = -1, enAccess_DEFAULT = -1, enumSDKUndefined = -1,

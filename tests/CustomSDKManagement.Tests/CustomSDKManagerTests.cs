@@ -23,7 +23,7 @@ namespace CustomSDKManagement.Tests
         public TestDtm()
         {
             InitializeComponents(new TestComm(), Bo);
-            Bo.AddObject(PvId, new CWGenericDataType("PV", 1, "mbar", 0, 10, PERSISTENT.VALUE), null);
+            Bo.AddObject(PvId, new CWGenericDataType("PV", 1, "mbar", 0, 10, PERSISTENT.NOTHING), null);
             Components.AddComponent("SDKManager", new CustomSDKManager());
         }
 
@@ -139,7 +139,7 @@ namespace CustomSDKManagement.Tests
         public void ObserversDeliverTheBusinessObjectAndAWrittenValueReachesIt()
         {
             var dtm = new TestDtm();
-            dtm.Bo.GetObject(DATASET.ONLINE, dtm.PvId).SetValidEnums(1, 3);
+            dtm.Bo.GetObject(DATASET.OFFLINE, dtm.PvId).SetValidEnums(1, 3);
             ISDKDDObjectID id = dtm.Manager.GetObjectID(Access, "PV");
             Assert.NotNull(id);
             dtm.Provider.StartModule("M", typeof(TestModule), "", 0);   // activates observers and processing
@@ -162,13 +162,13 @@ namespace CustomSDKManagement.Tests
             Assert.Equal(new[] { 1, 3 }, (int[])cb.Values[(int)enumSDKStdAttributeObserver.enumSDKStdAttribObs_ValidEnumItems]);
 
             dtm.Manager.DDProcessing.ExecuteMenuObject(id, id, 3, new AsyncStatus());
-            Assert.Equal(3, dtm.Bo.GetObject(DATASET.ONLINE, dtm.PvId).Value);
+            Assert.Equal(3, dtm.Bo.GetObject(DATASET.OFFLINE, dtm.PvId).Value);
             Assert.True(PumpUntil(() => 3.Equals(cb.Values[0])));
 
             // A value the business object rejects is not written; the observers are shown the old one again.
             cb.Values.Remove(0);
             dtm.Manager.DDProcessing.ExecuteMenuObject(id, id, 7, new AsyncStatus());
-            Assert.Equal(3, dtm.Bo.GetObject(DATASET.ONLINE, dtm.PvId).Value);
+            Assert.Equal(3, dtm.Bo.GetObject(DATASET.OFFLINE, dtm.PvId).Value);
             Assert.True(PumpUntil(() => cb.Values.ContainsKey(0)));
             Assert.Equal(3, cb.Values[0]);
         }
@@ -191,7 +191,7 @@ namespace CustomSDKManagement.Tests
             PumpUntil(() => false, 300);   // lets updates queued before the detach run
             int before = cb.Count;
             dtm.Manager.DDProcessing.ExecuteMenuObject(id, id, 5, new AsyncStatus());
-            Assert.Equal(5, dtm.Bo.GetObject(DATASET.ONLINE, dtm.PvId).Value);
+            Assert.Equal(5, dtm.Bo.GetObject(DATASET.OFFLINE, dtm.PvId).Value);
             Assert.False(PumpUntil(() => cb.Count > before, 500));
         }
     }

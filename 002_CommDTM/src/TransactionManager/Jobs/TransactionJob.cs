@@ -154,14 +154,14 @@ namespace CommDTM.TransactionManager.Jobs
                 {
                 }
             };
-            // The handler is subscribed before sending so that a fast reply is not missed.
-            MasterClient.MessageReceived += messageReceivedHandler;
-
-            // For example, 1000 ms with 2 retries gives 1000 * (2 + 2) = 4000 ms.
-            int millisecondsTimeout = MasterClient.PortOptions.TimeoutMilliseconds * (MasterClient.PortOptions.Retries + 2);
             int waitResult;
             try
             {
+                // The handler is subscribed before sending so that a fast reply is not missed.
+                MasterClient.MessageReceived += messageReceivedHandler;
+
+                // For example, 1000 ms with 2 retries gives 1000 * (2 + 2) = 4000 ms.
+                int millisecondsTimeout = MasterClient.PortOptions.TimeoutMilliseconds * (MasterClient.PortOptions.Retries + 2);
                 MasterClient.SendHartFrame(hartFrame.ToArray());
                 // If several handles are signalled, WaitAny returns the lowest index. On timeout
                 // it returns WaitHandle.WaitTimeout, which falls to the default case.
@@ -170,6 +170,7 @@ namespace CommDTM.TransactionManager.Jobs
             catch (Exception e)
             {
                 SetError(AsyncJobErrorState.TransactionFailed, e.Message);
+                transactionInfo.CommError = COMMUNICATION_ERROR.NO_CONNECTION;
                 var trx = CreateBaseTransactionLog(transactionInfo, hartFrame);
                 trx.Error = ErrorCode.CommunicationError;
                 trx.Description = e.Message;
@@ -179,8 +180,11 @@ namespace CommDTM.TransactionManager.Jobs
             finally
             {
                 // The handler is unsubscribed on every path so that later USER messages are not
-                // logged against this transaction.
-                MasterClient.MessageReceived -= messageReceivedHandler;
+                // logged against this transaction. With no master client, nothing was subscribed.
+                if (MasterClient != null)
+                {
+                    MasterClient.MessageReceived -= messageReceivedHandler;
+                }
                 communicationFinished.Close();
             }
 
@@ -231,7 +235,7 @@ namespace CommDTM.TransactionManager.Jobs
                 Cmd = (byte)transactionInfo.Command,
                 HartFrameRequestData = hartFrame?.ToArray(),
                 RequestData = transactionInfo.DataRequest,
-                IsPrimaryMaster = MasterClient.PortOptions.Role == MasterRole.Primary
+                IsPrimaryMaster = MasterClient?.PortOptions.Role == MasterRole.Primary
             };
 
             return baseTrx;
