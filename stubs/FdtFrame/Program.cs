@@ -102,7 +102,7 @@ namespace FdtFrame
             Environment.Exit(0);
         }
 
-        private static void Run(Frame frame, string[] words)
+        internal static void Run(Frame frame, string[] words)
         {
             Func<int, string> arg = i => i < words.Length ? words[i] : null;
             var dtm = frame.Dtm;

@@ -29,10 +29,10 @@ namespace CommDTM.Communication.Tests
             {
                 Assert.True(Dtm(frame).BOModule.WriteValue(DATASET.OFFLINE, (int)OBJID.VarScanStopAddress, 3));
                 var response = Request(frame, "ScanRequest", id => frame.Channel<IFdtChannelSubTopology>().ScanRequest(id), "OnScanResponse(");
-                Assert.Equal(new[] { "PT-100", "TT-200", "FT-300" }, Values(response, "//*[local-name()='HARTDevice']/@fdt:tag"));
-                Assert.Equal(new[] { "0", "1", "2" }, Values(response, "//*[local-name()='HARTDevice']/@fdthart:shortAddress"));
-                Assert.Equal(new[] { "38", "38", "225" }, Values(response, "//*[local-name()='HARTDevice']/@fdthart:manufacturerId"));
-                Assert.Equal(new[] { "6", "7", "51" }, Values(response, "//*[local-name()='HARTDevice']/@fdthart:deviceTypeId"));
+                Assert.Equal(new[] { "PT-100", "TT-200", "FT-300" }, Values(response, "//*[local-name()='HARTDevice']/@*[local-name()='tag']"));
+                Assert.Equal(new[] { "0", "1", "2" }, Values(response, "//*[local-name()='HARTDevice']/@*[local-name()='shortAddress']"));
+                Assert.Equal(new[] { "38", "38", "225" }, Values(response, "//*[local-name()='HARTDevice']/@*[local-name()='manufacturerId']"));
+                Assert.Equal(new[] { "6", "7", "51" }, Values(response, "//*[local-name()='HARTDevice']/@*[local-name()='deviceTypeId']"));
                 // The last transaction of the scan is the one command 0 to the empty address 3.
                 var log = LastLog(frame);
                 Assert.Equal(new byte[] { 0x02, 0x03, 0x00, 0x00, 0x01 }, log.HartFrameRequestData);
