@@ -250,8 +250,9 @@ namespace CommDTM
 
                 FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelReassignAddress.ToString(), "#SlotAssignment#"), string.Empty, string.Empty, 200, ((DtmBo)BOModule).IsUiFunctionOpen(200) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.AdrAssignCtrl");
                 
-                // Unlike the other entries, this one is Disabled while not open.
-                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.ENABLED : STATUS.NOTHING, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
+                // Unlike the other entries, this one is not offered while not open: hidden, which IsFunctionAvailable
+                // still lets its window be opened (with no status at all its control could never be handed out).
+                FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelDeviceAssignAddress.ToString(), "#DeviceAssignment#"), string.Empty, string.Empty, 210, ((DtmBo)BOModule).IsUiFunctionOpen(210) ? STATUS.ENABLED : STATUS.HIDDEN, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.DevAdrAssignCtrl");
                 
 				FuncInfo.AddUserFunction(((BaseBo)BOModule).GetLangString(DianavLocID.LabelCommunicationLog.ToString(), "#CommunicationLog#"), string.Empty, string.Empty, 400, ((DtmBo)BOModule).IsUiFunctionOpen(400) ? STATUS.ENABLED : STATUS.ENABLED, FEATURE.HASGUI, string.Empty, string.Empty, DATASET.OFFLINE, "LORVINOR.HART.CommDTM.CommLogControl");
 

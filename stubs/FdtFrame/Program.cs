@@ -26,13 +26,13 @@ namespace FdtFrame
     internal static class Program
     {
         private const string Usage = "commands: register | info | params | set <variable> <number> | functions | doc [functionId] | invoke <functionId> | setcomm | private on|off"
-            + " | open <functionId> [png-file] | shot <png-file> | connect <pollingAddress> | transaction <command> [hex data] | disconnect | scan | scan121 [first last] | cancelscan"
+            + " | open <functionId> [png-file] | shot <png-file> | press <button> | connect <pollingAddress> | transaction <command> [hex data] | disconnect | scan | scan121 [first last] | cancelscan"
             + " | addchild <tag> <address> | removechild <tag> | save <file> | load <file> | plug <n> | unplug <n> | release | quit";
         private const string DeviceMapKey = @"HARDWARE\DEVICEMAP\SERIALCOMM";
         internal static readonly string Folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
         private static List<Type> comClasses;
         private static string scanId;
-        /// <summary>The window of the last open command, which shot takes a picture of.</summary>
+        /// <summary>The window of the last open command, which shot takes a picture of and press clicks a button in.</summary>
         private static string openWindow;
         /// <summary>The wait for the answer to a scan, done before the next command unless that is cancelscan.</summary>
         private static Func<bool> scanAnswer;
@@ -150,6 +150,14 @@ namespace FdtFrame
                 case "shot":
                     Thread.Sleep(1000);
                     frame.Ui(() => frame.Screenshot(openWindow, arg(1)));
+                    break;
+                case "press":
+                    Thread.Sleep(1000);
+                    frame.Ui(() =>
+                    {
+                        ((Button)frame.windows[openWindow].Controls.Find(arg(1), true)[0]).PerformClick();
+                        return true;
+                    });
                     break;
                 case "connect":
                     frame.Request("ConnectRequest", () => frame.Channel<IFdtCommunication>().ConnectRequest(frame, invokeId, Frame.HartProtocolId,

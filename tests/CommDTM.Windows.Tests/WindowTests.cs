@@ -1,6 +1,8 @@
+using System;
 using System.Windows.Forms;
 using GuiControls.Controls;
 using CommDTM.Extensions;
+using Jigfdt.Fdt100;
 using Xunit;
 
 namespace CommDTM.Windows.Tests
@@ -21,20 +23,23 @@ namespace CommDTM.Windows.Tests
                 var window = session.Open("100");
                 var preamble = WindowSession.Find<ComboBox>(window, "cmbPreamble");
                 var modem = WindowSession.Find<ComboBox>(window, "cmbCommunucationInterface");
-                Assert.True(session.Until(() => preamble.Text == "5" && modem.Text == "HART Modem"));
-                Assert.Equal("Preambles", session.Frame.Ui(() => WindowSession.Find<Label>(window, "lblPreamble").Text));
-                Assert.Equal("Apply", session.Frame.Ui(() => WindowSession.Find<Button>(window, "btApply").Text));
+                // the values from the business object, the labels from the language file
+                Assert.True(session.Until(() => preamble.Text == "5" && modem.Text == "HART Modem"
+                    && WindowSession.Find<Label>(window, "lblPreamble").Text == "Preambles" && WindowSession.Find<Button>(window, "btApply").Text == "Apply"));
 
                 session.Frame.Ui(() => modem.SelectedIndex = 1);
 
                 Assert.Equal(1, session.Value(OBJID.VarCommunicationInterface));
                 Assert.Equal(5, session.Value(OBJID.VarBaudRate));
                 Assert.Equal(57600u, session.Bo.ToHartPortSettings().BaudRate);
+                Assert.Contains("fdt:name=\"Baud Rate\"  fdt:display=\"57600\"", session.Frame.Ui(() => ((IDtmDocumentation)session.Frame.Dtm).GetDocumentation(FdtFrame.Frame.FunctionCall("100"))));
                 Assert.False(session.Frame.Ui(() => WindowSession.Find<ComboBox>(window, "cmbParity").Enabled));
                 Assert.True(session.Frame.Ui(() => WindowSession.Find<ComboBox>(window, "cmbBaudrate").Enabled));
 
+                var close = WindowSession.Find<Button>(window, "btClose");
+                Assert.True(session.Until(() => close.Enabled));
                 var mark = session.Frame.Mark();
-                session.Frame.Ui(() => { WindowSession.Find<Button>(window, "btClose").PerformClick(); return true; });
+                session.Frame.Ui(() => { close.PerformClick(); return true; });
                 Assert.True(session.Frame.WaitFor(mark, "OnApplicationClosed(window-100", 10000));
             }
         }
@@ -46,10 +51,9 @@ namespace CommDTM.Windows.Tests
             using (var session = new WindowSession())
             {
                 var window = session.Open("300");
-                var path = WindowSession.Find<Label>(window, "lblInstallPath");
-                Assert.True(session.Until(() => path.Text == (string)session.Value(OBJID.VarDtmInstallPath)));
-                Assert.Equal(session.Value(OBJID.VarDtmVersion), session.Frame.Ui(() => WindowSession.Find<Label>(window, "lblDtmVersion").Text));
-                Assert.Equal(session.Value(OBJID.VarDtmManufacturer), session.Frame.Ui(() => WindowSession.Find<Label>(window, "lblManufacturer").Text));
+                Func<string, OBJID, bool> shows = (label, id) => WindowSession.Find<Label>(window, label).Text == (string)session.Value(id);
+                Assert.True(session.Until(() => shows("lblInstallPath", OBJID.VarDtmInstallPath) && shows("lblDtmVersion", OBJID.VarDtmVersion)
+                    && shows("lblManufacturer", OBJID.VarDtmManufacturer) && shows("lblDevice", OBJID.VarDtmName)));
                 Assert.Equal("Install Path", session.Frame.Ui(() => WindowSession.Find<Label>(window, "lblCInstallPath").Text));
             }
         }
@@ -67,7 +71,9 @@ namespace CommDTM.Windows.Tests
                 Assert.True(session.Until(() => log.Text.Contains("command 13")));
                 Assert.Contains("Result:         Success", session.Frame.Ui(() => log.Text));
 
-                session.Frame.Ui(() => { WindowSession.Find<Button>(window, "btDefault").PerformClick(); return true; });
+                var clean = WindowSession.Find<Button>(window, "btDefault");
+                Assert.True(session.Until(() => clean.Enabled));
+                session.Frame.Ui(() => { clean.PerformClick(); return true; });
                 Assert.Equal("", session.Frame.Ui(() => log.Text));
             }
         }

@@ -139,6 +139,12 @@ namespace CommDTM.UI.Container
       this.ctrlDisplayAddressAssignmentList.Visible = true;
     }
 
+    protected override void OnInitialized()
+    {
+      this.ctrlDisplayAddressAssignmentList.SDKManager = SDKManager;
+      base.OnInitialized();
+    }
+
     protected override void OnLock()
     {
       // The display is locked before the base handler runs, so it follows the container's lock

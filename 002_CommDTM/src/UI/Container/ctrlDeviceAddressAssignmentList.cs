@@ -104,6 +104,12 @@ namespace CommDTM.UI.Container
         /// The lock state is copied to the inner display before the base container handles it.
         /// OnUnlock clears it the same way.
         /// </summary>
+        protected override void OnInitialized()
+        {
+            this.ctrlDisplayAddressAssignmentList.SDKManager = SDKManager;
+            base.OnInitialized();
+        }
+
         protected override void OnLock()
         {
             this.ctrlDisplayAddressAssignmentList.Locked = true;

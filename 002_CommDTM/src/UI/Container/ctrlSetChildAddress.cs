@@ -99,6 +99,12 @@ namespace CommDTM.UI.Container
             this.ctrlDisplaySetChildAddress.Visible = true;
         }
 
+        protected override void OnInitialized()
+        {
+            this.ctrlDisplaySetChildAddress.SDKManager = SDKManager;
+            base.OnInitialized();
+        }
+
         void ctrlDisplaySetChildAddress_CloseRequested(object sender, EventArgs e)
         {
             this.CloseUI();

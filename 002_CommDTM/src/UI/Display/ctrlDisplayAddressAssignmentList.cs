@@ -215,6 +215,9 @@ namespace CommDTM.UI.Display
 
         public event EventHandler CloseRequested;
 
+        /// <summary>The container's SDK manager, whose user interaction shows the error messages.</summary>
+        internal ISDKManager SDKManager { set { m_SDKManager = value; } }
+
         protected void OnCloseRequested(EventArgs e)
         {
             CloseRequested?.Invoke(this, e);
@@ -424,7 +427,11 @@ namespace CommDTM.UI.Display
             {
                 string xml = DtmChildCollection.Serialize(modifiedAddresses);
                 string objId = OBJID.MenuDeviceAddressAssignmentList.ToString();
-                base.WriteVariable(enumSDKAccessType.dtm, objId, OBJID.VarChildrenAddresses.ToString(), xml);
+                // Once the new addresses are written, the work of the window is done.
+                if (base.WriteVariable(enumSDKAccessType.dtm, objId, OBJID.VarChildrenAddresses.ToString(), xml))
+                {
+                    OnCloseRequested(EventArgs.Empty);
+                }
             }
         }
 

@@ -272,6 +272,9 @@ namespace CommDTM.UI.Display {
 
         public event EventHandler CloseRequested;
 
+        /// <summary>The container's SDK manager, whose user interaction shows the error messages.</summary>
+        internal ISDKManager SDKManager { set { m_SDKManager = value; } }
+
         protected void OnCloseRequested(EventArgs e) {
             this.CloseRequested?.Invoke(this, e);
         }
@@ -447,7 +450,7 @@ namespace CommDTM.UI.Display {
         private void lsvDevices_SubItemEndEditing(object sender, SubItemEventArgs e) {
             var item = e.Item.Tag as AddressAssignment;
             if (item != null) {
-                if (this.IsAddressDublicated(item, e.Item.Text).Count > 0) {
+                if (this.IsAddressDublicated(item, e.Item.SubItems[CCOL_NEWADDRESS].Text).Count > 0) {
                     // On a clash, nothing is written.
                     this.ErrorMessage(this.m_MsgDuplAddressStr);
                     return;
