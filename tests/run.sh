@@ -11,6 +11,8 @@ for p in tests/*.Tests/*.Tests.csproj; do
   grep -q "$n.csproj" HartCommDTM.sln && asms+=("out/$n.dll")
 done
 rm -f out/test-results.xml
+# The stand-in modem plugged at COM1 in the registry device map, as its driver would do it on a real machine.
+mono out/HartMaster.exe plug COM1 >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
 export MONO_IOMAP=all
 timeout 3000 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow -appdomains denied
 rc=$?
