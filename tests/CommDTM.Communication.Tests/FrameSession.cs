@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
 using System.Xml;
 using CommDTM.Helpers;
 using FdtFrame;
@@ -11,7 +9,6 @@ using GenericBase.BaseClasses;
 using GenericBase.FdtStateMachine;
 using HartMaster.Client;
 using Jigfdt.Fdt100;
-using Microsoft.Win32;
 
 namespace CommDTM.Communication.Tests
 {
@@ -25,24 +22,7 @@ namespace CommDTM.Communication.Tests
 
         internal static void Run(Action<Frame> job)
         {
-            using (var map = Registry.LocalMachine.CreateSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM"))
-            {
-                map.SetValue(@"\Device\HartModem0", "COM1");
-            }
-            Frame frame = null;
-            using (var created = new ManualResetEvent(false))
-            {
-                var thread = new Thread(() =>
-                {
-                    frame = new Frame();
-                    created.Set();
-                    Application.Run();
-                });
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.IsBackground = true;
-                thread.Start();
-                created.WaitOne();
-            }
+            var frame = FrameThread.Start();
             try
             {
                 if (!frame.Ui(() => frame.Start(null)))
@@ -53,12 +33,7 @@ namespace CommDTM.Communication.Tests
             }
             finally
             {
-                frame.Release();
-                frame.Ui(() =>
-                {
-                    Application.ExitThread();
-                    return true;
-                });
+                FrameThread.Stop(frame);
             }
         }
 

@@ -200,25 +200,7 @@ namespace CommDTM.Jobs.Tests
         /// <summary>Starts the DTM in a frame on its own STA thread (new, or loaded from file), runs the job and releases both.</summary>
         private static void Run(Action<Frame> job, string file = null)
         {
-            // The stand-in modem plugged at COM1, the port the new DTM chooses.
-            using (var map = Registry.LocalMachine.CreateSubKey(DeviceMap))
-            {
-                map.SetValue(@"\Device\HartModem0", "COM1");
-            }
-            Frame frame = null;
-            using (var created = new ManualResetEvent(false))
-            {
-                var thread = new Thread(() =>
-                {
-                    frame = new Frame();
-                    created.Set();
-                    Application.Run();
-                });
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.IsBackground = true;
-                thread.Start();
-                created.WaitOne();
-            }
+            var frame = FrameThread.Start();
             try
             {
                 Assert.True(frame.Ui(() => frame.Start(file)));
@@ -226,12 +208,7 @@ namespace CommDTM.Jobs.Tests
             }
             finally
             {
-                frame.Release();
-                frame.Ui(() =>
-                {
-                    Application.ExitThread();
-                    return true;
-                });
+                FrameThread.Stop(frame);
             }
         }
 

@@ -6,7 +6,6 @@ using FdtFrame;
 using GenericBase.BaseClasses;
 using GenericBase.BusinessObject;
 using GenericBase.FdtStateMachine;
-using Microsoft.Win32;
 using Xunit;
 
 namespace CommDTM.Windows.Tests
@@ -21,28 +20,7 @@ namespace CommDTM.Windows.Tests
 
         internal WindowSession()
         {
-            using (var map = Registry.LocalMachine.CreateSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM"))
-            {
-                map.SetValue(@"\Device\HartModem0", "COM1");
-            }
-            Frame frame = null;
-            using (var created = new ManualResetEvent(false))
-            {
-                var thread = new Thread(() =>
-                {
-                    // BaseControl.WndProc's GetWindowDC is not in mono's user32: the message loop goes on without it.
-                    Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-                    Application.ThreadException += (sender, e) => { };
-                    frame = new Frame();
-                    created.Set();
-                    Application.Run();
-                });
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.IsBackground = true;
-                thread.Start();
-                created.WaitOne();
-            }
-            Frame = frame;
+            Frame = FrameThread.Start();
             Assert.True(Frame.Ui(() => Frame.Start(null)));
         }
 
@@ -92,12 +70,7 @@ namespace CommDTM.Windows.Tests
 
         public void Dispose()
         {
-            Frame.Release();
-            Frame.Ui(() =>
-            {
-                Application.ExitThread();
-                return true;
-            });
+            FrameThread.Stop(Frame);
         }
     }
 }

@@ -1,9 +1,6 @@
-using System.Threading;
-using System.Windows.Forms;
 using FdtFrame;
 using GenericBase.BaseClasses;
 using GenericBase.FdtStateMachine;
-using Microsoft.Win32;
 using Xunit;
 
 namespace FdtFrame.Tests
@@ -17,25 +14,7 @@ namespace FdtFrame.Tests
         [Fact]
         public void DtmMainReachesItsRunningStateAndAnswersGetFunctions()
         {
-            // The stand-in modem plugged at COM1, so that SetCommunication finds a valid port.
-            using (var map = Registry.LocalMachine.CreateSubKey(@"HARDWARE\DEVICEMAP\SERIALCOMM"))
-            {
-                map.SetValue(@"\Device\HartModem0", "COM1");
-            }
-            Frame frame = null;
-            using (var created = new ManualResetEvent(false))
-            {
-                var thread = new Thread(() =>
-                {
-                    frame = new Frame();
-                    created.Set();
-                    Application.Run();
-                });
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.IsBackground = true;
-                thread.Start();
-                created.WaitOne();
-            }
+            var frame = FrameThread.Start();
             try
             {
                 Assert.True(frame.Ui(() => frame.Start(null)));
@@ -44,12 +23,7 @@ namespace FdtFrame.Tests
             }
             finally
             {
-                frame.Release();
-                frame.Ui(() =>
-                {
-                    Application.ExitThread();
-                    return true;
-                });
+                FrameThread.Stop(frame);
             }
         }
     }
