@@ -37,13 +37,7 @@ namespace GenericSDK.ModuleBase
         /// </summary>
         public string GetInitParameter(string key)
         {
-            foreach (string entry in _strInitialization.Split(';'))
-            {
-                int iSeparator = entry.IndexOf('=');
-                if (iSeparator > 0 && entry.Substring(0, iSeparator).Trim() == key)
-                    return entry.Substring(iSeparator + 1);
-            }
-            return null;
+            return GenericSDK.ControlBase.CWBaseSDKControl.GetInitParameter(_strInitialization, key);
         }
 
         /// <summary>

@@ -73,7 +73,13 @@ namespace GenericSDK.ControlBase
 		/// </summary>
 		public string GetInitParameter(string key)
 		{
-			foreach (string entry in m_strInitialization.Split(';'))
+			return GetInitParameter(m_strInitialization, key);
+		}
+
+		/// <summary>The value of key in an init string of key=value pairs separated by ';', null when it has none.</summary>
+		public static string GetInitParameter(string initialization, string key)
+		{
+			foreach (string entry in initialization.Split(';'))
 			{
 				int iSeparator = entry.IndexOf('=');
 				if (iSeparator > 0 && entry.Substring(0, iSeparator).Trim() == key)
