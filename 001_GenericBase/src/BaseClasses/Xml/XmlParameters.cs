@@ -371,12 +371,12 @@ namespace GenericBase.BaseClasses.Xml
             // checking it against dataType, so a later GetParameterValue can throw on it.
             if( ( xmlNode = this.SelectSingleNode( _cstrExportedXPath + "[@name='" + strParamName + "']" + _cstrNumberXPath ) ) != null )
             {
-                xmlNode.InnerXml = strValue;
+                xmlNode.InnerText = strValue;
                 bReturn = true;
             }
             else if( ( xmlNode = this.SelectSingleNode( _cstrExportedXPath + "[@name='" + strParamName + "']" + _cstrStringXPath ) ) != null )
             {
-                xmlNode.InnerXml = strValue;
+                xmlNode.InnerText = strValue;
                 bReturn = true;
             }
             // False means no NumberData or StringData was found and the document is unchanged.
