@@ -404,6 +404,10 @@ namespace GenericBase.Channel
                     bRet = CustomBO.PreValidateGUIValue(enDataSet, ObjectId, ref Value);
                 }
             }
+            else
+            {
+                bRet = CustomBO.PreValidateGUIValue(enDataSet, ObjectId, ref Value);
+            }
             return bRet;
         }
 
@@ -625,7 +629,7 @@ namespace GenericBase.Channel
 
                     if (node != null)
                     {
-                        node = seeker.SelectSingleNode("//x:FDT/x:FDTChannel/@dataType");
+                        node = seeker.SelectSingleNode("//x:FDT/x:FDTChannel/@fdt:dataType");
 
                         if (node != null)
                         {
