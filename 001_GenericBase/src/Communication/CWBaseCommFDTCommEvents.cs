@@ -948,6 +948,7 @@ namespace GenericBase.Communication
 						{
 							// Only one validation block allowed at once (only one _TransactionBlock)
 							_CurrentTransactionBlock = TBlock;
+							_htWaitingTransactionBlocks.Remove(TBlock.InvokeId);
 						}
 						else
 						{
