@@ -153,7 +153,7 @@ namespace GenericBase.Communication
 
             // The reference comes from the communication module, not from a transaction context.
             sXMLReq = "<?xml version=\"1.0\"?>" +
-                       "<FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\"" +
+                       "<FDT xmlns=\"x-schema:FDTModBusCommunicationSchema.xml\"" +
                        " xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" +
                        "<DisconnectRequest communicationReference=\"" + this.CommModule.CommunicationReference + "\"/>" +
                        "</FDT>";
