@@ -1205,10 +1205,10 @@ namespace GenericBase.DataBase
 						this.Float = System.BitConverter.ToSingle( ByteArray, 0 );
 						break;
 					case DATATYPES.TYPE_STRING:
-						// BitConverter.ToString formats the bytes as hyphen-separated hex pairs,
-						// so {0x41, 0x42} is stored as the text "41-42". The String setter pads
+						// Each byte becomes one char, matching ReadBinaryData, so {0x41, 0x42} is
+						// stored as the text "AB". The String setter pads
 						// again, which leaves an already padded value unchanged.
-						this.String = PadString (System.BitConverter.ToString( ByteArray, 0 ));
+						this.String = PadString (new string( System.Array.ConvertAll( ByteArray, b => (char)b ) ));
 						break;
 					default:
 						// Unknown types leave the value untouched.
