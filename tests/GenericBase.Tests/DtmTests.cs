@@ -78,6 +78,16 @@ namespace GenericBase.Tests
         }
 
         [Fact]
+        public void MaintenanceUserWritesParameters()
+        {
+            var dtm = TestDtm.Configured(new Frame(), "maintenance");
+            string document = dtm.GetParameters("FDT").Replace("fdt:tag=\"\"", "fdt:tag=\"TT-101\"");
+
+            Assert.True(dtm.SetParameters("FDT", document));
+            Assert.Equal("TT-101", dtm.Parameter.Tag);
+        }
+
+        [Fact]
         public void OnlyALanguageTheParametersListIsTakenOn()
         {
             var dtm = TestDtm.Configured(new Frame());

@@ -233,6 +233,13 @@ namespace GenericBase.FdtStateMachine
 				else if ((prevState == FDT_STATE.GOINGOFFLINE) && (newState == FDT_STATE.COMMUNICATIONSET))
 				{
 					Events.OnOnlineStateChanged(false);
+					if(this.DTMHasChannels())
+					{
+						foreach(CWChannel tChannel in this.ChannelCollection)
+						{
+							tChannel.ConnectionResult(false);
+						}
+					}
 					if (ReleaseCommSignaled)
 					{
 						OnPreparedToReleaseCommunication();
@@ -728,6 +735,25 @@ namespace GenericBase.FdtStateMachine
 						Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
 							GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
 							"SaveRequest failed");
+					obj = _SyncLocking;
+					Monitor.Enter(obj);
+					try
+					{
+						if ((HasDatasetLock) && (_bIsSaveRequestSend))
+						{
+							_bIsSaveRequestSend = false;
+							_iHasDatasetLock--;
+							if (_iHasDatasetLock == 0)
+							{
+								if (FdtContainer.UnlockDataSet(SystemTag) == false)
+									Events.OnErrorMessage("ERROR! Cannot unlock database!");
+							}
+						}
+					}
+					finally
+					{
+						Monitor.Exit(obj);
+					}
 				}
 			}
 
@@ -1069,6 +1095,7 @@ namespace GenericBase.FdtStateMachine
 						case "OPERATOR":
 							userLevel = USERLEVEL.USER_LEVEL_OPERATOR;
 							break;
+						case "MAINTENANCE":
 						case "MAINTENENCE":
 							userLevel = USERLEVEL.USER_LEVEL_MAINTENENCE;
 							break;
@@ -3073,6 +3100,7 @@ namespace GenericBase.FdtStateMachine
 				catch (System.Exception ex)
 				{
 					Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.GENERICBASE, ex);
+					throw;
 				}
 				persistentData = _PersistBuffer;
 				pPropBag.Write("PersistentData", ref persistentData);				
