@@ -87,7 +87,14 @@ namespace GenericBase.FdtStateMachine
                     if (LockDataset())
                     {
                         Events.OnUploadStarted(invokeId);
-                        bDialogOpened = CommModule.UploadRequest(invokeId, parameterPath);
+                        try
+                        {
+                            bDialogOpened = CommModule.UploadRequest(invokeId, parameterPath);
+                        }
+                        catch (Exception commExc)
+                        {
+                            Tracer.Exception(TRACE_MODULE.FDT, commExc);
+                        }
                         // A refused request must end with the cancel event and the unlock, or the
                         // dataset would stay locked with no dialog open.
                         if (!bDialogOpened)
