@@ -83,11 +83,17 @@ namespace GenericBase.FdtStateMachine
                     if (LockDataset())
                     {
                         Events.OnUploadStarted(invokeId);
-                        bDialogOpened = CommModule.UploadRequest(invokeId, parameterPath);
-                        if (!bDialogOpened)
+                        try
                         {
-                            Events.OnUploadCancelled(invokeId);
-                            UnlockDataset();
+                            bDialogOpened = CommModule.UploadRequest(invokeId, parameterPath);
+                        }
+                        finally
+                        {
+                            if (!bDialogOpened)
+                            {
+                                Events.OnUploadCancelled(invokeId);
+                                UnlockDataset();
+                            }
                         }
                     }
                     else
