@@ -51,7 +51,7 @@ namespace GenericBase.FdtStateMachine
         byte _colLockBgBlue = 0;
 
         /// <summary>
-        /// Goes up and down for entries whose DataSet is DATASET.OFFLINE.
+        /// Goes up and down for entries whose DataSet is not DATASET.OFFLINE.
         /// </summary>
         int _iOpenOnlineDialogs = 0;
         /// <summary>
@@ -340,7 +340,7 @@ namespace GenericBase.FdtStateMachine
 
             if (ActiveXEntry != null)
             {
-                if ((ActiveXEntry.DataSet == DATASET.OFFLINE))
+                if ((ActiveXEntry.DataSet != DATASET.OFFLINE))
                 {
                     _iOpenOnlineDialogs++;
                 }
@@ -396,7 +396,7 @@ namespace GenericBase.FdtStateMachine
                     ActiveXData ActiveXEntry = (ActiveXData)_OpenActiveXControls[invokeId];
                     _OpenActiveXControls.Remove(invokeId);
 
-                    if ((ActiveXEntry != null) && (ActiveXEntry.DataSet == DATASET.OFFLINE))
+                    if ((ActiveXEntry != null) && (ActiveXEntry.DataSet != DATASET.OFFLINE))
                     {
                         _iOpenOnlineDialogs--;
                     }
@@ -600,7 +600,7 @@ namespace GenericBase.FdtStateMachine
                 default: { iTurn = 1011; break; }
             }
 
-            lock (_OpenActiveXControls.SyncRoot)
+            lock (this)
             {
                 foreach (DictionaryEntry dict in _OpenActiveXControls)
                 {
