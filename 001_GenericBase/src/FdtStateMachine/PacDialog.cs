@@ -124,8 +124,8 @@ namespace GenericBase.FdtStateMachine
                       strDialogData += "buttonAbort"; break;
               }
               strDialogData       += "\" ";
-              strDialogData       += "title=\"" + _DTMModule.AssemblyName + "\">";
-              strDialogData       += "<TextLine fdt:string=\"" + strText + "\"/>";
+              strDialogData       += "title=\"" + System.Security.SecurityElement.Escape(_DTMModule.AssemblyName) + "\">";
+              strDialogData       += "<TextLine fdt:string=\"" + System.Security.SecurityElement.Escape(strText) + "\"/>";
               strDialogData       += "</FDTUserMessage> </FDT>";
         
               string strResult = _FdtDialog.UserDialog(_DTMModule.SystemTag, strDialogData);
