@@ -545,9 +545,21 @@ namespace GenericBase.FdtStateMachine
         {
             lock (this)
             {
-                _DtmEvents.OnUploadFinished(strInvokeId, bSuccess);
-                _UpDownloads.Remove(strInvokeId);
-                _DTMModule.UnlockDataset();
+                if (_DtmEvents == null || _DTMModule == null)
+                    return;
+                try
+                {
+                    _DtmEvents.OnUploadFinished(strInvokeId, bSuccess);
+                }
+                catch (Exception Ex)
+                {
+                    _DTMModule.Tracer.Exception(Tracer.TRACE_MODULE.FDT, Ex);
+                }
+                finally
+                {
+                    _UpDownloads.Remove(strInvokeId);
+                    _DTMModule.UnlockDataset();
+                }
             }
         }
 
@@ -555,9 +567,21 @@ namespace GenericBase.FdtStateMachine
         {
             lock (this)
             {
-                _DtmEvents.OnDownloadFinished(strInvokeId, bSuccess);
-                _UpDownloads.Remove(strInvokeId);
-                _DTMModule.UnlockDataset();
+                if (_DtmEvents == null || _DTMModule == null)
+                    return;
+                try
+                {
+                    _DtmEvents.OnDownloadFinished(strInvokeId, bSuccess);
+                }
+                catch (Exception Ex)
+                {
+                    _DTMModule.Tracer.Exception(Tracer.TRACE_MODULE.FDT, Ex);
+                }
+                finally
+                {
+                    _UpDownloads.Remove(strInvokeId);
+                    _DTMModule.UnlockDataset();
+                }
             }
         }
 
@@ -572,7 +596,7 @@ namespace GenericBase.FdtStateMachine
             if (Job is FDTJob.clsFDTJobOnPreparedToReleaseCommunication)
             {
                 // [F18]
-                if (_DTMModule.CurrentState == FDT_STATE.COMMUNICATIONSET)
+                if (null != _DtmEvents && null != _DTMModule && _DTMModule.CurrentState == FDT_STATE.COMMUNICATIONSET)
                 {
                     try
                     {
