@@ -29,8 +29,9 @@ namespace CommDTM.Helpers
         /// </returns>
         public static string GetScanResponse(List<HARTScanResponseItem> scanResponse, string busCategory, bool isFinal)
         {
-            // A null or empty category falls back to plain HART.
-            if (string.IsNullOrEmpty(busCategory))
+            // A null or empty category falls back to plain HART, and any spelling of the HART GUID
+            // is written in the form of HartId.
+            if (string.IsNullOrEmpty(busCategory) || new System.Guid(busCategory) == new System.Guid(BusCategories.HartId))
             {
                 busCategory = BusCategories.HartId;
             }
@@ -38,8 +39,7 @@ namespace CommDTM.Helpers
             StringBuilder sb = new StringBuilder();
 
             sb.AppendLine(XML_VERSION);
-            // The comparison is exact and case-sensitive, and HartId is upper case. The same GUID
-            // written in lower case therefore selects the extended schema.
+            // The category was brought to the form of HartId above, so the exact comparison holds.
             sb.AppendLine(busCategory == BusCategories.HartId ? XML_FDT_START : XML_FDT_START_EXTENDED);
 
             string isFinalState = isFinal ? "final" : "provisional";
