@@ -76,7 +76,7 @@ namespace CommDTM.TransactionManager.Infrastructure
             if (strSource.Length > length)
                 strSource = strSource.Substring(0, length);
             else
-                while (strSource.Length <= length) strSource += " ";
+                while (strSource.Length < length) strSource += " ";
 
             byte[] bResult = new byte[strSource.Length * 3 / 4 + strSource.Length % 4];
 
