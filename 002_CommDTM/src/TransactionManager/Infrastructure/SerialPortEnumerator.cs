@@ -99,7 +99,7 @@ namespace CommDTM.TransactionManager.Infrastructure
 							// PtrToStructure copies the strings into managed memory, so freeing
 							// the buffer in finally leaves Result usable.
 							Result[i] = (PORT_INFO_2)Marshal.PtrToStructure(lPtr, typeof(PORT_INFO_2));
-							lPtr = (IntPtr)(lPtr.ToInt32() + Marshal.SizeOf(typeof(PORT_INFO_2)));
+							lPtr = (IntPtr)(lPtr.ToInt64() + Marshal.SizeOf(typeof(PORT_INFO_2)));
 						}
 			}
 			finally
@@ -297,10 +297,13 @@ namespace CommDTM.TransactionManager.Infrastructure
 			if (serviceKey != null)
 			{
 				string keyName =
-				  serviceKey.OpenSubKey(_cstrRegSubKeyEnum).GetValue(String.Format("{0}", deviceNum)).ToString();
-				RegistryKey key =
-				  Registry.LocalMachine.OpenSubKey(_cstrRegKeyEnum).OpenSubKey(keyName);
-				result = key.GetValue(_cstrRegValDeviceDesc).ToString();
+				  serviceKey.OpenSubKey(_cstrRegSubKeyEnum)?.GetValue(String.Format("{0}", deviceNum))?.ToString();
+				if (keyName != null)
+				{
+					RegistryKey key =
+					  Registry.LocalMachine.OpenSubKey(_cstrRegKeyEnum).OpenSubKey(keyName);
+					result = key?.GetValue(_cstrRegValDeviceDesc)?.ToString() ?? string.Empty;
+				}
 			}
 			return result;
 		}
