@@ -181,7 +181,9 @@ namespace CommDTM.Variables
 		/// </summary>
 		private void UsbChangedCallback()
 		{
-			string list = GetComboPortList(PortEnumerator.GetAvailablePortList());
+			List<PortItem> portList = PortEnumerator.GetAvailablePortList();
+			ReadOnlyOffline = portList.Count > 0 ? enumReadOnlyHandling.ReadWrite : enumReadOnlyHandling.ReadOnly;
+			string list = GetComboPortList(portList);
 			if (!m_DataItemInterfaceList.Value.Equals(list, StringComparison.OrdinalIgnoreCase))
 			{
 				m_DataItemInterfaceList.Value = list;
