@@ -360,7 +360,7 @@ namespace GuiControls.Controls
                 m_DisplayManager = displaymanager;
                 m_VariableWriter = variablewriter;
 
-                if (m_UsedSDKAccessType == enumSDKAccessType.UNDEFINED) {
+                if (m_UsedSDKAccessType == enumSDKAccessType.UNDEFINED || m_UsedSDKAccessType == enumSDKAccessType.BY_CONTAINER) {
                     m_UsedSDKAccessType = CToolFunctions.GetContainerAccessType(Parent);
                 }
 
@@ -491,7 +491,9 @@ namespace GuiControls.Controls
         public bool SetValue(object value)
         {
             m_Value = Convert.ToInt64(value);
+            m_ChangeBlocked = true;
             SetItem(m_Value, false);
+            m_ChangeBlocked = false;
 
             return true;
         }
