@@ -783,9 +783,9 @@ namespace GuiControls.Controls
         {
             if (m_bReadOnly || m_bLocked)
             {
-                // When ReadOnlyBackColor is empty, Parent must be set, since its back color is
-                // used.
-                BackColor = ReadOnlyBackColor == Color.Empty ? Parent.BackColor : ReadOnlyBackColor;
+                // When ReadOnlyBackColor is empty, the back color of the parent is used, or the
+                // default back color while there is no parent.
+                BackColor = ReadOnlyBackColor != Color.Empty ? ReadOnlyBackColor : Parent != null ? Parent.BackColor : m_DefBackColor;
                 TabStop = false;
                 Enabled = false;
             }
