@@ -477,8 +477,8 @@ namespace GuiControls.Controls
         private void InitControls(Control ctrlcontainer,
                                   IBaseVariableWriter variablewriter)
         {
-            // Walks the whole subtree depth-first. A manager is initialised before its own
-            // children are visited, and it receives this control's managers and writer.
+            // Walks the subtree depth-first. A manager receives this control's managers and
+            // writer; a BaseControl initialises its own children itself.
             foreach(Control ctrl in ctrlcontainer.Controls)
             {
                 IBaseVariableManager mancontrol = ctrl as IBaseVariableManager;
@@ -490,7 +490,10 @@ namespace GuiControls.Controls
                                                  variablewriter);
                 }
 
-                InitControls(ctrl, variablewriter);
+                if (!(ctrl is BaseControl))
+                {
+                    InitControls(ctrl, variablewriter);
+                }
             }
         }
 
@@ -532,8 +535,21 @@ namespace GuiControls.Controls
                 // including a border
                 case WM_NCCALCSIZE:
 
-                    // wParam is 0 or 1 here. Both cases shrink rgrc0 the same way.
-                    if (m.WParam == (IntPtr)0 || m.WParam == (IntPtr)0x0001)
+                    // With wParam 0, lParam points to a single RECT, which is shrunk the same way.
+                    if (m.WParam == (IntPtr)0)
+                    {
+                        WinAPI_RECT r = (WinAPI_RECT)Marshal.PtrToStructure(m.LParam, typeof(WinAPI_RECT));
+                        if (ShowBorder)
+                        {
+                            r.Top    += CBORDERWIDTH;
+                            r.Bottom -= CBORDERWIDTH;
+                            r.Left   += CBORDERWIDTH;
+                            r.Right  -= CBORDERWIDTH;
+                        }
+                        Marshal.StructureToPtr(r, m.LParam, false);
+                    }
+                    // With wParam 1, lParam points to NCCALCSIZE_PARAMS and rgrc0 is shrunk.
+                    else if (m.WParam == (IntPtr)0x0001)
                     {
                         // This is a copy of the native struct. The change only takes effect once
                         // it is written back by StructureToPtr below.
@@ -564,11 +580,18 @@ namespace GuiControls.Controls
                     // Window-DC coordinates start at the outer corner of the control, not at the
                     // client origin.
                     IntPtr hDC   = GetWindowDC(m.HWnd);
-                    var ncGraphic = Graphics.FromHdc(hDC);
-
-                    PaintNonClientArea(ncGraphic);
-                    // The DC comes from GetWindowDC and must be released here after painting.
-                    ReleaseDC(m.HWnd, hDC);
+                    try
+                    {
+                        using (var ncGraphic = Graphics.FromHdc(hDC))
+                        {
+                            PaintNonClientArea(ncGraphic);
+                        }
+                    }
+                    finally
+                    {
+                        // The DC comes from GetWindowDC and must be released here after painting.
+                        ReleaseDC(m.HWnd, hDC);
+                    }
 
                     break;
 
@@ -744,8 +767,8 @@ namespace GuiControls.Controls
 
         /// <summary>
         /// The loop does not stop at the first match, so every descriptor with this Id is notified.
-        /// newValue must be a string or null, or the cast throws. Delegate.BeginInvoke runs the
-        /// callback asynchronously on a thread-pool thread, not on the UI thread.
+        /// newValue must be a string or null, or the cast throws. The callback runs synchronously
+        /// on the calling (UI) thread.
         /// </summary>
         private void DoOnUpdateLabelModule(int iVariable, enumLabelModuleObserverType enObserver, object newValue)
         {
@@ -754,7 +777,7 @@ namespace GuiControls.Controls
                 if (iVariable == desc.Id)
                 {
                     if (desc.LabelObserverDlgt != null)
-                        desc.LabelObserverDlgt.BeginInvoke(desc.VariableName, (string)newValue, null, null);
+                        desc.LabelObserverDlgt(desc.VariableName, (string)newValue);
                 }
             }
         }
