@@ -402,8 +402,8 @@ namespace Module.GenericLabel
         }
 
         /// <summary>
-        /// Each HELPFILE is stored as two pseudo-parameters whose label text is the FREF and the
-        /// ANCHORS attribute value.
+        /// The first HELPFILE per language is stored as two pseudo-parameters whose label text is
+        /// the FREF and the ANCHORS attribute value; later ones are skipped.
         /// </summary>
         private void ReadLanguage(XmlElement xmlLang, Hashtable htLang)
         {
@@ -444,13 +444,20 @@ namespace Module.GenericLabel
                             htParameters = htLang[_cstrInternalHelpFileParameters] as Hashtable;
                         }
 
-                        ParamDataSimple helpFileParameter = new ParamDataSimple(_cstrInternalParamHelpFileFRef);
-                        helpFileParameter.AddLabel(xmlEntry.GetAttribute(_cstrFREFAttribute, string.Empty), null);
-                        htParameters.Add(_cstrInternalParamHelpFileFRef, helpFileParameter);
+                        ParamDataSimple helpFileParameter;
+                        if (!htParameters.Contains(_cstrInternalParamHelpFileFRef))
+                        {
+                            helpFileParameter = new ParamDataSimple(_cstrInternalParamHelpFileFRef);
+                            helpFileParameter.AddLabel(xmlEntry.GetAttribute(_cstrFREFAttribute, string.Empty), null);
+                            htParameters.Add(_cstrInternalParamHelpFileFRef, helpFileParameter);
+                        }
 
-                        helpFileParameter = new ParamDataSimple(_cstrInternalParamHelpFileAnchors);
-                        helpFileParameter.AddLabel(xmlEntry.GetAttribute(_cstrAnchorAttibute, string.Empty), null);
-                        htParameters.Add(_cstrInternalParamHelpFileAnchors, helpFileParameter);
+                        if (!htParameters.Contains(_cstrInternalParamHelpFileAnchors))
+                        {
+                            helpFileParameter = new ParamDataSimple(_cstrInternalParamHelpFileAnchors);
+                            helpFileParameter.AddLabel(xmlEntry.GetAttribute(_cstrAnchorAttibute, string.Empty), null);
+                            htParameters.Add(_cstrInternalParamHelpFileAnchors, helpFileParameter);
+                        }
                     }
                 }
             }

@@ -136,6 +136,19 @@ namespace ModuleGenericLabel.Tests
         }
 
         [Fact]
+        public void ASecondHelpFileOfALanguageIsSkipped()
+        {
+            WriteLanguageFile("Extra.xml", "<LANG ID='en'><HELPFILE FREF='First.chm' ANCHORS='a'/><HELPFILE FREF='Second.chm' ANCHORS='b'/></LANG>");
+            var labels = (ISDKLabelModule2)StartModule("en", "AdditionalFiles=Extra.xml");
+            var cb = new ModuleCallback();
+            int hModule = labels.Attach(cb, "test");
+
+            Assert.Equal(0, labels.StartLabelObservation(hModule, AccessType, "Mode", null, null, 5, out _));
+            labels.StartHelpFileObservation(hModule, null, 6, out _);
+            Assert.Equal(new[] { "5:Mode", "6:First.chm" }, cb.Updates.ToArray());
+        }
+
+        [Fact]
         public void DisconnectReleasesAttachedModulesOnce()
         {
             var module = StartModule("en");
