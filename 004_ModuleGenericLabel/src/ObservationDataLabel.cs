@@ -53,8 +53,8 @@ namespace Module.GenericLabel
                     // this item is NOT conditional, the DD string is not needed
                     StopObservation(enumSDKStdAttributeObserver.cnSDK_Std_Variable_LabelRefStr);
                     // An empty DD string selects the unconditional label.
-                    _strLastDDString = "";
-                    ModData.Callback.Update(HandleUpdate, ParameterData.GetLabel(_strLastDDString));
+                    _strLastDDString = null;
+                    ModData.Callback.Update(HandleUpdate, ParameterData.GetLabel(""));
                 }
             }
         }
