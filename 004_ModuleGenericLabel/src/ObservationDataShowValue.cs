@@ -41,7 +41,7 @@ namespace Module.GenericLabel
         public override void Update(int hObserver, object varNewValue)
         {
   
-            _strLastValue = varNewValue.ToString();
+            _strLastValue = varNewValue != null ? varNewValue.ToString() : "";
             ModData.Callback.Update(HandleUpdate, _strLastValue);
         }
     }
