@@ -176,7 +176,7 @@ namespace Module.GenericLabel
                     break;
                 }
             }
-            else if (this.FallbackParamData != null)
+            if ((strResult == null) && (this.FallbackParamData != null))
             {
                 strResult = this.FallbackParamData.GetToolTip(strDDString);
             }
