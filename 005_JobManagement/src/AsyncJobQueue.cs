@@ -340,12 +340,16 @@ namespace JobManagement
 		public override sealed void StopExecution()
 		{
 			ArrayList jobArray = null;
+			ArrayList suspendedArray = null;
 			if (!ExecutionStopped)
 			{
 				lock (lockObject)
 				{
 					base.StopExecution();	// handles stopping timer or worker thread.
 					jobArray = new ArrayList(m_List);
+					suspendedArray = new ArrayList(m_htSuspended.Values);
+					m_htSuspended.Clear();
+					jobArray.AddRange(suspendedArray);
 				}
 
 				if (jobArray.Count > 0)
@@ -354,6 +358,11 @@ namespace JobManagement
 					{
 			            ((AsyncJob)obj).ChangeStatus(AsyncJob.enumStatus.Canceled);
 					}
+				}
+
+				foreach (var obj in suspendedArray)
+				{
+					((AsyncJob)obj).OnAsyncJobStatusChange -= m_OnJobStatusChange;
 				}
 
 				// Clear the queue
