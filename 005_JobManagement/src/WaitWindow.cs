@@ -74,10 +74,10 @@ namespace JobManagement {
         /// </summary>
         protected override void OnCreateControl() {
             base.OnCreateControl();
-            if(m_Job.IsFinished()) {
-                jobStateChange(m_Job, m_Job.Status, m_Job.Status);
-            } else {
-                m_Job.OnAsyncJobStatusChange += m_onJobChange;
+            AsyncJob job = m_Job;
+            job.OnAsyncJobStatusChange += m_onJobChange;
+            if(job.IsFinished()) {
+                jobStateChange(job, job.Status, job.Status);
             }
         }
     }
