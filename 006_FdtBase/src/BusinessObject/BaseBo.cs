@@ -409,8 +409,8 @@ namespace FdtBase.BusinessObject
                     }
                     // This branch runs only when online variables are supported, because only then
                     // does a device dataset exist.
-                    if ((int)vardesc.ReadonlyHandling != 0 || vardesc.ReadonlyHandling !=
-                        enumReadOnlyHandling.ReadOnlyOffline)
+                    if ((int)vardesc.ReadonlyHandling != 0 &&
+                        vardesc.InitialOnlineHandling != HANDLING.READONLY)
                     {
                         GetObject(DATASET.ONLINE, vardesc.VariableId).Handling = HANDLING.READONLY;
                     }
