@@ -158,9 +158,10 @@ namespace FdtBase.DeviceDescription
                     XmlElement rootelement = (XmlElement)xmldoc.DocumentElement.SelectSingleNode("//DEVICES");
                     if (rootelement != null)
                     {
-                        foreach (XmlElement element in rootelement.ChildNodes)
+                        foreach (XmlNode node in rootelement.ChildNodes)
                         {
-                            if (element.Name == "DEVICE")
+                            XmlElement element = node as XmlElement;
+                            if (element != null && element.Name == "DEVICE")
                             {
                                 DeviceDescriptor devdesc = this.NewDeviceDescriptor(element, devicelistdir);
                                 // Entries without a name are dropped. For a repeated name, the
