@@ -427,13 +427,13 @@ namespace FdtBase.General
             try
             {
                 int valueint = (int) data;
-                valueres = ((int) ((data - valueint)*100)).ToString().Trim();
+                valueres = ((int) (Math.Abs(data - valueint)*100)).ToString("00").Trim();
                 if (valueres.Length > 1)
                 {
                     valueres = valueres.Substring(0, 2);
                 }
                 valueres = 0 == ToInt(valueres) ? "" : "." + valueres;
-                valueres = valueint + valueres;
+                valueres = (data < 0 && valueint == 0 && valueres != "" ? "-" : "") + valueint + valueres;
             }
             catch
             {
@@ -451,10 +451,10 @@ namespace FdtBase.General
             try
             {
                 int valueint = (int) data;
-                valueres = ((int) ((data - valueint)*100)).ToString().Trim();
+                valueres = ((int) (Math.Abs(data - valueint)*100)).ToString("00").Trim();
                 valueres = valueres.Substring(0, 1);
                 valueres = "." + valueres;
-                valueres = valueint + valueres;
+                valueres = (data < 0 && valueint == 0 ? "-" : "") + valueint + valueres;
             }
             catch
             {
