@@ -26,7 +26,7 @@ namespace FdtBase.Validation {
 				m_Dtm=dtm;
                 m_Name=name;
                 // Unknown child element names are ignored. Rules run in file order.
-                foreach (System.Xml.XmlElement subnode in baseelement.ChildNodes) {
+                foreach (System.Xml.XmlElement subnode in baseelement.SelectNodes("*")) {
                     switch (subnode.Name) {
                         case "RANGE":
 							m_RuleList.Add(new ValidationRuleRange(tracer,dtm,subnode));
