@@ -77,8 +77,9 @@ using GenericBase.FdtStateMachine;
 					    // Takes the first VARIABLES element anywhere in the document.
 					    XmlElement variabletree = (XmlElement)doc.DocumentElement.SelectSingleNode("//VARIABLES");
                         if (variabletree!=null) {
-                            foreach (XmlElement node in variabletree.ChildNodes) {
-                                if (node.Name=="VARIABLE" && node.HasAttribute("Name")) {
+                            foreach (XmlNode child in variabletree.ChildNodes) {
+                                XmlElement node = child as XmlElement;
+                                if (node!=null && node.Name=="VARIABLE" && node.HasAttribute("Name")) {
                                     string name = node.GetAttribute("Name");
                                     if (name!="") {
 										int id = dtm.BOModule.GetIdByName(GenericBase.BaseClasses.DATASET.OFFLINE,name);
