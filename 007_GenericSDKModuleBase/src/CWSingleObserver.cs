@@ -149,6 +149,8 @@ namespace GenericSDK.ModuleBase
             {
                 if (SDKLabelModule != null)
                 {
+                    if (_LabelObservationHandle > 0)
+                        SDKLabelModule.StopObservation(_LabelObservationHandle);
                     int hHandle;
                     // The label type is passed as the observer id. Update casts this value back,
                     // so it must stay the enum value.
@@ -231,6 +233,12 @@ namespace GenericSDK.ModuleBase
 
                 _htAttrObservers.Clear();
                 _htAttrObservers = null;
+            }
+
+            if (SDKLabelModule != null && _LabelObservationHandle > 0)
+            {
+                SDKLabelModule.StopObservation(_LabelObservationHandle);
+                _LabelObservationHandle = -1;
             }
 
             _ObjectObserver = null;
