@@ -85,8 +85,8 @@ namespace GenericSDK.ControlBase
                     }
                     else if (this._ControlToInvoke != null)
                     {
-                         // Reading Handle creates the window handle if it does not yet exist.
-                         if (_ControlToInvoke is Control && ((Control)_ControlToInvoke).Handle.ToInt32() != 0 && ((Control)_ControlToInvoke).InvokeRequired)
+                         // IsHandleCreated does not create the window handle if it does not yet exist.
+                         if (_ControlToInvoke is Control && ((Control)_ControlToInvoke).IsHandleCreated && ((Control)_ControlToInvoke).InvokeRequired)
                          {
                               bUpdateLabelModule = false;
                               object[] args = new object[2]{hHandle, strCurrentLabel};
