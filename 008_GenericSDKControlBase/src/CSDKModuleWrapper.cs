@@ -76,9 +76,9 @@ namespace GenericSDK.ControlBase
                 // With no control set, the call runs directly on the calling thread.
                 if (ControlToInvoke != null)
                 {
-                    // Reading Handle creates the window handle if it does not exist yet. A zero
-                    // handle also leads to a direct call on the calling thread.
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    // A control whose window handle has not been created yet also leads to a
+                    // direct call on the calling thread.
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -104,7 +104,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -142,7 +142,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -165,7 +165,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -249,7 +249,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -289,7 +289,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
@@ -328,7 +328,7 @@ namespace GenericSDK.ControlBase
             {
                 if (ControlToInvoke != null)
                 {
-                    if (ControlToInvoke.Handle.ToInt32() != 0)
+                    if (ControlToInvoke.IsHandleCreated)
                     {
                         if (ControlToInvoke.InvokeRequired)
                         {
