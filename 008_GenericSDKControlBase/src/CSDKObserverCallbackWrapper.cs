@@ -68,7 +68,7 @@ namespace GenericSDK.ControlBase
                     Control Target = _ControlToInvoke as Control;
                     if (Target != null)
                     {
-                        if (Target.Handle.ToInt32() != 0)
+                        if (Target.IsHandleCreated)
                         {
                             if (Target.InvokeRequired)
                             {
