@@ -147,7 +147,7 @@ namespace GenericSDK.ControlBase
 
 						// Setup the tooltip
 						IntPtr pTOOLINFO = Marshal.AllocHGlobal(Marshal.SizeOf(ti));
-						Marshal.StructureToPtr(ti, pTOOLINFO, true);
+						Marshal.StructureToPtr(ti, pTOOLINFO, false);
 						API.SendMessage(this.Handle, API.TTM_ADDTOOL, 0, pTOOLINFO);
 						ti = (API.TOOLINFO)Marshal.PtrToStructure(pTOOLINFO, typeof(API.TOOLINFO));
 						API.SendMessage(this.Handle, API.TTM_SETMAXTIPWIDTH, 0, new IntPtr(_ciMaxTTTLength));
