@@ -58,7 +58,7 @@ namespace GenericSDK.ControlBase
           /// </summary>
           public void ReleaseLabelModule()
           {
-               if (LabelModuleHandle > 0)
+               if (SDKLabelModule != null && LabelModuleHandle > 0)
                     SDKLabelModule.Detach(LabelModuleHandle);
                SDKLabelModule = null;
           }
