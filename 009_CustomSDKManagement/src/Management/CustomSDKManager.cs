@@ -592,7 +592,7 @@ namespace CustomSDKManagement.Management
 			{
 				if (!m_StartedSDKModules.Contains("SDKResourceManager"))
 				{
-					if (StartSDKModule("SDKResourceManager", this.m_strExternalResourceManager, "", 0) != null)
+					if (StartSDKModule("SDKResourceManager", strProgId, "", 0) != null)
 					{
 						try
 						{
