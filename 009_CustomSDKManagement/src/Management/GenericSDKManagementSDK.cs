@@ -790,6 +790,8 @@ namespace CustomSDKManagement.Management
                 // and ShowObject removes it afterwards.
                 if(!m_bUpdating) // do it immediately
                 {
+                    if(pInfo.bEnabled && --m_lEnabledCounter == 0) // Last Disabled
+                        m_ObserverManager.Disable(m_hParent, m_AccessType, m_Channel);
                     pInfo.pAttrObserver = null;
                     AttachedObservers.Remove(hCallback);
                     if(AttributeObservers.Contains(pInfo.hObserver))
@@ -809,6 +811,8 @@ namespace CustomSDKManagement.Management
                         AttributeObservers.Remove(pInfo.hObserver);
                     // Clearing bEnabled makes the update loop that is still running skip this
                     // entry.
+                    if(pInfo.bEnabled && --m_lEnabledCounter == 0) // Last Disabled
+                        m_ObserverManager.Disable(m_hParent, m_AccessType, m_Channel);
                     pInfo.bEnabled = false;
                     pInfo.bToRemove = true;
                     m_bDirty = true;
@@ -932,10 +936,10 @@ namespace CustomSDKManagement.Management
         }
 
         /// <summary>
-        /// Several cases end without touching pStatus: data that is an ISDKHProtocol, data of
-        /// neither protocol, a command type with no mapping, or any exception while building the
-        /// request. One example is a bus address above 255, which makes Convert.ToByte throw.
-        /// Exceptions are swallowed.
+        /// Data that is an ISDKHProtocol or a command type with no mapping ends without touching
+        /// pStatus. Data of neither protocol, or any exception while building the request, sets
+        /// pStatus to error. One example is a bus address above 255, which makes Convert.ToByte
+        /// throw. Exceptions are not passed on.
         /// </summary>
         public void AsynchronousTransaction(ISDKAsyncStatus pStatus, object data)
         {
@@ -1036,6 +1040,8 @@ namespace CustomSDKManagement.Management
                 }
                 catch
                 {
+                    if (pStatus != null)
+                        pStatus.Status = enumSDKAsyncStatus.enSDK_ASYNC_ERROR;
                 }
             }
         }
