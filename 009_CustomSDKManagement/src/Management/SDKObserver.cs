@@ -124,7 +124,10 @@ namespace CustomSDKManagement.Management
             if (Modules.Contains(hCallback))
             {
                 ModuleInfoType pModule = (ModuleInfoType)Modules[hCallback];
-                pModule.bEnabled = false;
+                if (pModule.bEnabled)
+                {
+                    Disable(hCallback);
+                }
                 if (!m_bUpdating)
                 {
                     // When the last attached module goes, this observer detaches from its parent
@@ -262,6 +265,7 @@ namespace CustomSDKManagement.Management
                 }
             }
             m_bUpdating = false;
+            RemoveDirtyObservers();
         }
 
         /// <summary>
@@ -362,6 +366,7 @@ namespace CustomSDKManagement.Management
                 }
             }
             m_bUpdating = false;
+            RemoveDirtyObservers();
         }
 
         public override void Enable(int hCallback)
