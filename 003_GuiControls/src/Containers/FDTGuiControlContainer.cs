@@ -868,7 +868,9 @@ namespace GuiControls.Containers
                 {
                     Sdkctrl.InitializeControl(ComponentManager, this, this);
                 }
-                InitControls(childctrl);
+                // A BaseControl initialises its own children.
+                if (!(childctrl is BaseControl))
+                    InitControls(childctrl);
             }
         }
 

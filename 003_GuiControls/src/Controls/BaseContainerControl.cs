@@ -685,7 +685,9 @@ namespace GuiControls.Controls
 					ctrl.InitializeControl(ComponentManager, this, this);
 				}
 
-				InitControls(control);
+				// A BaseControl initialises its own children.
+				if (!(control is BaseControl))
+					InitControls(control);
 			}
 		}
 
