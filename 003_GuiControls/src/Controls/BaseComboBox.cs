@@ -150,13 +150,14 @@ namespace GuiControls.Controls
         }
 
         /// <summary>
-        /// With ReadOnlyBackColor left empty, the parent's color is used, so Parent must not be
-        /// null. Normal colors and TabStop come from the values captured in the constructor.
+        /// With ReadOnlyBackColor left empty, the parent's color is used, or the default color
+        /// while there is no parent. Normal colors and TabStop come from the values captured in
+        /// the constructor.
         /// </summary>
         private void updateLockStatus()
         {
             if (m_bReadOnly || m_bLocked) {
-                this.BackColor = ReadOnlyBackColor == Color.Empty ? this.Parent.BackColor : ReadOnlyBackColor;
+                this.BackColor = ReadOnlyBackColor != Color.Empty ? ReadOnlyBackColor : Parent != null ? Parent.BackColor : m_DefBackColor;
                 TabStop = false;
                 Enabled = false;
             }
