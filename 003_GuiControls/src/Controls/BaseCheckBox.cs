@@ -121,8 +121,9 @@ namespace GuiControls.Controls
             m_DisplayManager = displaymanager;
             m_VariableWriter = variablewriter;
 
-            // UNDEFINED is resolved from the parent container, so Parent must already be set here.
-            if (m_UsedSDKAccessType == enumSDKAccessType.UNDEFINED) {
+            // UNDEFINED and BY_CONTAINER are resolved from the parent container, so Parent must
+            // already be set here.
+            if (m_UsedSDKAccessType == enumSDKAccessType.UNDEFINED || m_UsedSDKAccessType == enumSDKAccessType.BY_CONTAINER) {
                 m_UsedSDKAccessType = CToolFunctions.GetContainerAccessType(Parent);
             }
 
