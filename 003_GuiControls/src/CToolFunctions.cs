@@ -101,7 +101,7 @@ namespace GuiControls
 				int i0 = (int)data;
 				// The fraction is truncated to hundredths. For example 3.25 gives "25", and 3.05
 				// gives "5", which is padded to "05".
-				workstr = ((int)(((decimal)data - i0) * 100.0M)).ToString().Trim().PadLeft(2, '0');
+				workstr = ((int)(Math.Abs((decimal)data - i0) * 100.0M)).ToString().Trim().PadLeft(2, '0');
 				if (workstr.Length > 1)
 				{
 					workstr = workstr.Substring(0,2);
@@ -115,7 +115,7 @@ namespace GuiControls
 				{
 					workstr = "." + workstr;
 				}
-				workstr = i0.ToString() + workstr;
+				workstr = (data < 0 && i0 == 0 && workstr != "" ? "-" : "") + i0.ToString() + workstr;
 			}
 			catch
 			{
@@ -131,12 +131,12 @@ namespace GuiControls
 			try
 			{
 				int i0 = (int)data;
-				workstr = ((int)(((decimal)data - i0) * 100.0M)).ToString().Trim().PadLeft(2, '0');
+				workstr = ((int)(Math.Abs((decimal)data - i0) * 100.0M)).ToString().Trim().PadLeft(2, '0');
 				// Only the first fraction digit is kept, and the point is always written. For
 				// example 3.27 gives "3.2" and 3.0 gives "3.0".
 				workstr = workstr.Substring(0,1);
 				workstr = "." + workstr;
-				workstr = i0.ToString() + workstr;
+				workstr = (data < 0 && i0 == 0 ? "-" : "") + i0.ToString() + workstr;
 			}
 			catch
 			{
