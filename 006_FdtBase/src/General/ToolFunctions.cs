@@ -427,7 +427,7 @@ namespace FdtBase.General
             try
             {
                 int valueint = (int) data;
-                valueres = ((int) (Math.Abs(data - valueint)*100)).ToString("00").Trim();
+                valueres = ((int) (Math.Abs((decimal)data - valueint)*100)).ToString("00").Trim();
                 if (valueres.Length > 1)
                 {
                     valueres = valueres.Substring(0, 2);
@@ -451,7 +451,7 @@ namespace FdtBase.General
             try
             {
                 int valueint = (int) data;
-                valueres = ((int) (Math.Abs(data - valueint)*100)).ToString("00").Trim();
+                valueres = ((int) (Math.Abs((decimal)data - valueint)*100)).ToString("00").Trim();
                 valueres = valueres.Substring(0, 1);
                 valueres = "." + valueres;
                 valueres = (data < 0 && valueint == 0 ? "-" : "") + valueint + valueres;

@@ -432,7 +432,7 @@ namespace Localization.General
                 // The integer part is kept, and so are the first two characters of the hundredths
                 // value, truncated rather than rounded. A zero fraction is dropped, e.g. 3.14159f
                 // gives "3.14" and 2.0f gives "2".
-                str = (((Int32)(Math.Abs(data - i) * 100)).ToString("00")).Trim();
+                str = (((Int32)(Math.Abs((decimal)data - i) * 100)).ToString("00")).Trim();
                 if (str.Length > 1)
                 {
                     str = str.Substring(0, 2);
@@ -455,7 +455,7 @@ namespace Localization.General
 				Int32 i = (Int32)data;
 				// There is always exactly one decimal, taken from the first character of the
 				// hundredths value, e.g. 3.75f gives "3.7" and 3.0f gives "3.0".
-				str = (((Int32)(Math.Abs(data - i)*100)).ToString("00")).Trim();
+				str = (((Int32)(Math.Abs((decimal)data - i)*100)).ToString("00")).Trim();
                 str = str.Substring(0, 1);
                 str = "." + str;
 				str = ((data < 0 && i == 0) ? "-" : "") + i.ToString() + str;
