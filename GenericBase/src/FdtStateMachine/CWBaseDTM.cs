@@ -695,39 +695,6 @@ namespace GenericBase.FdtStateMachine
 								GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
 								"SaveRequest send");
 					Events.OnParameterChanged(this.Parameter.GetParameterInfo());
-					// 	need to put the "Unlock" request somewhere	(usually, this is done in the "Save" routine)
-					obj = _SyncLocking;
-					Monitor.Enter(obj);
-					try
-					{
-						if ((HasDatasetLock) && (_bIsSaveRequestSend))
-						{
-							_bIsSaveRequestSend = false;
-							_iHasDatasetLock--;
-							if (_iHasDatasetLock == 0)
-							{
-								if (FdtContainer.UnlockDataSet(SystemTag) == true)
-								{
-									if (Tracer.IsEnabled)
-										Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
-											GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
-											"Unlocking DataSet");
-								}
-								else
-								{
-									if (Tracer.IsEnabled)
-										Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
-											GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
-											"Unlocking DataSet FAILED");
-									Events.OnErrorMessage("ERROR! Cannot unlock database!");
-								}
-							}
-						}
-					}
-					finally
-					{
-						Monitor.Exit(obj);
-					}
 				}
 				else
 				{
@@ -735,25 +702,40 @@ namespace GenericBase.FdtStateMachine
 						Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
 							GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
 							"SaveRequest failed");
-					obj = _SyncLocking;
-					Monitor.Enter(obj);
-					try
+				}
+				// 	need to put the "Unlock" request somewhere	(usually, this is done in the "Save" routine)
+				// A refused SaveRequest brings no Save either, so the lock is handed back here then too.
+				obj = _SyncLocking;
+				Monitor.Enter(obj);
+				try
+				{
+					if ((HasDatasetLock) && (_bIsSaveRequestSend))
 					{
-						if ((HasDatasetLock) && (_bIsSaveRequestSend))
+						_bIsSaveRequestSend = false;
+						_iHasDatasetLock--;
+						if (_iHasDatasetLock == 0)
 						{
-							_bIsSaveRequestSend = false;
-							_iHasDatasetLock--;
-							if (_iHasDatasetLock == 0)
+							if (FdtContainer.UnlockDataSet(SystemTag) == true)
 							{
-								if (FdtContainer.UnlockDataSet(SystemTag) == false)
-									Events.OnErrorMessage("ERROR! Cannot unlock database!");
+								if (Tracer.IsEnabled)
+									Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
+										GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
+										"Unlocking DataSet");
+							}
+							else
+							{
+								if (Tracer.IsEnabled)
+									Tracer.Trace(GenericBase.Tracer.TRACE_MODULE.FDT,
+										GenericBase.Tracer.TRACE_LEVEL.ALWAYS,
+										"Unlocking DataSet FAILED");
+								Events.OnErrorMessage("ERROR! Cannot unlock database!");
 							}
 						}
 					}
-					finally
-					{
-						Monitor.Exit(obj);
-					}
+				}
+				finally
+				{
+					Monitor.Exit(obj);
 				}
 			}
 
