@@ -785,13 +785,13 @@ namespace CustomSDKManagement.Management
             if(AttachedObservers.Contains(hCallback))
             {
                 UpdateInfoType pInfo = (UpdateInfoType)AttachedObservers[hCallback];
+                // An enabled entry is disabled first, so the enabled counter stays right.
+                Disable(hCallback);
                 // Immediate removal nulls pAttrObserver, which the update loop can still reach
                 // through its copy. During an update the entry is disabled and flagged instead,
                 // and ShowObject removes it afterwards.
                 if(!m_bUpdating) // do it immediately
                 {
-                    if(pInfo.bEnabled && --m_lEnabledCounter == 0) // Last Disabled
-                        m_ObserverManager.Disable(m_hParent, m_AccessType, m_Channel);
                     pInfo.pAttrObserver = null;
                     AttachedObservers.Remove(hCallback);
                     if(AttributeObservers.Contains(pInfo.hObserver))
@@ -811,8 +811,6 @@ namespace CustomSDKManagement.Management
                         AttributeObservers.Remove(pInfo.hObserver);
                     // Clearing bEnabled makes the update loop that is still running skip this
                     // entry.
-                    if(pInfo.bEnabled && --m_lEnabledCounter == 0) // Last Disabled
-                        m_ObserverManager.Disable(m_hParent, m_AccessType, m_Channel);
                     pInfo.bEnabled = false;
                     pInfo.bToRemove = true;
                     m_bDirty = true;
