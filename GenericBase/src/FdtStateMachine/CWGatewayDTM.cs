@@ -87,13 +87,14 @@ namespace GenericBase.FdtStateMachine
                         {
                             bDialogOpened = CommModule.UploadRequest(invokeId, parameterPath);
                         }
-                        finally
+                        catch (Exception commExc)
                         {
-                            if (!bDialogOpened)
-                            {
-                                Events.OnUploadCancelled(invokeId);
-                                UnlockDataset();
-                            }
+                            Tracer.Exception(TRACE_MODULE.FDT, commExc);
+                        }
+                        if (!bDialogOpened)
+                        {
+                            Events.OnUploadCancelled(invokeId);
+                            UnlockDataset();
                         }
                     }
                     else
