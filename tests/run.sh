@@ -14,8 +14,17 @@ rm -f out/test-results.xml
 # The stand-in modem plugged at COM1 in the registry device map, as its driver would do it on a real machine.
 mono out/HartMaster.exe plug COM1 >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
 export MONO_IOMAP=all
-timeout 3000 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow -appdomains denied
+run() { timeout 600 xvfb-run -a mono "$runner" "${asms[@]}" -xml out/test-results.xml -parallel none -noshadow -appdomains denied; }
+run
 rc=$?
+# Now and then Mono's X11 driver throws inside the frame's message loop (Hwnd.AddInvalidArea, "Collection was
+# modified"), in about one run of five; the frame's thread ends and the run hangs. Such a run (timed out) is run
+# once more; a run with a failed test is not.
+if [ $rc -eq 124 ]; then
+  echo "test run timed out; running it once more"
+  run
+  rc=$?
+fi
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 try:
