@@ -128,7 +128,10 @@ namespace CommDTM.Windows.Tests
             });
         }
 
-        /// <summary>210: an address another device has is refused without a write; a device's error response is shown with its code.</summary>
+        /// <summary>
+        /// 210: an address another device has, or text that is no address, is refused without a write; a device's error
+        /// response is shown with its code.
+        /// </summary>
         [Fact]
         public void DuplicateAddressAndDeviceErrorAreRefused()
         {
@@ -137,6 +140,7 @@ namespace CommDTM.Windows.Tests
                 var mark = session.Frame.Mark();
                 TypeNewAddress(session, window, 0, "1", "0");
                 Assert.True(session.Frame.WaitFor(mark, "OnErrorMessage(CommDTM1, Duplicated address.", 10000));
+                TypeNewAddress(session, window, 0, "1", "x");
 
                 // The HART 5 device at 0 takes polling addresses up to 15 only: response code 2.
                 TypeNewAddress(session, window, 0, "0", "20");

@@ -457,11 +457,13 @@ namespace CommDTM.UI.Display {
                 }
 
                 string enteredAddress = e.Item.SubItems[CCOL_NEWADDRESS].Text;
+                byte newAddress;
 
-                // A write is sent only when the entered text differs from the current address.
-                if (enteredAddress != e.Item.SubItems[CCOL_OLDADDRESS].Text) {
+                // A write is sent only when the entered text is a number from 0 to 255 that
+                // differs from the current address.
+                if (enteredAddress != e.Item.SubItems[CCOL_OLDADDRESS].Text && byte.TryParse(enteredAddress, NumberStyles.Integer, CultureInfo.InvariantCulture, out newAddress)) {
                     var value = new AddressAssignment(item) {
-                        DeviceNewAddress = Convert.ToByte(enteredAddress, CultureInfo.InvariantCulture)
+                        DeviceNewAddress = newAddress
                     };
 
                     var writeValue = DtmSerialization.Serialize<AddressAssignment>(value);
