@@ -142,6 +142,7 @@ namespace CommDTM
             catch (Exception ex)
             {
                 Tracer.Exception(GenericBase.Tracer.TRACE_MODULE.COMMUNICATION, ex);
+                result = false;
             }
 
             return result;

@@ -1,9 +1,12 @@
 using System.Threading;
 using CommDTM.TransactionManager.HART;
+using FdtFrame;
 using GenericBase.BaseClasses;
 using GenericBase.Channel;
 using GenericBase.Communication;
+using GenericBase.FdtStateMachine;
 using HartMaster.Client;
+using Jigfdt.Fdt100;
 using Xunit;
 using static CommDTM.Communication.Tests.FrameSession;
 
@@ -21,7 +24,19 @@ namespace CommDTM.Communication.Tests
         {
             Run(frame =>
             {
+                // A connect request the DTM cannot set up, here without its data path, is dropped: the next connection
+                // does not answer it.
+                var dataPath = typeof(CWBaseDTM).GetProperty("DtmDataPath");
+                var path = dataPath.GetValue(Dtm(frame));
+                dataPath.SetValue(Dtm(frame), null);
+                var refused = frame.NewInvokeId();
+                Assert.False(frame.Request("ConnectRequest", () => frame.Channel<IFdtCommunication>().ConnectRequest(frame, refused, Frame.HartProtocolId,
+                    string.Format(Hart, "<ConnectRequest fdt:tag=\"\"><ShortAddress shortAddress=\"0\"/></ConnectRequest>")), "OnConnectResponse(" + refused, 3000));
+                dataPath.SetValue(Dtm(frame), path);
+
+                var mark = frame.Mark();
                 var response = Connect(frame, 0);
+                Assert.False(frame.WaitFor(mark, "OnConnectResponse(" + refused, 3000));
                 Assert.Equal(FDT_STATE.ONLINE, Dtm(frame).CurrentState);
                 Assert.False(Master(frame).HasExited);
                 Assert.Equal(new[] { frame.CommunicationReference }, Values(response, "//*[local-name()='ConnectResponse']/@communicationReference"));
