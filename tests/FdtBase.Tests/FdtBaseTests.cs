@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using FdtBase.BusinessObject;
 using FdtBase.DeviceDescription;
@@ -168,6 +169,11 @@ namespace FdtBase.Tests
             Assert.StartsWith("#DEVICE#=", lines[0]);
             Assert.StartsWith("#TIME#=", lines[1]);
             Assert.Equal(new[] { "PV=8", "LO=2", "HI=20", "MODE=2", "TEXT=b" }, lines.Skip(2));
+
+            // An export that fails part way, here at a parameter without object, is reported as failed.
+            ((System.Collections.ArrayList)typeof(BaseBo).GetProperty("ParameterList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(source.Bo)).Add("NOPE");
+            FileDialogUser.SaveAs(Path.Combine(TestDtm.DataDir(), "failed.csv"));
+            Assert.False(new ExportImportDeviceData(source.Tracer, source.Bo).ExportToFile());
 
             // The device's DefValues file is read on InitializeDataSet; names the device does not
             // save are ignored and the last line of a name wins.

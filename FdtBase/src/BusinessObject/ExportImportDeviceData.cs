@@ -171,6 +171,7 @@ namespace FdtBase.BusinessObject
          {
             // Exceptions are traced and not rethrown, so the caller sees only the return value.
             Tracer.Exception (TRACE_MODULE.COMMUNICATION, e);
+            blnRet   = false;
          }
 
          return blnRet;
