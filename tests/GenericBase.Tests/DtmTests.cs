@@ -126,6 +126,11 @@ namespace GenericBase.Tests
             Assert.Throws<System.OverflowException>(() => dtm.Bo.WriteValue(DATASET.OFFLINE, 1, 300));
             Assert.Equal(1, calls);
             Assert.Equal((byte)7, data.Value);
+
+            // An object under an id the datasets choose has its own online value.
+            int id = dtm.Bo.AddObject(new CWGenericDataType("Filter", (byte)1, "s", PERSISTENT.VALUE), null);
+            Assert.True(dtm.Bo.WriteValue(DATASET.ONLINE, id, 3));
+            Assert.Equal((byte)1, dtm.Bo.DataSet(DATASET.OFFLINE)[id].Value);
         }
 
         private class NoOnlineLicense : ILicense

@@ -436,11 +436,16 @@ namespace GenericBase.BusinessObject
 		{
 			// When the online set is present it assigns the id, and the offline set then reuses
 			// that id, so ids stay equal in both sets. The offline set assigns the id only if none
-			// was assigned yet. The result is 0 when neither set assigned one.
+			// was assigned yet. The result is 0 when neither set assigned one. As in
+			// AddObjectInternal, the online set gets its own copy and the offline object the
+			// persistence callbacks.
 			int NewId = 0;
             if (m_DataSet[(int)DATASET.ONLINE] != null)
 			{
-				NewId = m_DataSet[(int)DATASET.ONLINE].AddObject(data,ChangeCallBack);
+				CWGenericDataType newdata = new CWGenericDataType(data);
+				newdata.SetDataSet = DATASET.ONLINE;
+				NewId = m_DataSet[(int)DATASET.ONLINE].AddObject(newdata,ChangeCallBack);
+				newdata.SetValidEnums(DTMModule.Resource.GetEnumItems(data.Name));
 			}
             
             if (m_DataSet[(int)DATASET.OFFLINE] != null)
@@ -452,6 +457,17 @@ namespace GenericBase.BusinessObject
                 else
                 {
                     m_DataSet[(int)DATASET.OFFLINE].AddObject(NewId, data, ChangeCallBack);
+                }
+                data.SetDataSet = DATASET.OFFLINE;
+                if (data.MakePersistent == PERSISTENT.VALUE || data.MakePersistent == PERSISTENT.ALL)
+                {
+                    data.AddValueDelegate(new ValueChanged(OnDatasetChanged));
+                }
+                if (data.MakePersistent == PERSISTENT.ALL)
+                {
+                    data.AddUnitDelegate(new UnitChanged(OnDatasetUnitChanged));
+                    data.AddHandlingDelegate(new HandlingChanged(OnDatasetHandlingChanged));
+                    data.AddValidityDelegate(new ValidityChanged(OnDatasetValidityChanged));
                 }
 			}
 
