@@ -291,8 +291,8 @@ namespace CommDTM
                         break;
 
                     case (int)OBJID.VarCommunicationInterface:
-                        // The description is "COM" plus the value, so a value of 2 gives "COM2".
-                        this.GetObject(DATASET.OFFLINE, (int)OBJID.VarSerialInterfaceDes).Value = string.Format("COM{0}", Value);
+                        // The description is the name of the chosen serial port, e.g. "COM2".
+                        this.GetObject(DATASET.OFFLINE, (int)OBJID.VarSerialInterfaceDes).Value = ((DataItemSerialInterface)this.GetDataItem(OBJID.VarSerialInterface)).PortName;
                         break;
 
                     case (int)OBJID.VarDeviceAddressAssignmentNewAddress:

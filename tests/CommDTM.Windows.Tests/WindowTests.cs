@@ -36,6 +36,10 @@ namespace CommDTM.Windows.Tests
                 Assert.False(session.Frame.Ui(() => WindowSession.Find<ComboBox>(window, "cmbParity").Enabled));
                 Assert.True(session.Frame.Ui(() => WindowSession.Find<ComboBox>(window, "cmbBaudrate").Enabled));
 
+                // The serial interface keeps the name of its port whichever modem is chosen.
+                session.Frame.Ui(() => modem.SelectedIndex = 0);
+                Assert.Equal("COM" + session.Value(OBJID.VarSerialInterface), session.Value(OBJID.VarSerialInterfaceDes));
+
                 var close = WindowSession.Find<Button>(window, "btClose");
                 Assert.True(session.Until(() => close.Enabled));
                 var mark = session.Frame.Mark();
