@@ -67,12 +67,15 @@ namespace GuiControls.Tests
             var enumText = new BaseLabel { LabelType = EnumBaseLabelType.ValueEnum, VariableName = "Parity" };
             var combo = new BaseComboBox { VariableName = "Parity", ShowEnumItems = enumSDKShowEnumItems.AllItems };
             var check = new BaseCheckBox { VariableName = "Burst" };
-            Open(true, caption, enumText, combo, check);
+            var group = new BaseGroupBox { LabelType = EnumBaseLabelType.ValueEnum, VariableName = "Parity", OnlyLabelObserver = true };
+            Open(true, caption, enumText, combo, check, group);
 
             m_Sdk.PushLabel("Baud", enumLabelModuleObserverType.Label, "Baud rate");
             m_Sdk.PushLabel("Burst", enumLabelModuleObserverType.Label, "Burst mode");
+            m_Sdk.PushLabel("Parity", enumLabelModuleObserverType.Label, "Parity");
             Assert.Equal("Baud rate", caption.Text);
             Assert.Equal("Burst mode", check.Text);
+            Assert.Equal("Parity", group.Text);
 
             // a value that arrives before its list is shown raw, then as the list's text
             m_Sdk.Push("Parity", enumSDKStdAttributeObserver.Value, 1L);

@@ -469,23 +469,18 @@ namespace GuiControls.Controls
                 if ((LabelType == EnumBaseLabelType.ValueEnum) ||
                     (LabelType == EnumBaseLabelType.Value))
                 {
-                    // A second id is drawn even when the ValueEnum branch registers nothing.
                     id = SDKComponentObserverDesc.GetNextId();
 
-                    // ValueEnum also needs LabtypDAT to build the mapping. With OnlyLabelObserver
-                    // set, no label observer is added at all. Value always gets its Label
-                    // observer.
+                    // ValueEnum also needs LabtypDAT to build the mapping. The label observer is
+                    // added even when OnlyLabelObserver skips the value observer.
                     if (LabelType == EnumBaseLabelType.ValueEnum)
                     {
-                        if (!OnlyLabelObserver)
-                        {
-                            AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType,
-                                                                        Scope,
-                                                                        VariableName,
-                                                                        m_ObserverCallbackHelper,
-                                                                        id,
-                                                                        new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label, enumLabelModuleObserverType.EnumItemList}));
-                        }
+                        AddObserver(id, new CWLabelModuleObserver(m_UsedSDKAccessType,
+                                                                    Scope,
+                                                                    VariableName,
+                                                                    m_ObserverCallbackHelper,
+                                                                    id,
+                                                                    new enumLabelModuleObserverType[] {enumLabelModuleObserverType.Label, enumLabelModuleObserverType.EnumItemList}));
                     }
                     else
                     {
