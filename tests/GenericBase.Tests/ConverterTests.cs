@@ -66,6 +66,12 @@ namespace GenericBase.Tests
             Assert.Equal(2, transaction.Quantity);
             Assert.Equal("ref-2", transaction.ContextInfo.CommRef);
 
+            // The answer to a request whose frame stands is built as its response frame.
+            transaction.FieldbusFrameRequest = request;
+            transaction.DataResponse = new byte[] { 0, 7, 0, 9 };
+            Assert.True(converter.ConvertTransactionResponse(transaction));
+            Assert.Equal("00070009", new XmlSeeker(transaction.FieldbusFrameResponse).SelectSingleNode("//x:FDT/x:ReadHoldingRegisterResponse/fdt:CommunicationData/@byteArray").Value);
+
             transaction.FieldbusFrameResponse = converter.BuildModBusTransactionFrame(MODBUS_COMMAND.READ_HOLDING_REGISTER, false, 17, 100, 2, null, 131, 2, "ref-2");
             Assert.True(converter.ConvertIFdtCommunicationEvent_OnTransactionResponse(transaction));
             Assert.Equal(131, transaction.ModbusErrorCode);

@@ -381,7 +381,7 @@ namespace GenericBase.Communication
 	        // builders.
 	        bool    bResult = true;
 
-            if (TInfo.FieldbusFrameRequest.Length == 0) {
+            if (TInfo.FieldbusFrameResponse.Length == 0) {
 			    ModBusTransactionInfo MTInfo = (ModBusTransactionInfo)TInfo;
 
 			    // The response frames use the transaction's context reference, so they carry the
