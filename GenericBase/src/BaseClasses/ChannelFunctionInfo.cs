@@ -333,7 +333,7 @@ namespace GenericBase.BaseClasses
                     Element += "fdtAdjustSetValue";
                     break;
                 case APPLIDS.ASSETMANAGEMENT:
-                    Element += "fdtAuditTrail";
+                    Element += "fdtAssetManagement";
                     break;
                 case APPLIDS.CONFIGURATION:
                     Element += "fdtConfiguration";

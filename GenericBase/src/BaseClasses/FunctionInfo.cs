@@ -672,7 +672,7 @@ namespace GenericBase.BaseClasses
 					returnValue += "fdtAdjustSetValue";
 					break;
 				case APPLIDS.ASSETMANAGEMENT:
-					returnValue += "fdtAuditTrail";
+					returnValue += "fdtAssetManagement";
 					break;
 				case APPLIDS.CONFIGURATION:
 					returnValue += "fdtConfiguration";
