@@ -240,13 +240,13 @@ namespace JobManagement
 					}
 					else
 					{
-						if (!EventLog.SourceExists(eventCategory))
-
-						{
-							EventLog.CreateEventSource(eventCategory, eventSource);
-						}
 						try
 						{
+							if (!EventLog.SourceExists(eventCategory))
+
+							{
+								EventLog.CreateEventSource(eventCategory, eventSource);
+							}
 							EventLog.WriteEntry(
 								eventCategory,
 								description,
