@@ -250,7 +250,7 @@ namespace CommDTM.TransactionManager.Jobs
 
         protected override void Dispose(bool disposing)
         {
-            if (!IsDisposed & disposing)
+            if (disposing)
             {
                 abortAutoResetEvent?.Close();
                 cancelAutoResetEvent?.Close();
